@@ -1,0 +1,26 @@
+using System.Net.NetworkInformation;
+using System.Runtime.CompilerServices;
+using BELMEZA.Scan.Barcode;
+using BELMEZA.Scan.Extensions;
+using BELMEZA.Scan.PageModels;
+using BELMEZA.Scan.Services;
+using BELMEZA.Scan.Utils;
+using FreshMvvm;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BELMEZA.Scan.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class QualityControlPage : FreshBaseContentPage
+    {
+        /// <summary>
+        /// No BindingContext is set here; FreshMvvm pairs this page with QualityControlPageModel by
+        /// name.
+        /// </summary>
+        public QualityControlPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
