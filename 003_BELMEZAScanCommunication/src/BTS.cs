@@ -1,6 +1,4 @@
 using BELMEZA.Scan;
-using BELMEZA.Data;
-using BELMEZA.Communication;
 
 namespace BELMEZA.Scan.Communication {
     public class BTSSetObject : BTSBase {

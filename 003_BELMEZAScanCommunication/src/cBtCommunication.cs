@@ -1085,7 +1085,7 @@ namespace BELMEZA.Scan.Communication
         /// <summary>
         /// Features to be displayed in scanner app
         /// </summary>
-        [DefaultValue(BTSActiveFeaturesT.None)]
+        [DefaultValue(BTSActiveFeaturesT.All)]
         public BTSActiveFeaturesT activeFeatures = BTSActiveFeaturesT.All;
     }
 
@@ -1127,6 +1127,7 @@ namespace BELMEZA.Scan.Communication
         /// </summary>
         public BTSSize? imageSize;
 
+        [DefaultValue(BTSActiveFeaturesT.All)]
         public BTSActiveFeaturesT activeFeatures = BTSActiveFeaturesT.All;
 
         public BTSScanProfileDetails() { }
@@ -1700,7 +1701,7 @@ namespace BELMEZA.Scan.Communication
         public string colliTypeDescription;
 
         [DefaultValue(cBtCommunication.NO_ID)]
-        public int productId;
+        public int productId = cBtCommunication.NO_ID;
         public string productCode;
         public string productName;
         public byte[] productLogo;

@@ -1,0 +1,230 @@
+// Plain stand-in for the Android types the head uses (Mono.Android / AndroidX). It is not Android:
+// activities are created and driven by a launcher through Instrumentation, broadcasts are
+// delivered in-process, assets are files in the program's Assets folder, sound is a console line,
+// and image work is handed on to SkiaSharp.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Android.Runtime
+{
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
+}
+
+namespace Android.Content.PM
+{
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x80, ScreenLayout = 0x100, UiMode = 0x200, ScreenSize = 0x400, SmallestScreenSize = 0x800,
+    }
+
+    public enum Permission { Denied = -1, Granted = 0 }
+}
+
+namespace Android.OS
+{
+    public class Bundle : Dictionary<string, object> { }
+}
+
+namespace Android.Net
+{
+    // The head imports this namespace without using a member of it.
+    internal static class NamespaceAnchor { }
+}
+
+namespace AndroidX.Core.App
+{
+    // The head imports this namespace without using a member of it.
+    internal static class NamespaceAnchor { }
+}
+
+namespace Java.IO
+{
+    public class FileDescriptor
+    {
+        public FileDescriptor(string path) { Path = path; }
+        public string Path { get; }
+    }
+
+    public class FileNotFoundException : System.IO.IOException
+    {
+        public FileNotFoundException(string message) : base(message) { }
+    }
+}
+
+namespace Android.Content.Res
+{
+    public class AssetFileDescriptor
+    {
+        internal AssetFileDescriptor(string path)
+        {
+            FileDescriptor = new Java.IO.FileDescriptor(path);
+            Length = new FileInfo(path).Length;
+        }
+        public Java.IO.FileDescriptor FileDescriptor { get; }
+        public long StartOffset => 0;
+        public long Length { get; }
+    }
+
+    /// <summary>The app's assets: the Assets folder beside the program.</summary>
+    public class AssetManager
+    {
+        public AssetFileDescriptor OpenFd(string fileName)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "Assets", fileName);
+            if (!File.Exists(path))
+                throw new Java.IO.FileNotFoundException(fileName);
+            return new AssetFileDescriptor(path);
+        }
+    }
+}
+
+namespace Android.Content
+{
+    public class Intent
+    {
+        readonly Dictionary<string, string> _extras = new Dictionary<string, string>();
+        public Intent() { }
+        public Intent(string action) { Action = action; }
+        public string Action { get; set; }
+        public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
+        public string GetStringExtra(string name) => _extras.TryGetValue(name, out var v) ? v : null;
+        public bool HasExtra(string name) => _extras.ContainsKey(name);
+    }
+
+    public class IntentFilter
+    {
+        readonly List<string> _actions = new List<string>();
+        readonly List<string> _categories = new List<string>();
+        public IntentFilter() { }
+        public IntentFilter(string action) { AddAction(action); }
+        public void AddAction(string action) => _actions.Add(action);
+        public void AddCategory(string category) => _categories.Add(category);
+        public bool HasAction(string action) => _actions.Contains(action);
+    }
+
+    public abstract class BroadcastReceiver
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    public class Context
+    {
+        static readonly List<(BroadcastReceiver receiver, IntentFilter filter)> _receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        static readonly Content.Res.AssetManager _assets = new Content.Res.AssetManager();
+
+        /// <summary>Services that answer broadcasts sent to other apps (the device's DataWedge).</summary>
+        public static event Action<Context, Intent> SystemBroadcast;
+
+        public Content.Res.AssetManager Assets => _assets;
+        public virtual string PackageName => "BELMEZA.Scan";
+
+        public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (_receivers)
+                _receivers.Add((receiver, filter));
+            return null;
+        }
+
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (_receivers)
+                _receivers.RemoveAll(r => r.receiver == receiver);
+        }
+
+        /// <summary>Delivers the intent in-process to each receiver whose filter names its action.</summary>
+        public void SendBroadcast(Intent intent)
+        {
+            List<BroadcastReceiver> targets;
+            lock (_receivers)
+                targets = _receivers.FindAll(r => r.filter.HasAction(intent.Action)).ConvertAll(r => r.receiver);
+            foreach (var receiver in targets)
+                receiver.OnReceive(this, intent);
+            SystemBroadcast?.Invoke(this, intent);
+        }
+    }
+}
+
+namespace Android.App
+{
+    using Android.Content;
+    using Android.OS;
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Icon { get; set; }
+        public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+    }
+
+    public static class Application
+    {
+        public static Context Context { get; } = new Context();
+    }
+
+    public class Activity : Context
+    {
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        public virtual void OnBackPressed() { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Runtime.GeneratedEnum] Content.PM.Permission[] grantResults) { }
+
+        internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
+        internal void PerformResume() => OnResume();
+        internal void PerformPause() => OnPause();
+    }
+
+    /// <summary>How the host drives an activity's lifecycle (as Android's Instrumentation does).</summary>
+    public class Instrumentation
+    {
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
+        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
+        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
+    }
+}
+
+namespace AndroidX.AppCompat.App
+{
+    public class AppCompatActivity : Android.App.Activity { }
+}
+
+namespace Android.Media
+{
+    public enum Orientation
+    {
+        Undefined = 0, Normal = 1, FlipHorizontal = 2, Rotate180 = 3, FlipVertical = 4, Transpose = 5, Rotate90 = 6, Transverse = 7, Rotate270 = 8,
+    }
+
+    /// <summary>Plays by writing the sound's name to standard output.</summary>
+    public class MediaPlayer
+    {
+        string _source;
+        public event EventHandler Prepared;
+        public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length) => _source = fd.Path;
+        public void Prepare() => Prepared?.Invoke(this, EventArgs.Empty);
+        public void Start() => Xamarin.Forms.Platform.Android.ConsolePerson.Say($"[sound] {Path.GetFileName(_source)}");
+    }
+
+    /// <summary>Reads a JPEG's EXIF orientation through SkiaSharp's codec.</summary>
+    public class ExifInterface : IDisposable
+    {
+        public const string TagOrientation = "Orientation";
+        readonly int _orientation;
+
+        public ExifInterface(string path)
+        {
+            using (var codec = SkiaSharp.SKCodec.Create(path))
+                _orientation = codec == null ? 0 : (int)codec.EncodedOrigin;
+        }
+
+        public int GetAttributeInt(string tag, int defaultValue) => tag == TagOrientation && _orientation > 0 ? _orientation : defaultValue;
+        public void Dispose() { }
+    }
+}
