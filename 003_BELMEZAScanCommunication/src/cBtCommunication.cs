@@ -88,6 +88,8 @@ namespace BELMEZA.Scan.Communication
                     return typeof(BTSPrint);
                 case BTSCommand.getOrderInfo:
                     return typeof(BTSGetOrderInfo);
+                case BTSCommand.getIdFromCode:
+                    return typeof(BTSGetIdFromCode);
                 case BTSCommand.showDialogResult:
                     return typeof(BTSShowDialogResult);
                 default:
@@ -521,6 +523,14 @@ namespace BELMEZA.Scan.Communication
         /// BTSGetObject share this one shape.
         /// </summary>
         public FacProductObjectT[] allowedObjectTypes;
+    }
+
+    /// <summary>
+    /// Warehouse code lookup: the reply (BTSIdOtCode) names the object type and id of the code
+    /// </summary>
+    public class BTSGetIdFromCode : BTSBase
+    {
+        public string code;
     }
 
     /// <summary>
@@ -1169,6 +1179,7 @@ namespace BELMEZA.Scan.Communication
         /// filter if not empty
         /// </summary>
         public string transportCode; // App more specific filtering, not displayed in transport list, per reference only
+        public string tagNumber;
 
         /// <summary>
         /// By default filtering on project is not applied
@@ -1526,6 +1537,10 @@ namespace BELMEZA.Scan.Communication
         public List<BTSColli> colli;
         public List<BTSTransport> transports;
         public List<BTSLeasePackage> leasePackages;
+        /// <summary>
+        /// Set when the collo belongs to a transport the request may not use; shown to the user
+        /// </summary>
+        public string invalidTransport;
 
         public BTSColliInfo() { }
         public BTSColliInfo(Exception ex) : base(ex) { }
@@ -1572,6 +1587,10 @@ namespace BELMEZA.Scan.Communication
         public List<BTSLeasePackage> leasePackages;
         public List<BTSTransport> transports;
         public List<BTSColli> colli;
+        /// <summary>
+        /// Set when the package belongs to a transport the request may not use; shown to the user
+        /// </summary>
+        public string invalidTransport;
 
         public BTSLeasePackageInfo() { }
         public BTSLeasePackageInfo(Exception ex) : base(ex) { }
@@ -1859,6 +1878,7 @@ namespace BELMEZA.Scan.Communication
         getLinks = 170,
         getLink = 171,
         getLogo = 172,
+        getIdFromCode = 173,
         getOrderInfo = 180,
 
         // Command base number for FacProduct commands that are not registered in BELMEZA FacProduct upon delivery (but might be not able to deliver...)
@@ -1930,6 +1950,10 @@ namespace BELMEZA.Scan.Communication
     /// </summary>
     public enum FacProductStatusT
     {
+        /// <summary>
+        /// No product loaded (scanner side only).
+        /// </summary>
+        None = 0,
         Running = 1,		// Content must not be changed
         Cancel = 2,				// Unused
         Checked = 3,            // not used
@@ -2011,5 +2035,12 @@ namespace BELMEZA.Scan.Communication
         Ignore = 5,
         Yes = 6,
         No = 7,
+        /// <summary>
+        /// Scanner-side answers outside the DialogResult range: no answer yet, shown on the PC
+        /// only (no custom buttons), or no custom button chosen.
+        /// </summary>
+        Undefined = -1,
+        MessageOnly = -2,
+        NotSelected = -3,
     }
 }

@@ -87,7 +87,7 @@ namespace BELMEZA.Scan.Bluetooth
 				if ((Stream?.CanWrite) ?? false)
 				{
 					//write teminator
-					await doRequest<BTSBase>(BTSCommand.Terminate, null);
+					await doRequest<BTSBase>(BTSCommand.Exit, null);
 				}
 				Stream?.Close();
 				_client?.Dispose();
@@ -203,7 +203,7 @@ namespace BELMEZA.Scan.Bluetooth
 		{
 			if (Stream == null)
 			{
-				if (command != BTSCommand.Terminate) // ignore issue on terminate command
+				if (command != BTSCommand.Exit) // ignore issue on terminate command
 				{
 					await _userDialogs.AlertAsync(rscMessages.BT_noConnection);
 				}
@@ -212,7 +212,7 @@ namespace BELMEZA.Scan.Bluetooth
 
 			if (!Stream.CanWrite)
 			{
-				if (command != BTSCommand.Terminate) // ignore issue on terminate command
+				if (command != BTSCommand.Exit) // ignore issue on terminate command
 				{
 					await _userDialogs.AlertAsync("Cannot write to stream", "internal error");
 				}
@@ -220,7 +220,7 @@ namespace BELMEZA.Scan.Bluetooth
 			}
 
 			write(command, o);
-			if (command == BTSCommand.Terminate)
+			if (command == BTSCommand.Exit)
 			{
 				return null;
 			}
@@ -274,7 +274,7 @@ namespace BELMEZA.Scan.Bluetooth
 
 							// A MessageRequest is not the final reply: the dialog answer goes back
 							// to the PC and the loop reads the next frame.
-							if (commandRead == BTSCommand.MessageRequest)
+							if (commandRead == BTSCommand.showDialog)
 							{
 								waitForFinalCommand = true;
 								await showDialogAndWaitForData(Newtonsoft.Json.JsonConvert.DeserializeObject<BTSShowDialog>(jsonString));
@@ -399,7 +399,7 @@ namespace BELMEZA.Scan.Bluetooth
 			} while (dialogResult == BTSDialogResult.Undefined);
 			// This reply has to be written before doRequest reads the next frame, because the PC
 			// waits for it.
-			write(BTSCommand.ShowDialogResult, new BTSShowDialogResult() { result = dialogResult });
+			write(BTSCommand.showDialogResult, new BTSShowDialogResult() { result = dialogResult });
 		}
 
 		// -----------------------------------------

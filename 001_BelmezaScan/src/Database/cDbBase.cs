@@ -326,7 +326,7 @@ namespace BELMEZA.Scan.Database
 				ChangeType = (int)changeType
 			};
 			c.Insert(change);
-			((IDbBase)this).cntChanges++;
+			this.cntChanges++;
 			return change.Id;
 		}
 

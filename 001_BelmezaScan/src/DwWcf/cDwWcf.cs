@@ -204,9 +204,9 @@ namespace BELMEZA.Scan.DwWcf
                     this._userDialogs.ShowLoading(rscMessages.BT_btCommunication);
 
                     var setScanProfile = new BTSSetScanProfile() { profileId = profileId, deviceName = deviceName };
-                    BTSScanProfileDetails reply = await this.doAppDataRequest<BTSScanProfileDetails>(BTSCommand.SetScanProfile, setScanProfile, false);
+                    BTSScanProfileDetails reply = await this.doAppDataRequest<BTSScanProfileDetails>(BTSCommand.setScanProfile, setScanProfile, false);
 
-                    if (reply.result == BTSResult.NoProfile)
+                    if (reply.result == BTSResult.DeviceNotLicensed)
                     {
                         throw new DwWcfException(DwWcfException.ErrorCodeT.NoLicense, string.Format(rscMessages.DeviceNotLicensed, deviceName));
                     }
@@ -218,11 +218,11 @@ namespace BELMEZA.Scan.DwWcf
                         }
                         _scanProfileId = profileId;
 
-                        if (reply.result == BTSResult.Ok)
+                        if (reply.result == BTSResult.OK)
                         {
                             Preferences.Set("ActiveFeatures", (int)reply.activeFeatures, "BELMEZA.scan");
 
-                            if (reply.activeFeatures.HasFlag(BTSActiveFeaturesT.PickingOnMobile))
+                            if (reply.activeFeatures.HasFlag(BTSActiveFeaturesT.Picking))
                             {
                                 Preferences.Set("AutoColloCode", reply.autoColloCode, "pickingProfile");
                                 Preferences.Set("AutoPackageCode", reply.autoPackageCode, "pickingProfile");
@@ -230,7 +230,7 @@ namespace BELMEZA.Scan.DwWcf
                                 Preferences.Set("TransportPickingOnly", reply.transportPickingOnly, "pickingProfile");
                             }
 
-                            if (reply.activeFeatures.HasFlag(BTSActiveFeaturesT.GoodsInOnMobile))
+                            if (reply.activeFeatures.HasFlag(BTSActiveFeaturesT.GoodsIn))
                             {
                                 Preferences.Set("AutoBlackBoxPackageCode", reply.autoBlackBoxPackageCode, "goodsInProfile");
                                 Preferences.Set("ImageSize", reply.imageSize.ToString(), "goodsInProfile");
@@ -562,7 +562,7 @@ namespace BELMEZA.Scan.DwWcf
                 TResult ret = await this.doAppDataRequest<TResult>(command, btsInfo, checkScanProfile: true);
                 if (ret.result == BTSResult.Error)
                 {
-                    await this._userDialogs.AlertAsync(ret.msg, isAlert: true, title: rscMessages.DwWcfError);
+                    await this._userDialogs.AlertAsync(ret.msg, beep: true, title: rscMessages.DwWcfError);
                 }
                 return ret;
             }
@@ -647,7 +647,7 @@ namespace BELMEZA.Scan.DwWcf
             if (appDataReceive?.json != null)
             {
                 var resultData = JsonConvert.DeserializeObject<TResult>(appDataReceive.json);
-                if (resultData.result == BTSResult.WrongScanProfile && checkScanProfile)
+                if (resultData.result == BTSResult.ScanProfileNotSelected && checkScanProfile)
                 {
                     _scanProfileId = 0;
                     await this.setScanProfile();

@@ -180,7 +180,7 @@ namespace BELMEZA.Scan.PageModels
                           }
                           // A non-null reply can still be a failure. Only success pops back with
                           // the new package.
-                          if (facPackage.result != BTSResult.success)
+                          if (facPackage.result != BTSResult.OK)
                           {
                               await _userDialogs.AlertAsync(facPackage.msg, rscMessages.DWProject_error);
                               return;
@@ -263,7 +263,7 @@ namespace BELMEZA.Scan.PageModels
                 {
                     try
                     {
-                        BTSFacContainer facContainer = await _bt.request<BTSFacContainer>(BTSCommand.getFacContainer, new BTSGetObject() { scannerCode = scannedCode });
+                        BTSFacContainer facContainer = await _bt.request<BTSFacContainer>(BTSCommand.selectFacContainer, new BTSGetObject() { scannerCode = scannedCode });
                         if (facContainer == null)
                         {
                             await _userDialogs.AlertAsync(rscMessages.qualtiyControlNotActive);

@@ -9,7 +9,7 @@ using Acr.UserDialogs;
 
 using BELMEZA.Scan.Bluetooth;
 using BELMEZA.Scan.Communication;
-using BELMEZA.Scan.Controls.ToggleButton;
+using BELMEZA.Scan.Controls;
 using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.PageModels;
@@ -71,15 +71,15 @@ namespace BELMEZA.Scan.PageModels
 
       NewProductDefaultActions = new Dictionary<FacProductStatusT, string>
       {
-        { FacProductStatusT.checkReq, rscMessages.FacProductStatus_Checked },
-        { FacProductStatusT.stored, rscMessages.FacProductStatus_Stored },
-        { FacProductStatusT.failed, rscMessages.FacProductStatus_Failed },
-        { FacProductStatusT.loadProductOnly, rscMessages.defaultActionForNewProduct_loadProductOnly }
+        { FacProductStatusT.Checked, rscMessages.FacProductStatus_Checked },
+        { FacProductStatusT.Stored, rscMessages.FacProductStatus_Stored },
+        { FacProductStatusT.Failed, rscMessages.FacProductStatus_Failed },
+        { FacProductStatusT.LoadProductOnly, rscMessages.defaultActionForNewProduct_loadProductOnly }
       };
 
       // The saved status is kept as an int, with checkReq as the default. A stored value that is
       // not in the dictionary gives the default pair from FirstOrDefault.
-      var newProductDefaultStatus = (FacProductStatusT)Xamarin.Essentials.Preferences.Get("NewProductDefaultStatus", ((int)FacProductStatusT.checkReq), "BELMEZA.scan");
+      var newProductDefaultStatus = (FacProductStatusT)Xamarin.Essentials.Preferences.Get("NewProductDefaultStatus", ((int)FacProductStatusT.Checked), "BELMEZA.scan");
       _newProductDefaultAction = NewProductDefaultActions.FirstOrDefault(np => np.Key == newProductDefaultStatus);
       NewProductDefaultActionSelectedItem = _newProductDefaultAction;
 
@@ -410,7 +410,7 @@ namespace BELMEZA.Scan.PageModels
           // status, and that one is adopted.
           if (!ValidPackage)
           {
-            BTSGetStatus st = await _bt.request<BTSGetStatus>(BTSCommand.recallStatus);
+            BTSGetStatus st = await _bt.request<BTSGetStatus>(BTSCommand.getStatus);
             if (st.facPackage != null)
               init(st.facPackage);
           }
@@ -476,8 +476,8 @@ namespace BELMEZA.Scan.PageModels
             {
               try
               {
-                var idOt = await _bt.requestEx<BTSIdOtCode>(BTSCommand.identifyCode, new BTSGetObject { scannerCode = promptResult.Text, allowedObjectTypes = new[] { FacProductObjectT.facProductFound } });
-                if (idOt.ot == FacProductObjectT.facProductFound)
+                var idOt = await _bt.requestEx<BTSIdOtCode>(BTSCommand.getItemInfo, new BTSGetObject { scannerCode = promptResult.Text, allowedObjectTypes = new[] { FacProductObjectT.FacProduct } });
+                if (idOt.ot == FacProductObjectT.FacProduct)
                   await processProduct(idOt.id, promptResult.Text);
               }
               catch (Exception ex)
@@ -528,14 +528,14 @@ namespace BELMEZA.Scan.PageModels
     {
       try
       {
-        var idOt = await _bt.requestEx<BTSIdOtCode>(BTSCommand.identifyCode, new BTSGetObject { scannerCode = barcode.Data, allowedObjectTypes = new[] { FacProductObjectT.facPackage, FacProductObjectT.facProductFound } });
+        var idOt = await _bt.requestEx<BTSIdOtCode>(BTSCommand.getItemInfo, new BTSGetObject { scannerCode = barcode.Data, allowedObjectTypes = new[] { FacProductObjectT.FacPackage, FacProductObjectT.FacProduct } });
         switch (idOt.ot)
         {
-          case FacProductObjectT.facProductFound:
+          case FacProductObjectT.FacProduct:
             await processProduct(idOt.id, barcode.Data);
             break;
 
-          case FacProductObjectT.facPackage:
+          case FacProductObjectT.FacPackage:
             await loadPackage(barcode.Data);
             break;
         }
@@ -578,7 +578,7 @@ namespace BELMEZA.Scan.PageModels
         // Shows a progress dialog for the station request; finally closes it on success and on
         // failure.
         _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-        var facPackage = await _bt.requestEx<BTSFacPackage>(BTSCommand.getFacPackage, new BTSGetObject { scannerCode = scannedCode });
+        var facPackage = await _bt.requestEx<BTSFacPackage>(BTSCommand.selectFacPackage, new BTSGetObject { scannerCode = scannedCode });
 
         init(facPackage);
       }
@@ -603,7 +603,7 @@ namespace BELMEZA.Scan.PageModels
 
       try
       {
-        var t = await _bt.requestEx<BTSBase>(BTSCommand.requestPackageLabel, new BTSGetObject { scannerCode = packageName, allowedObjectTypes = new[] { FacProductObjectT.facPackage } });
+        var t = await _bt.requestEx<BTSBase>(BTSCommand.printFacLabel, new BTSGetObject { scannerCode = packageName, allowedObjectTypes = new[] { FacProductObjectT.FacPackage } });
       }
       catch (Exception ex)
       {
@@ -629,11 +629,11 @@ namespace BELMEZA.Scan.PageModels
 
         // In loadProductOnly mode, a new part is fetched and opened for editing only and is not
         // packed.
-        if(fp == null && status == FacProductStatusT.loadProductOnly)
+        if(fp == null && status == FacProductStatusT.LoadProductOnly)
         {
           if (EditFacProductCommand.CanExecute(fp))
           {
-            var facProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.getFacProduct, new BTSGetObject { scannerCode = scannedCode });
+            var facProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.getFacProductInfo, new BTSGetObject { scannerCode = scannedCode });
             if (facProduct != null)
             {
               var newFp = new FacProduct(facProduct);
@@ -648,7 +648,7 @@ namespace BELMEZA.Scan.PageModels
 
         // A part scanned with status checkReq needs a package to pack into. Other statuses are
         // sent even with none loaded.
-        if (status == FacProductStatusT.checkReq && !validPackage)
+        if (status == FacProductStatusT.Checked && !validPackage)
         {
           await _userDialogs.AlertAsync(rscMessages.selectPackageFirst);
           return;
@@ -659,19 +659,19 @@ namespace BELMEZA.Scan.PageModels
         PackProductFlagsT flags = 0;
 
         if (Xamarin.Essentials.Preferences.Get("verifyProjectMatch", true, "BELMEZA.scan"))
-          flags |= PackProductFlagsT.restrictCodeMatchProject;
+          flags |= PackProductFlagsT.VerifyProject;
 
         if (Xamarin.Essentials.Preferences.Get("verifyQ2", true, "BELMEZA.scan"))
-          flags |= PackProductFlagsT.verifyQ2;
+          flags |= PackProductFlagsT.VerifyQ2;
 
         var packProductResult = await _bt.requestEx<BTSPackProductResponse>(BTSCommand.packProduct, new BTSPackProductRequest
         { scannerCode = scannedCode, packageName = PackageName, status = status, flags = flags });
 
-        if (packProductResult != null && packProductResult.result == BTSResult.ok)
+        if (packProductResult != null && packProductResult.result == BTSResult.OK)
         {
           // When the station reports the part needs editing, the product page opens and the list
           // stays unchanged.
-          if (packProductResult.flags.HasFlag(PackProductFlagsT.needEdit))
+          if (packProductResult.flags.HasFlag(PackProductFlagsT.ShowProductDetails))
           {
             var facProduct = new FacProduct(packProductResult);
             if (EditFacProductCommand.CanExecute(facProduct))
@@ -681,11 +681,11 @@ namespace BELMEZA.Scan.PageModels
           {
             switch (packProductResult.status)
             {
-              case FacProductStatusT.checkReq:
-              case FacProductStatusT.stored:
+              case FacProductStatusT.Checked:
+              case FacProductStatusT.Stored:
                 // A checkReq part is always listed. A stored part is listed only if the station
                 // put it into the package shown here.
-                if (packProductResult.status == FacProductStatusT.checkReq
+                if (packProductResult.status == FacProductStatusT.Checked
                   || (validPackage && String.Compare(packProductResult.facPackageName, PackageName) == 0))
                 {
                   var newFp = new FacProduct(packProductResult);
@@ -695,7 +695,7 @@ namespace BELMEZA.Scan.PageModels
                 }
                 break;
 
-              case FacProductStatusT.failed:
+              case FacProductStatusT.Failed:
                 // A failed part is removed from the list if it was there.
                 var outFp = FacProducts.FirstOrDefault((p) => p.Equals(packProductResult.facProductName));
                 if (outFp != null)

@@ -68,12 +68,12 @@ namespace BELMEZA.Scan.PageModels
 			var arg = (InitParam)initData;
 			FacPackageName = arg.facPackageName;
 			var fp = arg.facProduct;
-			// Status ftyNone marks "no product loaded". AllowEnterName and the status buttons
+			// Status None marks "no product loaded". AllowEnterName and the status buttons
 			// derive from it.
 			if (fp == null)
 			{
 				fp = new FacProduct();
-				fp.Status = FacProductStatusT.ftyNone;
+				fp.Status = FacProductStatusT.None;
 			}
 
 			init(fp);
@@ -103,7 +103,7 @@ namespace BELMEZA.Scan.PageModels
 		/// </summary>
 		public ICommand ChangeProductCommand => new Command(() =>
 		{
-			var facProduct = new FacProduct(){Status = FacProductStatusT.ftyNone};
+			var facProduct = new FacProduct(){Status = FacProductStatusT.None};
 			init(facProduct);
 
 			AllowEnterName = true;
@@ -138,13 +138,13 @@ namespace BELMEZA.Scan.PageModels
 		public ICommand ToggleInfoCommand => new Command(() => InfoVisible = !_infoVisible);
 
 		public ICommand setStatusCheckedCommand => new Command(async () =>
-			await packProduct(FacProductName, FacProductStatusT.ftyChecked));
+			await packProduct(FacProductName, FacProductStatusT.Checked));
 
 		public ICommand SetStatusStoredCommand => new Command(async () =>
-			await packProduct(FacProductName, FacProductStatusT.ftyStored));
+			await packProduct(FacProductName, FacProductStatusT.Stored));
 
 		public ICommand SetStatusFailedCommand => new Command(async () =>
-			await packProduct(FacProductName, FacProductStatusT.ftyFailed));
+			await packProduct(FacProductName, FacProductStatusT.Failed));
 
 		public ICommand UnPackCommand => new Command(async () =>
 			await unpackProduct(FacProductName));
@@ -157,13 +157,13 @@ namespace BELMEZA.Scan.PageModels
 			if (_facProductDescription == _facProduct.FacProductDescription)
 				return;
 
-			var btsFacProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.saveFacProduction,
+			var btsFacProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.setFacProductDescription,
 				new BTSSetFacProductDescription()
 				{
 					scannerCode = this.FacProductName,
 					facProductDescription = newInput
 				});
-			if (btsFacProduct != null && btsFacProduct.result == BTSResult.ok)
+			if (btsFacProduct != null && btsFacProduct.result == BTSResult.OK)
 			{
 				setFacProductData(btsFacProduct);
 			}
@@ -195,8 +195,8 @@ namespace BELMEZA.Scan.PageModels
 		{
 			// Any non-ok reply or a null reply counts as "not a product". Only the name is then
 			// cleared; the rest of the previously shown data stays.
-			var btsFacProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.getObject, new BTSGetObject() { scannerCode = scannedCode });
-			if (btsFacProduct != null && btsFacProduct.result == BTSResult.ok)
+			var btsFacProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.getFacProductInfo, new BTSGetObject() { scannerCode = scannedCode });
+			if (btsFacProduct != null && btsFacProduct.result == BTSResult.OK)
 			{
 				setFacProductData(btsFacProduct);
 
@@ -226,7 +226,7 @@ namespace BELMEZA.Scan.PageModels
 				packageName = FacPackageName,
 				status = newFacProductStatus
 			});
-			if (btsFacProduct != null && btsFacProduct.result == BTSResult.ok)
+			if (btsFacProduct != null && btsFacProduct.result == BTSResult.OK)
 			{
 				setFacProductData(btsFacProduct);
 				return true;
@@ -241,7 +241,7 @@ namespace BELMEZA.Scan.PageModels
 				return false;
 
 			var btsFacProduct = await _bt.requestEx<BTSFacProduct>(BTSCommand.unpackProduct, new BTSGetObject() { scannerCode = facProductName });
-			if (btsFacProduct != null && btsFacProduct.result == BTSResult.ok)
+			if (btsFacProduct != null && btsFacProduct.result == BTSResult.OK)
 			{
 				setFacProductData(btsFacProduct);
 				return true;
@@ -258,10 +258,10 @@ namespace BELMEZA.Scan.PageModels
 
 			try
 			{
-				await _bt.requestEx<BTSBase>(BTSCommand.printLabel, new BTSGetObject()
+				await _bt.requestEx<BTSBase>(BTSCommand.printFacLabel, new BTSGetObject()
 				{
 					scannerCode = facProductName,
-					allowedObjectTypes = new FacProductObjectT[] { FacProductObjectT.facProduct }
+					allowedObjectTypes = new FacProductObjectT[] { FacProductObjectT.FacProduct }
 				});
 			}
 			catch (Exception ex)
@@ -283,7 +283,7 @@ namespace BELMEZA.Scan.PageModels
 			_facProduct = facProduct;
 			_facProductDescription = _facProduct.FacProductDescription;
 
-			var scannedDataValid = _facProduct.Status != FacProductStatusT.ftyNone;
+			var scannedDataValid = _facProduct.Status != FacProductStatusT.None;
 
 			StatusCheckedEnabled = scannedDataValid && _facPackageName != null;
 			StatusStoredEnabled = scannedDataValid;
@@ -301,24 +301,24 @@ namespace BELMEZA.Scan.PageModels
 			{
 				switch (_facProduct.Status)
 				{
-					case FacProductStatusT.ftyChecked:
+					case FacProductStatusT.Checked:
 						FacProductStatusName = rscMessages.FacProductStatus_Checked;
 						statusTextColor = Color.Green;
 						break;
-					case FacProductStatusT.ftyQ1:
+					case FacProductStatusT.Q1:
 						FacProductStatusName = rscMessages.FacProductStatus_Q1;
 						break;
-					case FacProductStatusT.ftyQ2:
+					case FacProductStatusT.Q2:
 						FacProductStatusName = rscMessages.FacProductStatus_Q2;
 						break;
-					case FacProductStatusT.ftyFailed:
+					case FacProductStatusT.Failed:
 						FacProductStatusName = rscMessages.FacProductStatus_Failed;
 						statusTextColor = Color.Red;
 						break;
-					case FacProductStatusT.ftyShipped:
+					case FacProductStatusT.Shipped:
 						FacProductStatusName = rscMessages.FacProductStatus_Shipped;
 						break;
-					case FacProductStatusT.ftyStored:
+					case FacProductStatusT.Stored:
 						FacProductStatusName = rscMessages.FacProductStatus_Stored;
 						statusTextColor = Color.Brown;
 						break;
@@ -436,8 +436,8 @@ namespace BELMEZA.Scan.PageModels
 		public Boolean AllowEnterName
 		{
 			// The getter is derived from status, and the setter only switches the scanner.
-			// Assigning false while status is ftyNone still leaves name entry enabled in the UI.
-			get => _facProduct.Status == FacProductStatusT.ftyNone;
+			// Assigning false while status is None still leaves name entry enabled in the UI.
+			get => _facProduct.Status == FacProductStatusT.None;
 			set
 			{
 				_scannerHandler.enableScanner(value);
@@ -553,10 +553,10 @@ namespace BELMEZA.Scan.PageModels
 						// The desktop is announced first with the photo size, and the raw bytes
 						// follow on the Bluetooth stream only after it answers ok.
 						var btsBase = await _bt.requestEx<BTSBase>(BTSCommand.sendPhoto, new BTSSendPhoto()
-							{scannerCode = FacProductName, otParent = FacProductObjectT.facProduct, sz = photoStream.Length});
+							{scannerCode = FacProductName, otParent = FacProductObjectT.FacProduct, sz = photoStream.Length});
 						if (btsBase != null)
 						{
-							if (btsBase.result == BTSResult.ok)
+							if (btsBase.result == BTSResult.OK)
 							{
 								try
 								{

@@ -142,7 +142,7 @@ namespace BELMEZA.Scan.PageModels
             {
                 return new Command(() =>
                 {
-                    close(BTSDialogResult.Button1);
+                    close(BTSDialogResult.OK);
                 });
             }
         }
@@ -153,7 +153,7 @@ namespace BELMEZA.Scan.PageModels
             {
                 return new Command(() =>
                 {
-                    close(BTSDialogResult.Button2);
+                    close(BTSDialogResult.Cancel);
                 });
             }
         }
@@ -168,7 +168,7 @@ namespace BELMEZA.Scan.PageModels
             {
                 return new Command(() =>
                 {
-                    close(BTSDialogResult.Button1);
+                    close(BTSDialogResult.OK);
                 });
             }
         }
@@ -179,7 +179,7 @@ namespace BELMEZA.Scan.PageModels
             {
                 return new Command(() =>
                 {
-                    close(BTSDialogResult.Button1);
+                    close(BTSDialogResult.OK);
                 });
             }
         }

@@ -9,7 +9,6 @@ using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.Picking;
 using BELMEZA.Scan.Picking.PageModels;
-using BELMEZA.Scan.Views;
 using FreshMvvm;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
@@ -128,7 +127,7 @@ namespace BELMEZA.Scan.PageModels {
             await _userDialogs.AlertAsync(rscMessages.NoBtDevice);
           } else {
             try {
-              var dwInfo = await _bt.request<BTSDwInfo>(BtDeviceInfo, BTSCommand.DwInfo);
+              var dwInfo = await _bt.request<BTSDwInfo>(BtDeviceInfo, BTSCommand.getDwProject);
 
               // A null answer is reported to the user without saving.
               if (dwInfo == null) {

@@ -156,7 +156,7 @@ namespace BELMEZA.Scan.PageModels
 					{
 						// Without a code, the request is sent with a null payload and asks for the
 						// desktop's current status.
-						BTSGetStatus status = await _bt.request<BTSGetStatus>(BTSCommand.sendCurrentStatus, scannedCode!=null?new BTSGetObject(){scannerCode = scannedCode} : null);
+						BTSGetStatus status = await _bt.request<BTSGetStatus>(BTSCommand.getStatus, scannedCode!=null?new BTSGetObject(){scannerCode = scannedCode} : null);
 
 						if (status == null || !status.qsActive)
 							await _userDialogs.AlertAsync(rscMessages.qualtiyControlNotActive);

@@ -144,7 +144,7 @@ namespace BELMEZA.Scan.PageModels
                 if (_scanProfileLogo == null)
                 {
                     if (_scanProfileId != 0)
-                        _scanProfileLogo = _documentCache.ItemImage(new sIdOt(_scanProfileId, objectT.ScannerProfile));
+                        _scanProfileLogo = _documentCache.ItemImage(new sIdOt(_scanProfileId, objectT.ScannerProfile), false);
                     if (_scanProfileLogo == null)
                         _scanProfileLogo = new FileImageSource() { File = "splash_5.png" };
                 }
@@ -387,7 +387,7 @@ namespace BELMEZA.Scan.PageModels
                 try
                 {
                     _userDialogs.ShowLoading(rscMessages.waitUpdateData);
-                    var profiles = await _dwWcf.AppDataRequest<Communication.BTSScanProfileInfo>(Communication.BTSCommand.getScanProfiles
+                    var profiles = await _dwWcf.AppDataRequest<Communication.BTSScanProfileInfo>(Communication.BTSCommand.getScanProfileInfo
                        , new Communication.BTSGetScanProfileInfo() { includelogo = true });
                     if (profiles?.profiles != null)
                     {
@@ -400,7 +400,7 @@ namespace BELMEZA.Scan.PageModels
                                 tLoadLogo = _documentCache.LoadLogosAsync(logosHash2Load);
                             // Profiles are kept in server sequence order, which is also the button
                             // order in the action sheet.
-                            _profiles = profiles.profiles.OrderBy(sp => sp.sequence).Select(sp => (sp.Id, sp.name, sp.url, sp.activeFeatures)).ToList();
+                            _profiles = profiles.profiles.OrderBy(sp => sp.sequence).Select(sp => (sp.Id, sp.name, sp.url, (activeFeaturesT)sp.activeFeatures)).ToList();
                         }
                         else
                             await _userDialogs.AlertAsync(rscMessages.NoScanProfileAvailable, rscMessages.Warning);

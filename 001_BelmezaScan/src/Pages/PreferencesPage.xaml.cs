@@ -1,7 +1,9 @@
 using FreshMvvm;
+using Xamarin.Forms.Xaml;
 
 namespace BELMEZA.Scan.Pages
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreferencesPage : FreshBaseContentPage
     {
         public PreferencesPage()

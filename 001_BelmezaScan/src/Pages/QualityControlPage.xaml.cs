@@ -1,10 +1,7 @@
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
-using BELMEZA.Scan.Barcode;
-using BELMEZA.Scan.Extensions;
 using BELMEZA.Scan.PageModels;
 using BELMEZA.Scan.Services;
-using BELMEZA.Scan.Utils;
 using FreshMvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

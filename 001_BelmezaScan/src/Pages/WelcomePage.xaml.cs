@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 
-using BELMEZA.Scan.Common.Repo;
-using BELMEZA.Scan.LocalServices;
 using BELMEZA.Scan.PageModels;
 using FreshMvvm;
 

@@ -16,6 +16,7 @@ namespace BELMEZA.Scan.Picking
     Task CreateCollo(Collo collo, ColloType colloType, bool autoCode);
     Task CreateLeasePackage(LeasePackage leasePackage, bool autoCode);
     Task<bool> AssignLeasePackages(IEnumerable<LeasePackage> leasePackages, bool fixTransportForPackagesOnCollo);
+    Task UpdateDependentTables<TItem>(TItem item) where TItem : ISqLiteItem;
     /// <summary>
     /// addCnt is the quantity moved from source to target; newTarget tells whether the target
     /// record still has to be created.

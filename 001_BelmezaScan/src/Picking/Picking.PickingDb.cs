@@ -10,6 +10,7 @@ using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.Picking.Models;
 using FreshMvvm;
 using SQLite;
+using SQLiteNetExtensions.Extensions;
 using Xamarin.Essentials;
 namespace BELMEZA.Scan.Picking
 {
@@ -171,6 +172,14 @@ namespace BELMEZA.Scan.Picking
 				};
 				c.Insert(leasePackageChange);
 			});
+		}
+
+		/// <summary>
+		/// Stores the rows that hang on the item through its relationships (e.g. a package's collo).
+		/// </summary>
+		public async Task UpdateDependentTables<TItem>(TItem item) where TItem : ISqLiteItem
+		{
+			await conn.RunInTransactionAsync(c => c.UpdateWithChildren(item)).ConfigureAwait(false);
 		}
 
 		public async Task<bool> AssignLeasePackages(IEnumerable<LeasePackage> leasePackages, bool fixTransportForPackagesOnCollo)

@@ -47,7 +47,7 @@ namespace BELMEZA.Scan.Services
             try
             {
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                linksResult = await _dwWcf.AppDataRequest<BTSLinkList>(BTSCommand.GetLinks, new BTSGetLinks() { parentId = item.id, iOtParent = (int)item.ot, extensions = "pdf" });
+                linksResult = await _dwWcf.AppDataRequest<BTSLinkList>(BTSCommand.getLinks, new BTSGetLinks() { parentId = item.id, iOtParent = (int)item.ot, extensions = "pdf" });
                 if (linksResult == null)
                 {
                     return;
@@ -125,7 +125,7 @@ namespace BELMEZA.Scan.Services
                     if (linkInfo.hash == null)
                     {
                         // no local link info available, load it
-                        var linkInfos = await _dwWcf.AppDataRequest<BTSLinkList>(BTSCommand.GetLink, new BTSGetLink() { linkId = linkInfo.linkId, iLinkLevel = linkInfo.iLinkLevel });
+                        var linkInfos = await _dwWcf.AppDataRequest<BTSLinkList>(BTSCommand.getLink, new BTSGetLink() { linkId = linkInfo.linkId, iLinkLevel = linkInfo.iLinkLevel });
                         var loadedLink = linkInfos?.linkInfo?.FirstOrDefault();
                         if (loadedLink == null)
                         {
@@ -327,7 +327,7 @@ namespace BELMEZA.Scan.Services
                 {
                     try
                     {
-                        var result = await _dwWcf.AppDataRequest<BTSLogos>(BTSCommand.GetLogo, new BTSGetLogo() { items = loadRequests.Distinct().Select(it => it.ToBTSItem()).ToList() }).ConfigureAwait(false);
+                        var result = await _dwWcf.AppDataRequest<BTSLogos>(BTSCommand.getLogo, new BTSGetLogo() { items = loadRequests.Distinct().Select(it => it.ToBTSItem()).ToList() }).ConfigureAwait(false);
                         if (result.logos != null)
                         {
                             foreach (var logo in result.logos)

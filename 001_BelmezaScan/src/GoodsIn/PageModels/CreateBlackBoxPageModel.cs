@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using FreshMvvm;
 
 using BELMEZA.Scan.Common;
-using BELMEZA.Scan.Data;
 using BELMEZA.Scan.DwWcf;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.Communication;

@@ -14,9 +14,9 @@ using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.LoadControl.Models;
 using BELMEZA.Scan.Models;
-using BELMEZA.Scan.GoodsIn.Helpers;
 using BELMEZA.Scan.GoodsIn.Models;
 using BELMEZA.Scan.Interfaces;
+using BELMEZA.Scan.Database;
 using BELMEZA.Scan.Database.Models;
 using Microsoft.AppCenter.Crashes;
 
@@ -514,7 +514,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 					// so the stored project is used as is.
 					BTSProjectInfo projectInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo, new BTSGetProjectInfo()
 					{
-						selectionType = BTSGetProjectInfo.BTSProjectSelectionT.id,
+						selectionType = BTSGetProjectInfo.BTSProjectSelectionT.GoodsIn,
 						projectIds = new List<int>() { recentProject.Id },
 						includeLogo = true
 					});
@@ -657,7 +657,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 				_userDialogs.ShowLoading(rscMessages.waitUpdateData);
 				BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo, new BTSGetProjectInfo()
 				{
-					selectionType = BTSGetProjectInfo.BTSProjectSelectionT.id,
+					selectionType = BTSGetProjectInfo.BTSProjectSelectionT.GoodsIn,
 					projectIds = new List<int>() { projectId },
 					includeLogo = true
 				});
@@ -845,8 +845,8 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
 		private async Task<bool> uploadData(BTSGoodsIn btsChanges, cSaveChangesResult result)
 		{
-			BTSGoodsInResult uploadResult = await _dwWcf.AppDataRequest<BTSGoodsInResult>(BTSCommand.saveGoodsIn, btsChanges);
-			if (uploadResult.result == BTSResult.ok)
+			BTSGoodsInResult uploadResult = await _dwWcf.AppDataRequest<BTSGoodsInResult>(BTSCommand.uploadGoodsIn, btsChanges);
+			if (uploadResult.result == BTSResult.OK)
 			{
 				result.success = true;
 				result.leasePackageTransIdList = uploadResult.leasePackageTransIdList;

@@ -262,9 +262,9 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         {
           _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
 
-          BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.GetProjectInfo, new BTSGetProjectInfo
+          BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo, new BTSGetProjectInfo
           {
-            selectionType = BTSGetProjectInfo.BTSProjectSelectionT.qrCode,
+            selectionType = BTSGetProjectInfo.BTSProjectSelectionT.GoodsIn,
             projectCode = code,
             includeLogo = true
           });
@@ -301,11 +301,10 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         // alle bereits vorhandenen Projekte löschen
         Projects.Clear();
         _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-        BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.GetProjectInfo, new BTSGetProjectInfo
+        BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo, new BTSGetProjectInfo
         {
           includeLogo = true,
-          runtimeFrom = _applyRuntimeFilter ? _dtProjectRuntime.dtStart : null,
-          runtimeTo   = _applyRuntimeFilter ? _dtProjectRuntime.dtEnd   : null
+          dtProjectRuntime = _applyRuntimeFilter ? _dtProjectRuntime.ToBTSDateRangeNullable() : null
         });
         // The loading dialog is hidden before the selection below so the list is visible; the
         // finally block hides it again on the error path.

@@ -227,7 +227,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
           // Vom Server die vollständige Auftragsinformationen anfordern.
           // die Transportbelegdaten müssen enthalten sein.
-          BTSOrderInfo orderInfo = await _dwWcf.AppDataRequest<BTSOrderInfo>(BTSCommand.GetOrderInfo, new BTSGetOrderInfo
+          BTSOrderInfo orderInfo = await _dwWcf.AppDataRequest<BTSOrderInfo>(BTSCommand.getOrderInfo, new BTSGetOrderInfo
           {
             orderCode        = code,
             getDocuments     = true,
@@ -280,7 +280,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
         // Vom Server die vollständige Auftragsinformationen anfordern.
         // die Transportbelegdaten müssen enthalten sein.
-        BTSOrderInfo orderInfo = await _dwWcf.AppDataRequest<BTSOrderInfo>(BTSCommand.GetOrderInfo, new BTSGetOrderInfo
+        BTSOrderInfo orderInfo = await _dwWcf.AppDataRequest<BTSOrderInfo>(BTSCommand.getOrderInfo, new BTSGetOrderInfo
         {
           projectId         = _modelParam.ProjectId,
           supplierCompanyId = _modelParam.SupplierCompanyId,

@@ -263,7 +263,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
                 var res = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
-                    new Communication.BTSGetTransportInfo() { projectId = _modelParam.ProjectId, outgoing = Communication.BTSTristate.tsDontCare, includeItems = false, includeMaterial = false });
+                    new Communication.BTSGetTransportInfo() { projectId = _modelParam.ProjectId, outgoing = Communication.BTSTristate.DontCare, includeItems = false, includeMaterial = false });
 
                 // Hidden before any alert can show; the finally repeats it for the error path.
                 _userDialogs.HideLoading();

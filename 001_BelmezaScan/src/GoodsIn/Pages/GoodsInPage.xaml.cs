@@ -9,6 +9,60 @@ namespace BELMEZA.Scan.GoodsIn.Pages
     [XamlFilePath("GoodsIn\\Pages\\GoodsInPage.xaml")]
     public partial class GoodsInPage : FreshBaseContentPage
     {
+        private ToolbarItem mmiShowChangeLog;
+
+        public GoodsInPage()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Builds the page in code from the project/transport and purchase document views and the
+        /// toolbar of the page model's commands.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Title = rscMessages.GoodsInPageHeader;
+
+            addToolbarItem(rscMessages.PickPage_Upload, nameof(GoodsInPageModel.UploadCommand), ToolbarItemOrder.Primary);
+            addToolbarItem(rscMessages.Requery, nameof(GoodsInPageModel.RequeryCommand), ToolbarItemOrder.Secondary);
+            addToolbarItem(rscMessages.TransportRemoveAll, nameof(GoodsInPageModel.RemoveAllCommand), ToolbarItemOrder.Secondary);
+            addToolbarItem(rscMessages.ShowDocuments, nameof(GoodsInPageModel.LoadTransportDocuments), ToolbarItemOrder.Secondary);
+            addToolbarItem(rscMessages.PurchaseDocumentPageHeader, nameof(GoodsInPageModel.LoadPurchaseLinks), ToolbarItemOrder.Secondary);
+            mmiShowChangeLog = addToolbarItem(rscMessages.showlog, nameof(GoodsInPageModel.ShowChangeLog), ToolbarItemOrder.Secondary);
+
+            var btnStartBlackBox = new Button { Text = rscMessages.CreateBlackBoxPageHeader, Style = (Style)Application.Current.Resources["DW_button"] };
+            btnStartBlackBox.SetBinding(Button.CommandProperty, nameof(GoodsInPageModel.StartBlackBoxPageCommand));
+
+            var lblChanges = new Label { Style = (Style)Application.Current.Resources["LabelButtonText"] };
+            lblChanges.SetBinding(Label.TextProperty, nameof(GoodsInPageModel.CntChangesText));
+            var uploadTap = new TapGestureRecognizer();
+            uploadTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(GoodsInPageModel.UploadCommand));
+            lblChanges.GestureRecognizers.Add(uploadTap);
+
+            Content = new ScrollView
+            {
+                Content = new StackLayout
+                {
+                    Style = (Style)Application.Current.Resources["PrimaryStack"],
+                    Children = { CreateProjectAndTransportView(), CreateTransportView(), CreatePurchaseDocumentView(), btnStartBlackBox, lblChanges }
+                }
+            };
+        }
+
+        private ToolbarItem addToolbarItem(string text, string commandPath, ToolbarItemOrder order)
+        {
+            var item = new ToolbarItem { Text = text, Order = order };
+            item.SetBinding(MenuItem.CommandProperty, commandPath);
+            ToolbarItems.Add(item);
+            return item;
+        }
+
+        internal void hideMmiShowChangeLog()
+        {
+            this.ToolbarItems.Remove(mmiShowChangeLog);
+        }
+
         /// <summary>
         /// Builds the project and transport block in code. Every binding uses a path relative to
         /// the page's BindingContext, so this view only works when that context is a

@@ -1,4 +1,3 @@
-using BELMEZA.Scan.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FreshMvvm;

@@ -8,7 +8,6 @@ using SQLiteNetExtensions.Attributes;
 using BELMEZA.Scan.Communication;
 using static SQLite.SQLite3;
 using SQLiteNetExtensions.Attributes;
-using static BELMEZA.Scan.Common.ModelHelper;
 
 namespace BELMEZA.Scan.LoadControl.Models {
     [SQLite.Table("Transport")]

@@ -1,11 +1,11 @@
 using BELMEZA.Scan.Common;
+using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
 using System;
 using System.Runtime.Serialization;
 using Xamarin.Forms;
-using static BELMEZA.Scan.Common.ModelHelper;
 
 namespace BELMEZA.Scan.LoadControl.Models {
     /// <summary>
@@ -52,11 +52,8 @@ namespace BELMEZA.Scan.LoadControl.Models {
         
         public TransportItem() { }
 
-        /// <summary>
-        /// transportId is not stored here; TransportId stays 0 until it is set elsewhere or a
-        /// cascade save links the item.
-        /// </summary>
         public TransportItem(int transportId, BTSTransportItem transportItem) {
+            TransportId = transportId;
             fill(transportItem);
         }
         public void fill(BTSTransportItem transportItem) {

@@ -16,7 +16,6 @@ using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.DwWcf;
 using BELMEZA.Scan.LoadControl.Models;
 using BELMEZA.Scan.Models;
-using BELMEZA.Scan.Resources;
 
 namespace BELMEZA.Scan.LoadControl.PageModels
 {
@@ -450,7 +449,7 @@ namespace BELMEZA.Scan.LoadControl.PageModels
 
                 // first get the transport from the webservice
                 var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(
-                    BTSCommand.WH_TRANSPORT_INFO,
+                    BTSCommand.getTransportInfo,
                     new BTSGetTransportInfo { transportCode = transportCode, includeItems = true });
 
                 // The loading message is swapped from the communication text to the update text
@@ -599,7 +598,7 @@ namespace BELMEZA.Scan.LoadControl.PageModels
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
 
                 var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(
-                    BTSCommand.WH_TRANSPORT_INFO,
+                    BTSCommand.getTransportInfo,
                 new BTSGetTransportInfo
                 {
                     transportIds = transportIds,
@@ -666,6 +665,7 @@ namespace BELMEZA.Scan.LoadControl.PageModels
             foreach (var item in transport.TransportItems.Where(ti => ti.IsLoaded))
             {
                 item.setIsLoaded(false);
+                saveItems.Add(item);
             }
 
             await _dwScanDb.SaveTransportItems(transport, saveItems, null);

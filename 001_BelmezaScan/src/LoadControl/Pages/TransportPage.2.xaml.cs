@@ -1,10 +1,5 @@
-using DW_sci.Pages;
-using BELMEZA.Scan.Helpers;
-using BELMEZA.Scan.LoadControl.Controllers;
-using BELMEZA.Scan.LoadControl.ILoadControlController;
 using BELMEZA.Scan.LoadControl.Models;
 using BELMEZA.Scan.LoadControl.PageModels;
-using BELMEZA.Scan.Resources.Resx;
 using FreshMvvm;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;

@@ -129,5 +129,19 @@ namespace BELMEZA.Scan.LoadControl.Pages
                 View = layout
             };
         });
+
+        private TransportPage page;
+        private ToolbarItem tlbAdd;
+
+        /// <summary>
+        /// The transport row of the list, built by LoadDataTemplate.
+        /// </summary>
+        private sealed class TransportItemTemplate
+        {
+            internal object[] parentValues;
+            internal TransportPage root;
+
+            internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
+        }
     }
 }

@@ -1,7 +1,6 @@
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
 using BELMEZA.Scan.Interfaces;
-using BELMEZA.Scan.LoadPick.Models;
 using FreshMvvm;
 using SQLite;
 using System;

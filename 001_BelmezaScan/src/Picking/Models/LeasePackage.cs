@@ -1,7 +1,6 @@
 using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
-using BELMEZA.Scan.Database.Attributes;
 using BELMEZA.Scan.Interfaces;
 using FreshMvvm;
 using SQLite;

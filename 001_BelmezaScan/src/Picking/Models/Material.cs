@@ -1,7 +1,6 @@
 using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
-using BELMEZA.Scan.Database.Attributes;
 using BELMEZA.Scan.Interfaces;
 using FreshMvvm;
 using SQLite;
@@ -9,7 +8,7 @@ using System;
 using System.ComponentModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static BELMEZA.Scan.Common.ProductSort;
+using static BELMEZA.Scan.Picking.Models.ProductSort;
 
 namespace BELMEZA.Scan.Picking.Models
 {

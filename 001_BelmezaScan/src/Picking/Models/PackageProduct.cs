@@ -1,6 +1,5 @@
 using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Communication;
-using BELMEZA.Scan.Database.Attributes;
 using BELMEZA.Scan.Interfaces;
 using SQLite;
 using SQLiteNetExtensions.Attributes;

@@ -69,7 +69,7 @@ namespace BELMEZA.Scan.Picking.Models
       ProductSortT sortType = (ProductSortT)Preferences.Get(_preferenceKey, (int)ProductSortT.Sequence, "BELMEZA.scan");
       ProductSortT newSortType;
       string[] offers = new string[] { rscMessages.SortBySequence, rscMessages.SortByCode, rscMessages.SortByName, rscMessages.SortByStoreSequence };
-      string sReply = await userDialogs.ActionSheetAsync(rscMessages.SelectSort, rscMessages.Cancel, null, offers: offers);
+      string sReply = await userDialogs.ActionSheetAsync(rscMessages.SelectSort, rscMessages.Cancel, null, buttons: offers);
 
       // Matches the reply text against the offered captions; cancel or any other reply leaves the
       // sort unchanged and returns false.

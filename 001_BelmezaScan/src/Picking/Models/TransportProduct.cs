@@ -1,6 +1,5 @@
 using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Communication;
-using BELMEZA.Scan.Picking.PickView.Models;
 using SQLite;
 
 namespace BELMEZA.Scan.Picking.Models

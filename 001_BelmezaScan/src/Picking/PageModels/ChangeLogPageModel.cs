@@ -72,18 +72,18 @@ namespace BELMEZA.Scan.Picking.PageModels {
                 _pickRequest = await _pickingDb.GetRecentItem<PickRequest>(ItemTypeT.PickRequest);
                 foreach (var changeLog in btsChanges.changeLogs) {
                     switch (changeLog.ChangeType) {
-                    case BTSChangeLog.BTSChangeT.collo:
+                    case BTSChangeLog.BTSChangeT.CreateCollo:
                         // First throws when no detail row has this change log id, which aborts the
                         // whole fill; change types outside the four cases are skipped silently.
                         await addColloChange(btsChanges.changeCollos.First((cc) => cc.ChangeLogId == changeLog.Id));
                         break;
-                    case BTSChangeLog.BTSChangeT.createLeasePackage:
+                    case BTSChangeLog.BTSChangeT.CreateLeasePackage:
                         await addCreateLeasePackageChange(btsChanges.changeLeasePackages.First((clp) => clp.ChangeLogId == changeLog.Id));
                         break;
-                    case BTSChangeLog.BTSChangeT.assignLeasePackage:
+                    case BTSChangeLog.BTSChangeT.AssignLeasePackage:
                         await addAssignLeasePackageChange(btsChanges.changeLeasePackages.First((clp) => clp.ChangeLogId == changeLog.Id));
                         break;
-                    case BTSChangeLog.BTSChangeT.pack:
+                    case BTSChangeLog.BTSChangeT.Pack:
                         await addPackChange(btsChanges.changeMaterials.First((clp) => clp.ChangeLogId == changeLog.Id));
                         break;
                     }
@@ -176,13 +176,13 @@ namespace BELMEZA.Scan.Picking.PageModels {
             info.appendLine("Menge: {0}", bTSChangeMaterial.Cnt);
             // Anything that is not a Transport is looked up as a LeasePackage; when none is found
             // the id is shown twice, e.g. "Von Packstück 7 [7]".
-            if (bTSChangeMaterial.SourceParent.ot != FacProductObjectT.Transport) {
+            if (bTSChangeMaterial.SourceParent.ot != FacProductObjectT.WhTransport) {
                 var lp = await _pickingDb.conn.FindAsync<LeasePackage>(lp => lp.Id == bTSChangeMaterial.SourceParent.id);
                 info.appendLine("Von Packstück {0} [{1}]", lp?.Code ?? bTSChangeMaterial.SourceParent.id.ToString(), bTSChangeMaterial.SourceParent.id);
             } else {
                 info.appendLine("Von Transport {0}", transportCode(bTSChangeMaterial.SourceParent.id));
             }
-            if (bTSChangeMaterial.TargetParent.ot != FacProductObjectT.Transport) {
+            if (bTSChangeMaterial.TargetParent.ot != FacProductObjectT.WhTransport) {
                 var lp = await _pickingDb.conn.FindAsync<LeasePackage>(lp => lp.Id == bTSChangeMaterial.TargetParent.id);
                 info.appendLine("An Packstück {0} [{1}]", lp?.Code ?? bTSChangeMaterial.TargetParent.id.ToString(), bTSChangeMaterial.TargetParent.id);
             } else {
@@ -191,7 +191,7 @@ namespace BELMEZA.Scan.Picking.PageModels {
             // The product is first looked up by the target parent id, with the table chosen by the
             // target type.
             Material material = null;
-            if (bTSChangeMaterial.TargetParent.ot == FacProductObjectT.Transport) {
+            if (bTSChangeMaterial.TargetParent.ot == FacProductObjectT.WhTransport) {
                 material = await _pickingDb.conn.FindAsync<TransportProduct>(tp => tp.Id == bTSChangeMaterial.TargetParent.id);
             } else {
                 material = await _pickingDb.conn.FindAsync<PackageProduct>(pp => pp.Id == bTSChangeMaterial.TargetParent.id);

@@ -176,7 +176,7 @@ namespace BELMEZA.Scan.Picking.PageModels {
             } else {
                 try {
                     _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                    var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>(BTSCommand.GetColloInfo, new BTSGetColliInfo() {
+                    var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>(BTSCommand.getColliInfo, new BTSGetColliInfo() {
                         colliCode = code,
                         includeLeasePackages = true
                     });
@@ -195,7 +195,7 @@ namespace BELMEZA.Scan.Picking.PageModels {
                         if (foreignLeaseIds != null) {
                             StringBuilder msg = new StringBuilder(rscMessages.ColloSelectPage_foreignTransports);
                             msg.AppendLine();
-                            var foreignTransports = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.GetTransportInfo, new BTSGetTransportInfo() {
+                            var foreignTransports = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.getTransportInfo, new BTSGetTransportInfo() {
                                 transportIds = foreignLeaseIds,
                                 includeItems = false
                             });

@@ -277,7 +277,7 @@ namespace BELMEZA.Scan.Picking.PageModels
       {
         _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
         var colliTypeInfo = await _dwWcf.AppDataRequest<Communication.BTSColliTypeInfo>(Communication.BTSCommand.getColliTypeInfo, new Communication.BTSGetColliTypeInfo {
-          includeProductLogo = ShowProductImages ? Communication.BTSIncludeLogo.yes : Communication.BTSIncludeLogo.no});
+          includeProductLogo = ShowProductImages ? Communication.BTSIncludeLogo.Hash : Communication.BTSIncludeLogo.No});
         _userDialogs.HideLoading();
         Task tLoadLogo = null;
         // If the server returns no list, types already loaded stay as they are; local DB types are

@@ -10,10 +10,8 @@ using BELMEZA.Scan.Common;
 using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.Picking.Models;
-using BELMEZA.Scan.Picking.Common;
 using FreshMvvm;
 using Xamarin.CommunityToolkit.ObjectModel;
-using BELMEZA.Scan.Picking.Database;
 using BELMEZA.Scan.Communication;
 
 namespace BELMEZA.Scan.Picking.PageModels
@@ -197,7 +195,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         /// <summary>
         /// Shows the total count, then the count of products whose ProjectId is not -1.
         /// </summary>
-        public string PackagingProductLoadedText => string.Format(Common.assemblyreso.rscMessages.cntPackagingProductsLoaded,
+        public string PackagingProductLoadedText => string.Format(rscMessages.cntPackagingProductsLoaded,
             PackagingProducts.Count, PackagingProducts.Count(pp => pp.ProjectId != -1));
 
         #region commands
@@ -291,8 +289,8 @@ namespace BELMEZA.Scan.Picking.PageModels
             try
             {
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                var packagingProductInfo = await _dwWcf.AppDataRequest<BTSPackagingProductInfo>(BTSCommand.idATGetPackagingProductInfo,
-                    new BTSGetPackagingProductInfo() { projectId = _modelParam.ProjectId, includelogo = ShowProductImages ? BTSIncludeLogo.True : BTSIncludeLogo.False });
+                var packagingProductInfo = await _dwWcf.AppDataRequest<BTSPackagingProductInfo>(BTSCommand.getPackagingProductInfo,
+                    new BTSGetPackagingProductInfo() { projectId = _modelParam.ProjectId, includelogo = ShowProductImages ? BTSIncludeLogo.Hash : BTSIncludeLogo.No });
                 // Hidden as soon as the server answers, so logo loading never blocks the screen.
                 // The finally block hides it again on the error path.
                 _userDialogs.HideLoading();
@@ -303,7 +301,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                     // only awaited at the end.
                     tLoadLogo = ShowProductImages ? _documentCache.LoadLogosAsync(packagingProductInfo.packagingProducts.Select(m => new cItemLogoHash() { item = sIdOt.FromBTSItem(m.productLogoItem), hash = m.productLogoHash }).ToList()) : null;
                     PackagingProducts.Clear();
-                    List<PackagingProduct> pickingPackagingProducts = await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, sUpdate: true);
+                    List<PackagingProduct> pickingPackagingProducts = await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, includeCommons: true);
                     List<PackagingProduct> packagingProducts = new List<PackagingProduct>();
                     foreach (BTSPackagingProduct btsPackagingProduct in packagingProductInfo.packagingProducts)
                     {
@@ -333,7 +331,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                 else if (PackagingProducts.Count == 0)
                 {
                     PackagingProducts.Clear();
-                    PackagingProducts.AddRange(await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, sUpdate: true));
+                    PackagingProducts.AddRange(await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, includeCommons: true));
                 }
 
                 if (tLoadLogo != null)
@@ -347,7 +345,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                 // working offline.
                 await _userDialogs.AlertAsync(ex.Message, rscMessages.Error, null);
                 PackagingProducts.Clear();
-                PackagingProducts.AddRange(await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, sUpdate: true));
+                PackagingProducts.AddRange(await _pickingDb.GetPackagingProducts(_modelParam.ProjectId, includeCommons: true));
             }
             finally
             {

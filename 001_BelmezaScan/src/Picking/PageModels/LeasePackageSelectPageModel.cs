@@ -14,12 +14,10 @@ using Xamarin.Forms;
 
 using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.DwWcf;
-using BELMEZA.Scan.Picking.Database;
 using BELMEZA.Scan.Picking.Models;
 using BELMEZA.Scan.Picking.Pages;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
-using BELMEZA.Scan.Pick.PageModels;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.Common;
 
@@ -362,9 +360,9 @@ namespace BELMEZA.Scan.Picking.PageModels
 						includeColli = false,
 						includeMaterial = true,
 						includeTransports = false,
-						includeProductLogo = showProductImages ? BTSIncludeLogo.link : BTSIncludeLogo.noProductLogo
+						includeProductLogo = showProductImages ? BTSIncludeLogo.Hash : BTSIncludeLogo.No
 					};
-					BTSLeasePackageInfo leasePackageInfo = await _dwWcf.AppDataRequest<BTSLeasePackageInfo>(BTSCommand.GetLeasePackageInfo, btsReq);
+					BTSLeasePackageInfo leasePackageInfo = await _dwWcf.AppDataRequest<BTSLeasePackageInfo>(BTSCommand.getLeasePackageInfo, btsReq);
 
 
 					// Only the first package returned by the server is used; an empty or missing
@@ -386,7 +384,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 						
 						if ((btsLeasePackage.transportId != _modelParam.TransportId) && (btsLeasePackage.transportId != _modelParam.PickRequestId))
 						{
-							var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.GetTransportInfo, new BTSGetTransportInfo
+							var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.getTransportInfo, new BTSGetTransportInfo
 							{
 								transportIds = new System.Collections.Generic.List<int> { btsLeasePackage.transportId },
 								includeItems = false
@@ -534,9 +532,9 @@ namespace BELMEZA.Scan.Picking.PageModels
 
 				// DisplayColloId is sent as the collo to print; the print menu item is hidden
 				// unless the page is in display mode.
-				await _dwWcf.AppDataRequest<BTSBase>(BTSCommand.Print, new BTSPrint()
+				await _dwWcf.AppDataRequest<BTSBase>(BTSCommand.printWhLabel, new BTSPrint()
 				{
-					item = new BTSItem(_modelParam.DisplayColloId, FacProductObjectT.Colli)
+					item = new BTSItem(_modelParam.DisplayColloId, FacProductObjectT.WhColli)
 				});
 			}
 			catch (Exception exc)

@@ -6,7 +6,6 @@ using BELMEZA.Scan.Interfaces;
 using BELMEZA.Scan.Models;
 using BELMEZA.Scan.Picking.Models;
 using BELMEZA.Scan.Picking.Pages;
-using BELMEZA.Scan.Resources;
 using FreshMvvm;
 using System;
 using System.Collections.Generic;
@@ -446,7 +445,7 @@ namespace BELMEZA.Scan.Picking.PageModels
             {
                 fix = Preferences.Get("PickRequest_scanEvalInteractive", false, "BELMEZA.scan").Tristate();
             }
-            _scanEvalInteractive = fix.Bool() ? ScanEvalInteractiveT.Interactive | ScanEvalInteractiveT.Fixed : ScanEvalInteractiveT.None;
+            _scanEvalInteractive = fix.Bool() ? ScanEvalInteractiveT.Interactive | ScanEvalInteractiveT.Fixed : ScanEvalInteractiveT.Off;
             RaisePropertyChanged("ScanEvalInteractive");
             RaisePropertyChanged("ScanEvalInteractiveEnabled");
         }
@@ -760,7 +759,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                                 // change.
                                 if (modify)
                                 {
-                                    await _pickingDb.AssignLeasePackages(new List<LeasePackage>() { lp });
+                                    await _pickingDb.AssignLeasePackages(new List<LeasePackage>() { lp }, false);
                                 }
                             }
                             if (processParam.TransportId != 0)
@@ -972,7 +971,7 @@ namespace BELMEZA.Scan.Picking.PageModels
             try
             {
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                await _dwWcf.AppDataRequest<BTSBase>(BTSCommand.PrintLabel, new BTSPrint() { item = new BTSItem(_modelParam.DisplayLeasePackageId, FacProductObjectT.LeasePackage) });
+                await _dwWcf.AppDataRequest<BTSBase>(BTSCommand.printWhLabel, new BTSPrint() { item = new BTSItem(_modelParam.DisplayLeasePackageId, FacProductObjectT.WhLeasePackage) });
             }
             catch (Exception exept)
             {

@@ -1,5 +1,4 @@
 using BELMEZA.Scan.Common;
-using BELMEZA.Scan.Common.Document;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.Database;
 using BELMEZA.Scan.Database.Models;
@@ -764,9 +763,9 @@ namespace BELMEZA.Scan.Picking.PageModels
         {
           // When an earlier request has failed, the call is skipped and a null result leads to the
           // cached item being kept.
-          var projectInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSProjectInfo>( BTSCommand.GetProjectInfo , new BTSGetProjectInfo()
+          var projectInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSProjectInfo>( BTSCommand.getProjectInfo , new BTSGetProjectInfo()
           {
-            selectionType = BTSGetProjectInfo.BTSProjectSelectionT.ByIds ,
+            selectionType = BTSGetProjectInfo.BTSProjectSelectionT.Picking ,
             projectIds = new List<int> { recentProject.Id } ,
             includeLogo = true
           } );
@@ -802,7 +801,7 @@ namespace BELMEZA.Scan.Picking.PageModels
       {
         try
         {
-          var transportInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.GetTransportInfo , new BTSGetTransportInfo()
+          var transportInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.getTransportInfo , new BTSGetTransportInfo()
           {
             transportIds = new List<int> { recentTransport.Id } ,
             includeItems = false
@@ -866,7 +865,7 @@ namespace BELMEZA.Scan.Picking.PageModels
           // the cache instead of on the server.
           if ( recentCollo.Id > 0 )
           {
-            var colloInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.GetColliInfo , new BTSGetColliInfo()
+            var colloInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.getColliInfo , new BTSGetColliInfo()
             {
               colliIds = new List<int> { recentCollo.Id } ,
               includeTransports = false ,
@@ -926,7 +925,7 @@ namespace BELMEZA.Scan.Picking.PageModels
           }
           if ( recentLeasePackage.Id > 0 )
           {
-            var leasePackageInfo = requestFailed ? null : await _dwWcf.AppDataRequest2<BTSLeasePackageInfo>( BTSCommand.GetLeasePackageInfo , new BTSGetLeasePackageInfo()
+            var leasePackageInfo = requestFailed ? null : await _dwWcf.AppDataRequest2<BTSLeasePackageInfo>( BTSCommand.getLeasePackageInfo , new BTSGetLeasePackageInfo()
             {
               leasePackageIds = new List<int> { recentLeasePackage.Id } ,
               includeMaterial = false ,
@@ -976,7 +975,7 @@ namespace BELMEZA.Scan.Picking.PageModels
       {
         try
         {
-          var pickRequestInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.GetTransportInfo , new BTSGetTransportInfo()
+          var pickRequestInfo = requestFailed ? null : await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.getTransportInfo , new BTSGetTransportInfo()
           {
             transportIds = new List<int> { recentPickRequest.Id } ,
             includeItems = false
@@ -1024,15 +1023,15 @@ namespace BELMEZA.Scan.Picking.PageModels
     /// </summary>
     private async Task<bool> evalCode( string code )
     {
-      var codeInfo = await _dwWcf.AppDataRequest<BTSIdOtCode>( BTSCommand.GetIdFromCode , new BTSGetIdFromCode() { code = code } );
+      var codeInfo = await _dwWcf.AppDataRequest<BTSIdOtCode>( BTSCommand.getIdFromCode , new BTSGetIdFromCode() { code = code } );
       if ( codeInfo != null )
       {
-        switch ( (objectT)codeInfo.objectId )
+        switch ( (objectT)(int)codeInfo.ot )
         {
           case objectT.Project:
-            var projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>( BTSCommand.GetProjectInfo , new BTSGetProjectInfo()
+            var projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>( BTSCommand.getProjectInfo , new BTSGetProjectInfo()
             {
-              selectionType = BTSGetProjectInfo.BTSProjectSelectionT.ByIds ,
+              selectionType = BTSGetProjectInfo.BTSProjectSelectionT.Picking ,
               projectIds = new List<int> { codeInfo.id } ,
               includeLogo = true
             } );
@@ -1046,7 +1045,7 @@ namespace BELMEZA.Scan.Picking.PageModels
               await _userDialogs.AlertAsync( rscMessages.PickPageModel_selectProjectFirst );
               break;
             }
-            var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.GetTransportInfo , new BTSGetTransportInfo()
+            var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.getTransportInfo , new BTSGetTransportInfo()
             {
               transportIds = new List<int> { codeInfo.id } ,
               includeItems = false ,
@@ -1059,11 +1058,11 @@ namespace BELMEZA.Scan.Picking.PageModels
               if ( transportInfo.transports.First().projectId == SelectedProject.Id )
               {
                 var updatedTransport = new Transport( transportInfo.transports.First() );
-                // A positive resultId means the server rejected the transport. Its message is
+                // A result other than OK means the server rejected the transport. Its message is
                 // shown and the transport selection is cleared.
-                if ( updatedTransport?.resultId > 0 )
+                if ( transportInfo.result > BTSResult.OK )
                 {
-                  await _userDialogs.AlertAsync( updatedTransport.result );
+                  await _userDialogs.AlertAsync( transportInfo.msg );
                   SelectedTransport = null;
                 }
                 else
@@ -1078,13 +1077,13 @@ namespace BELMEZA.Scan.Picking.PageModels
               }
             }
             break;
-          case objectT.WhLeasePackage:
-            LeasePackage leasePackageFromCache;
+          case objectT.whLeasePackage:
+            LeasePackage leasePackageFromCache = null;
             // Codes found in the local cache are resolved without a server call.
             // resolveCodeFromCache also throws for black-box packages.
             if ( !( await resolveCodeFromCache( code ) ) )
             {
-              var leasePackageInfo = await _dwWcf.AppDataRequest2<BTSLeasePackageInfo>( BTSCommand.GetLeasePackageInfo , new BTSGetLeasePackageInfo()
+              var leasePackageInfo = await _dwWcf.AppDataRequest2<BTSLeasePackageInfo>( BTSCommand.getLeasePackageInfo , new BTSGetLeasePackageInfo()
               {
                 leasePackageIds = new List<int> { codeInfo.id } ,
                 includeColli = false ,
@@ -1105,7 +1104,8 @@ namespace BELMEZA.Scan.Picking.PageModels
                     // from the cache before being selected.
                     if ( newLeasePackage.Id < 0 )
                     {
-                      var savedLeasePackage = await _pickingDb.UpsertItem( newLeasePackage ).ConfigureAwait( false );
+                      var savedLeasePackage = newLeasePackage;
+                      await _pickingDb.UpsertItem( savedLeasePackage ).ConfigureAwait( false );
                       await _pickingDbInstance.UpdateDependentTables( savedLeasePackage );
                       var leasePackage = await _pickingDb.conn.Table<LeasePackage>().FirstOrDefaultAsync( lp => lp.Id == savedLeasePackage.Id );
                       if ( leasePackage != null )
@@ -1132,7 +1132,7 @@ namespace BELMEZA.Scan.Picking.PageModels
           case objectT.WhColli:
             if ( !( await resolveCodeFromCache( code ) ) )
             {
-              var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.GetColliInfo , new BTSGetColliInfo()
+              var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.getColliInfo , new BTSGetColliInfo()
               {
                 colliIds = new List<int> { codeInfo.id } ,
                 includeTransports = false ,
@@ -1148,7 +1148,8 @@ namespace BELMEZA.Scan.Picking.PageModels
                   // same procedure is used as for new packages above.
                   if ( newCollo.Id < 0 )
                   {
-                    var savedCollo = await _pickingDb.UpsertItem( newCollo ).ConfigureAwait( false );
+                    var savedCollo = newCollo;
+                    await _pickingDb.UpsertItem( savedCollo ).ConfigureAwait( false );
                     await _pickingDbInstance.UpdateDependentTables( savedCollo );
                     var collo = await _pickingDb.conn.Table<Collo>().FirstOrDefaultAsync( co => co.Id == savedCollo.Id );
                     if ( collo != null )
@@ -1229,12 +1230,12 @@ namespace BELMEZA.Scan.Picking.PageModels
       {
         if ( showLoading ) _userDialogs.ShowLoading( rscMessages.waitUpdateData );
         var showProductImages = Preferences.Get( "ShowProductImages" , true , "BELMEZA.scan" );
-        var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.GetTransportInfo , new BTSGetTransportInfo()
+        var transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>( BTSCommand.getTransportInfo , new BTSGetTransportInfo()
         {
           transportIds = UsedTransportIds ,
           includeItems = false ,
           includeMaterial = true ,
-          includeProductLogo = showProductImages ? BTSIncludeLogo.only : BTSIncludeLogo.none
+          includeProductLogo = showProductImages ? BTSIncludeLogo.Hash : BTSIncludeLogo.No
         } );
         if ( showLoading ) _userDialogs.ShowLoading( rscMessages.waitUpdateData );
         // A missing response, or a first transport with id 0, counts as an invalid transport.
@@ -1308,7 +1309,7 @@ namespace BELMEZA.Scan.Picking.PageModels
       try
       {
         var showProductImages = Preferences.Get( "ShowProductImages" , true , "BELMEZA.scan" );
-        var leasePackageInfo = await _dwWcf.AppDataRequest<BTSLeasePackageInfo>( BTSCommand.GetLeasePackageInfo , new BTSGetLeasePackageInfo()
+        var leasePackageInfo = await _dwWcf.AppDataRequest<BTSLeasePackageInfo>( BTSCommand.getLeasePackageInfo , new BTSGetLeasePackageInfo()
         {
           projectId = SelectedProject.Id ,
           transportIds = UsedTransportIds ,
@@ -1316,7 +1317,7 @@ namespace BELMEZA.Scan.Picking.PageModels
           includeMaterial = true ,
           includeTransports = false ,
           emptyPackagesIfNoTransportOnly = true ,
-          includeProductLogo = showProductImages ? BTSIncludeLogo.only : BTSIncludeLogo.none
+          includeProductLogo = showProductImages ? BTSIncludeLogo.Hash : BTSIncludeLogo.No
         } );
         var allRows = await _pickingDb.conn.Table<LeasePackage>().ToListAsync();
         if ( leasePackageInfo?.leasePackages != null )
@@ -1416,7 +1417,7 @@ namespace BELMEZA.Scan.Picking.PageModels
     {
       try
       {
-        var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.GetColliInfo , new BTSGetColliInfo()
+        var colloInfo = await _dwWcf.AppDataRequest<BTSColliInfo>( BTSCommand.getColliInfo , new BTSGetColliInfo()
         {
           projectId = SelectedProject.Id ,
           transportIds = UsedTransportIds ,
@@ -1690,7 +1691,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         result.leasePackageTransIdList = uploadResult.leasePackageTransIdList;
         if ( uploadResult.transportNotPicking != TransportNotPicking.None )
         {
-          result.pickRequestNotPicking = uploadResult.transportNotPicking.HasFlag( TransportNotPicking.Pickrequest );
+          result.pickRequestNotPicking = uploadResult.transportNotPicking.HasFlag( TransportNotPicking.PickRequest );
           result.transportNotPicking = uploadResult.transportNotPicking.HasFlag( TransportNotPicking.Transport );
         }
         // A failed file means the upload succeeded with warnings. The error is tracked and the
@@ -1715,7 +1716,7 @@ namespace BELMEZA.Scan.Picking.PageModels
       var cntChanges = FreshMvvm.FreshIOC.Container.Resolve<IPickingDb>().cntChanges;
       if ( cntChanges == 0 ) return true;
       return await userDialogs.ConfirmAsync(
-        message: string.Format( rscMessages.PickPageModel_verifyDismissCnt , cntChanges ) , isAlert: true ,
+        message: string.Format( rscMessages.PickPageModel_verifyDismissCnt , cntChanges ) , beep: true ,
         title: rscMessages.PickPageModel_verifyDismissTitle , okText: rscMessages.PickPageModel_saveChangesDismiss , cancelText: rscMessages.Cancel );
     }
     /// <summary>

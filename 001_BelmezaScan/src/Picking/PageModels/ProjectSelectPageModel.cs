@@ -247,8 +247,8 @@ namespace BELMEZA.Scan.Picking.PageModels
                     _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
                     // The server decides whether the code exists; the local list is not searched,
                     // so projects outside the date filter can still be chosen.
-                    BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.sqlProjectInfo,
-                        new BTSGetProjectInfo() { selectionType = BTSGetProjectInfo.BTSProjectSelectionT.projectCode, projectCode = code, includeLogo = true });
+                    BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo,
+                        new BTSGetProjectInfo() { selectionType = BTSGetProjectInfo.BTSProjectSelectionT.Picking, projectCode = code, includeLogo = true });
                     if (projectInfo?.projects?.Count > 0)
                     {
                         // Only the first match is returned when the server sends several projects.
@@ -279,10 +279,10 @@ namespace BELMEZA.Scan.Picking.PageModels
                 // Cleared before the request, so the list stays empty if the call fails.
                 Projects.Clear();
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.sqlProjectInfo,
+                BTSProjectInfo projectInfo = await _dwWcf.AppDataRequest<BTSProjectInfo>(BTSCommand.getProjectInfo,
                     new BTSGetProjectInfo()
                     {
-                        selectionType = BTSGetProjectInfo.BTSProjectSelectionT.projectCode,
+                        selectionType = BTSGetProjectInfo.BTSProjectSelectionT.Picking,
                         outgoingTransportOnly = true,
                         includeLogo = true,
                         dtPickStart = _dtPickFilter.ToBTSDateRangeNullable(),

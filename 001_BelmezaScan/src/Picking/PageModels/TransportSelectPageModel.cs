@@ -163,7 +163,7 @@ namespace BELMEZA.Scan.Picking.PageModels
             // refused and the page stays open.
             if (!transport.IsPicking && Preferences.Get("TransportPickingOnly", false, "pickingProfile"))
             {
-                await _userDialogs.AlertAsync(rscMessages.transportNotPicking, autoOk: true);
+                await _userDialogs.AlertAsync(rscMessages.transportNotPicking, beep: true);
                 return false;
             }
             // The caller's own ModelParam carries the choice back, keeping its other fields
@@ -254,7 +254,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                     {
                         _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
 
-                        BTSTransportInfo transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.sqlTransportInfo,
+                        BTSTransportInfo transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.getTransportInfo,
                              new BTSGetTransportInfo() { transportCode = code, includeItems = false });      
                         if (transportInfo?.transports?.Count > 0)
                         {
@@ -310,7 +310,7 @@ namespace BELMEZA.Scan.Picking.PageModels
             }
             if (warningMessage != null)
             {
-                if (!await _userDialogs.ConfirmAsync(warningMessage, keepConfirmText: false, title: rscMessages.Warning))
+                if (!await _userDialogs.ConfirmAsync(warningMessage, beep: false, title: rscMessages.Warning))
                     return false;
             }
             return true;
@@ -322,8 +322,8 @@ namespace BELMEZA.Scan.Picking.PageModels
             {
                 Transports.Clear();
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                BTSTransportInfo transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.sqlTransportInfo,
-                    new BTSGetTransportInfo() { projectId = _modelParam.ProjectId, outgoing = BTSTristate.undefined, includeItems = false, includeMaterial = false });
+                BTSTransportInfo transportInfo = await _dwWcf.AppDataRequest<BTSTransportInfo>(BTSCommand.getTransportInfo,
+                    new BTSGetTransportInfo() { projectId = _modelParam.ProjectId, outgoing = BTSTristate.DontCare, includeItems = false, includeMaterial = false });
                 _userDialogs.HideLoading();
                 if (transportInfo?.transports?.Count > 0)
                 {

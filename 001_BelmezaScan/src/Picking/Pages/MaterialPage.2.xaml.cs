@@ -1,10 +1,7 @@
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
-using BELMEZA.Scan.Controls;
 using BELMEZA.Scan.Picking.Models;
-using BELMEZA.Scan.Picking.Pages.Controls;
-using BELMEZA.Scan.Work.Pages.Controls;
 
 namespace BELMEZA.Scan.Picking.Pages {
     public partial class MaterialPage : FreshMvvm.FreshBaseContentPage {
@@ -17,5 +14,43 @@ namespace BELMEZA.Scan.Picking.Pages {
         public delegate void dlgMaterialSrolled(ItemsViewScrolledEventArgs e);
 
         #endregion Delegates
+
+        private MaterialPage page;
+        private ToolbarItem tlbAdd;
+        private ToolbarItem mmiFixScanEvalInteractive;
+        private ToolbarItem mmiPrintPackageLabel;
+        private IndicatorView indicatorView;
+        private CarouselView CarouselMaterial;
+
+        public MaterialPage() {
+            InitializeComponent();
+            CarouselMaterial.Scrolled += (s, e) => MaterialSrolled?.Invoke(e);
+        }
+
+        /// <summary>
+        /// Called with each scroll of the material carousel; the page model swaps it while it
+        /// waits for a material to come into view.
+        /// </summary>
+        public dlgMaterialSrolled MaterialSrolled { get; set; }
+
+        internal void hideMmiFixScanEvalInteractive() {
+            this.ToolbarItems.Remove(mmiFixScanEvalInteractive);
+        }
+
+        internal void hideMmiPrintPackageLabel() {
+            this.ToolbarItems.Remove(mmiPrintPackageLabel);
+        }
+
+        /// <summary>
+        /// Scrolls the carousel to the material.
+        /// </summary>
+        internal void showMaterial(Material material) {
+            CarouselMaterial.ScrollTo(material, position: ScrollToPosition.Center, animate: true);
+        }
+
+        private sealed partial class MaterialItemTemplate {
+            internal object[] parentValues;
+            internal MaterialPage root;
+        }
     } // class: MaterialPage
 } // ns: BELMEZA.Scan.Picking.Pages

@@ -19,7 +19,7 @@ namespace BELMEZA.Scan.Picking.Pages
         private void InitializeComponent()
         {
             page = this;
-            SetBinding(Page.TitleProperty, "PageHeader");
+            this.SetBinding(Page.TitleProperty, "PageHeader");
 
             tlbAdd = new ToolbarItem
             {
@@ -119,7 +119,7 @@ namespace BELMEZA.Scan.Picking.Pages
             CarouselMaterial.SetBinding(ItemsView.ItemsSourceProperty, "Materials");
             CarouselMaterial.SetBinding(CarouselView.CurrentItemProperty, "CurrentMaterial");
 
-            var materialTemplateLoader = new MaterialTemplateLoader { root = this };
+            var materialTemplateLoader = new MaterialItemTemplate { root = this };
             var materialTemplate = new DataTemplate(materialTemplateLoader.LoadDataTemplate);
             materialTemplateLoader.parentValues = new object[] { materialTemplate, CarouselMaterial, content, this };
             CarouselMaterial.ItemTemplate = materialTemplate;

@@ -16,6 +16,19 @@ namespace BELMEZA.Scan.Picking.Pages
             // Must run after InitializeComponent, because panelTransport and panelPickRequest come
             // from the XAML and are null before it.
             BuildBindings();
+            panelSections.Content = CreatePickSections();
+        }
+
+        /// <summary>
+        /// The page models pass these colours on as the background of the transport and pick
+        /// request pages they open.
+        /// </summary>
+        public Color ColorTransport => (Color)Application.Current.Resources["BackColorTransport"];
+        public Color ColorPickRequest => (Color)Application.Current.Resources["BackColorPickRequest"];
+
+        internal void hideMmiShowChangeLog()
+        {
+            this.ToolbarItems.Remove(mmiShowChangeLog);
         }
 
         /// <summary>

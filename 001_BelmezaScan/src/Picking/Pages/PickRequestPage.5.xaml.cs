@@ -1,6 +1,4 @@
 using BELMEZA.Scan.Picking.Models;
-using BELMEZA.Scan.Picking.ViewModels;
-using BELMEZA.Scan.Service;
 
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

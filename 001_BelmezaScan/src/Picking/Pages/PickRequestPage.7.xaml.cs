@@ -1,6 +1,4 @@
-using BELMEZA.Scan.Config;
 using BELMEZA.Scan.Picking.PageModels;
-using BELMEZA.Scan.Messages;
 using BELMEZA.Scan.Picking.Models;
 using BELMEZA.Scan.Models;
 using FreshMvvm;
@@ -9,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BELMEZA.Scan.Picking.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickRequestPage : FreshBaseContentPage
     {
         private DataTemplate CreateColloTemplate()

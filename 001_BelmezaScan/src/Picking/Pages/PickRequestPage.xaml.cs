@@ -13,6 +13,14 @@ namespace BELMEZA.Scan.Picking.Pages
 {
     public partial class PickRequestPage : FreshBaseContentPage
     {
+        private PickRequestPage page;
+        private ToolbarItem tlbAdd;
+        private Button tbTransportProduct;
+        private Button tbLeasepackage;
+        private Button tbColli;
+        private IndicatorView indicatorView;
+        private CarouselView CarouselPackagingProduct;
+
         /// <summary>
         /// Builds the page in code; every Binding path here resolves against the page model set as
         /// BindingContext.
@@ -351,6 +359,38 @@ namespace BELMEZA.Scan.Picking.Pages
             mainStack.Children.Add(statusGrid);
 
             Content = mainStack;
+        }
+
+        /// <summary>
+        /// One carousel item per pick type: the material, package and collo lists of the pick
+        /// request, of which the item's type shows one.
+        /// </summary>
+        private sealed class PickTypeTemplate
+        {
+            internal object[] parentValues;
+            internal PickRequestPage root;
+
+            internal object LoadDataTemplate()
+            {
+                var stack = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 1d, Padding = new Thickness(0d, 5d, 0d, 0d) };
+                stack.Children.Add(createList(root.CreateProductTemplate(), "TransportProducts", "MaterialsInTransportText", "SelectedTransportProduct", "TransportProductTappedCommand", nameof(PickTypeCarouselData.IsMaterialView)));
+                stack.Children.Add(createList(root.CreateLeasePackageTemplate(), "LeasePackages", "LeasePackagesInTransportText", "SelectedLeasePackage", "LeasePackageTappedCommand", nameof(PickTypeCarouselData.IsLeasePackageView)));
+                stack.Children.Add(createList(root.CreateColloTemplate(), "Colli", "ColliInTransportText", "SelectedCollo", "ColloTappedCommand", nameof(PickTypeCarouselData.IsColliView)));
+                return new Frame { Style = (Style)Application.Current.Resources["frame5"], VerticalOptions = LayoutOptions.CenterAndExpand, Content = stack };
+            }
+
+            private static ListView createList(DataTemplate itemTemplate, string items, string header, string selected, string tapped, string visible)
+            {
+                var list = new ListView { HasUnevenRows = true, RowHeight = 80, ItemTemplate = itemTemplate };
+                list.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding($"PRPageModel.{items}"));
+                list.SetBinding(ListView.HeaderProperty, new Binding($"PRPageModel.{header}"));
+                list.SetBinding(ListView.SelectedItemProperty, new Binding($"PRPageModel.{selected}", BindingMode.TwoWay));
+                list.SetBinding(VisualElement.IsVisibleProperty, new Binding(visible));
+                var tap = new Controls.EventToCommandBehavior { EventName = "ItemTapped", EventArgsConverter = (IValueConverter)Application.Current.Resources["ItemTappedConverter"] };
+                tap.SetBinding(Xamarin.CommunityToolkit.Behaviors.EventToCommandBehavior.CommandProperty, new Binding($"PRPageModel.{tapped}"));
+                list.Behaviors.Add(tap);
+                return list;
+            }
         }
     }
 }

@@ -1,10 +1,8 @@
-using BELMEZA.Scan.Controls;
 using BELMEZA.Scan.LoadControl.Models;
 using BELMEZA.Scan.Picking.PageModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace BELMEZA.Scan.Picking.Pages
 {
