@@ -116,10 +116,8 @@ namespace Android.Content
         static readonly List<(BroadcastReceiver receiver, IntentFilter filter)> _receivers = new List<(BroadcastReceiver, IntentFilter)>();
         static readonly Content.Res.AssetManager _assets = new Content.Res.AssetManager();
 
-        /// <summary>Services that answer broadcasts sent to other apps (the device's DataWedge).</summary>
-        public static event Action<Context, Intent> SystemBroadcast;
-
         public Content.Res.AssetManager Assets => _assets;
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
         public virtual string PackageName => "BELMEZA.Scan";
 
         public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
@@ -143,7 +141,59 @@ namespace Android.Content
                 targets = _receivers.FindAll(r => r.filter.HasAction(intent.Action)).ConvertAll(r => r.receiver);
             foreach (var receiver in targets)
                 receiver.OnReceive(this, intent);
-            SystemBroadcast?.Invoke(this, intent);
+            DataWedge.Receive(this, intent);
+        }
+    }
+
+    public class ContentResolver { }
+
+    /// <summary>
+    /// The device's DataWedge service: a soft trigger reads the code the scanner sees as one line
+    /// from the console and broadcasts it to the app's profile action "&lt;package&gt;.ACTION".
+    /// </summary>
+    static class DataWedge
+    {
+        public const string ApiAction = "com.symbol.datawedge.api.ACTION";
+        public const string SoftScanTrigger = "com.symbol.datawedge.api.SOFT_SCAN_TRIGGER";
+
+        public static void Receive(Context context, Intent intent)
+        {
+            if (intent.Action != ApiAction || !intent.HasExtra(SoftScanTrigger) || intent.GetStringExtra(SoftScanTrigger) == "STOP_SCANNING")
+                return;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                var code = Xamarin.Forms.Platform.Android.ConsolePerson.Ask("[scanner] code")?.Trim();
+                if (string.IsNullOrEmpty(code))
+                    return;
+                context.SendBroadcast(new Intent(context.PackageName + ".ACTION")
+                    .PutExtra("com.symbol.datawedge.source", "scanner")
+                    .PutExtra("com.symbol.datawedge.data_string", code)
+                    .PutExtra("com.symbol.datawedge.label_type", "LABEL-TYPE-CODE128"));
+            });
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            /// <summary>ANDROID_ID: 16 hex digits, stable for this machine (from its machine id).</summary>
+            public static string GetString(Content.ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var machineId = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                {
+                    var hash = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(machineId));
+                    return BitConverter.ToString(hash, 0, 8).Replace("-", "").ToLowerInvariant();
+                }
+            }
         }
     }
 }

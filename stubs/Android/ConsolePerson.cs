@@ -1,13 +1,48 @@
 // Part of the Android stand-in: the person at the device is the console. Every dialog is written
 // to standard output and its answer is read as one line from standard input; end of input is Cancel.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Xamarin.Forms.Platform.Android
 {
     public static class ConsolePerson
     {
         static readonly object _lock = new object();
+        static BlockingCollection<string> _lines;
+
+        /// <summary>
+        /// For a host that runs until the input ends: one reader takes every line, dialogs get them
+        /// in order, and EndOfInput is set when standard input is closed.
+        /// </summary>
+        public static void StartReading()
+        {
+            if (_lines != null)
+                return;
+            _lines = new BlockingCollection<string>();
+            var reader = Console.In;
+            new Thread(() =>
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                    _lines.Add(line);
+                _lines.CompleteAdding();
+                EndOfInput.Set();
+            }) { IsBackground = true, Name = "console person" }.Start();
+        }
+
+        public static ManualResetEventSlim EndOfInput { get; } = new ManualResetEventSlim();
+
+        /// <summary>Lines typed that no dialog has taken yet.</summary>
+        public static int PendingLines => _lines?.Count ?? 0;
+
+        static string ReadLine()
+        {
+            if (_lines == null)
+                return Console.In.ReadLine();
+            return _lines.TryTake(out var line, Timeout.Infinite) ? line : null;
+        }
 
         public static void Say(string text)
         {
@@ -22,7 +57,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Console.Out.WriteLine(prompt);
                 Console.Out.Flush();
-                return Console.In.ReadLine();
+                return ReadLine();
             }
         }
 
@@ -46,7 +81,7 @@ namespace Xamarin.Forms.Platform.Android
                 for (int i = 0; i < options.Count; i++)
                     Console.Out.WriteLine($"  {i + 1}. {options[i]}");
                 Console.Out.Flush();
-                answer = Console.In.ReadLine()?.Trim();
+                answer = ReadLine()?.Trim();
             }
             if (string.IsNullOrEmpty(answer))
                 return null;

@@ -78,7 +78,6 @@ namespace BELMEZA.Scan.PageModels
             // flags are re-read every time because a profile change can alter them.
             if (!_viewAppeared)
             {
-                _viewAppeared = true;
                 restore();
             }
             setFeaturesVisible();
