@@ -777,7 +777,7 @@ namespace BELMEZA.Scan.DwWcf
 
                         using (IProgressDialog progressDialog = this._userDialogs.Progress(rscMessages.uploadPhoto, null, null, true, null))
                         {
-                            progressDialog.PercentComplete = 100;
+                            progressDialog.PercentComplete = 0;
                             while (true)
                             {
                                 int bytes = srceStream.Read(chunk, 0, chunk.Length);
@@ -833,7 +833,7 @@ namespace BELMEZA.Scan.DwWcf
 
                                 using (IProgressDialog progressDialog = this._userDialogs.Progress(rscMessages.uploadPhoto, null, null, true, null))
                                 {
-                                    progressDialog.PercentComplete = 100;
+                                    progressDialog.PercentComplete = 0;
                                     while (true)
                                     {
                                         int bytes = srceStream.Read(chunk, 0, chunk.Length);

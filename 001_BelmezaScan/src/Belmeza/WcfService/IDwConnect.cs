@@ -254,11 +254,9 @@ namespace Belmeza.WcfService {
         int EndUploadData(string sessionToken, int handle);
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://Belmeza.WcfService/IDwConnect/EndUpLogo")]
-        [System.ServiceModel.FaultContractAttribute(typeof(Belmeza.WcfService.DwWcfExceptionDetails), Action="http://Belmeza.WcfService/IDwConnect/EndUpLogoDwWcfExceptionDetailsFault", Name="DwWcfExceptionDetails")]
         void EndUpLogo(string sessionToken, int handle, int id, int iOt);
         
         [System.ServiceModel.OperationContractAttribute(IsOneWay=true, Action="http://Belmeza.WcfService/IDwConnect/EndUpLink")]
-        [System.ServiceModel.FaultContractAttribute(typeof(Belmeza.WcfService.DwWcfExceptionDetails), Action="http://Belmeza.WcfService/IDwConnect/EndUpLinkDwWcfExceptionDetailsFault", Name="DwWcfExceptionDetails")]
         void EndUpLink(string sessionToken, int handle, int id, int iOt, string name, string url, string description, string keywords, string info, int flags);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://Belmeza.WcfService/IDwConnect/EndUploadData", ReplyAction="http://Belmeza.WcfService/IDwConnect/EndUploadDataResponse")]
