@@ -48,6 +48,14 @@ namespace BelmezaServer
                 case BTSCommand.setScanProfile:
                     // The device licence stays in force: this device is never licensed.
                     return new BTSScanProfileDetails { result = BTSResult.DeviceNotLicensed, msg = $"The device {((BTSSetScanProfile)request)?.deviceName} has no licence." };
+                case BTSCommand.getProjectInfo:
+                    return GetProjectInfo((BTSGetProjectInfo)request);
+                case BTSCommand.getTransportInfo:
+                    return GetTransportInfo((BTSGetTransportInfo)request);
+                case BTSCommand.setTransportLoaded:
+                    return SetTransportLoaded((BTSSetTransportLoaded)request);
+                case BTSCommand.getIdFromCode:
+                    return GetIdFromCode((BTSGetIdFromCode)request);
                 default:
                     return new BTSBase { result = BTSResult.Error, msg = $"The command {command} is not served." };
             }

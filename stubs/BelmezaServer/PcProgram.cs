@@ -22,7 +22,7 @@ namespace BelmezaServer
                 case BTSCommand.getDwProject:
                     link.Write(command, JsonConvert.SerializeObject(new BTSDwInfo
                     {
-                        programName = _data.pc.programName, dwVersion = _data.pc.dwVersion, machineName = _data.pc.machineName, userName = _data.pc.machineName,
+                        programName = _data.pc.programName, dwVersion = _data.pc.dwVersion, machineName = _data.pc.machineName, userName = _data.pc.userName,
                     }, cBtCommunication.JsonSettings));
                     break;
                 default:

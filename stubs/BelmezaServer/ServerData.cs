@@ -22,6 +22,7 @@ namespace BelmezaServer
         public string programName;
         public string dwVersion;
         public string machineName;
+        public string userName;
     }
 
     /// <summary>A document attached to an item, served from the files folder.</summary>
