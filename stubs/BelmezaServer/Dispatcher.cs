@@ -54,6 +54,10 @@ namespace BelmezaServer
                     return GetTransportInfo((BTSGetTransportInfo)request);
                 case BTSCommand.setTransportLoaded:
                     return SetTransportLoaded((BTSSetTransportLoaded)request);
+                case BTSCommand.getOrderInfo:
+                    return GetOrderInfo((BTSGetOrderInfo)request);
+                case BTSCommand.uploadGoodsIn:
+                    return UploadGoodsIn((BTSGoodsIn)request);
                 case BTSCommand.getIdFromCode:
                     return GetIdFromCode((BTSGetIdFromCode)request);
                 default:

@@ -49,6 +49,20 @@ namespace BelmezaServer
         public string path;
     }
 
+    /// <summary>A black-box package booked at goods-in, with its details; its photo is uploaded for (transId, whBlackBoxDetail).</summary>
+    public class BlackBox
+    {
+        public int leasePackageId;
+        public int transId;
+        public string code;
+        public string name;
+        public string supplierPackageCode;
+        public double? wGross, hGross, lGross, volGross, weightGross;
+        public bool stackable;
+        public string description;
+        public int purchaseOrderMasterId;
+    }
+
     public class ServerData
     {
         public List<User> users = new List<User>();
@@ -66,6 +80,7 @@ namespace BelmezaServer
         public List<Link> links = new List<Link>();
         public List<Logo> logos = new List<Logo>();
         public List<Upload> uploads = new List<Upload>();
+        public List<BlackBox> blackBoxes = new List<BlackBox>();
 
         /// <summary>The folder of the data file: shipped files are looked up there, uploads stored below it.</summary>
         [JsonIgnore] public string BaseDir;

@@ -120,7 +120,7 @@ namespace BELMEZA.Scan.GoodsIn
           HGross = blackBox.HGross,
           LGross = blackBox.LGross,
           VolGross = blackBox.VolGross,
-          WeightGross = blackBox.WeightGross ?? 0d,
+          WeightGross = blackBox.WeightGross,
           Stackable = blackBox.Stackable,
           LeasePackageDescription = blackBox.LeasePackageDescription
         };

@@ -894,7 +894,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 						{
 							string value = Preferences.Get("ImageSize", "", "goodsInProfile");
 							imageSize = new BTSSize(value);
-							if ((imageSize.width == 0) || (imageSize.width == 0))
+							if ((imageSize.width == 0) || (imageSize.height == 0))
 								compress = Tristate.No;
 						}
 					}

@@ -1,0 +1,93 @@
+using System.IO;
+using System.Linq;
+using BELMEZA.Scan.GoodsIn.PageModels;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BELMEZA.Scan.Tests
+{
+    public class GoodsInTests
+    {
+        static GoodsInPageModel OpenGoodsIn(Harness harness, BelmezaServer.StandInServer server)
+        {
+            Harness.UseServer(server);
+            var goodsIn = harness.Open<GoodsInPageModel>("Goods in");
+            Harness.Until(() => goodsIn.SelectedTransport != null && goodsIn.SelectedPurchaseDocument != null);
+            return goodsIn;
+        }
+
+        /// <summary>Types a code into the page's code entry and waits for what it selects.</summary>
+        static void Enter(GoodsInPageModel goodsIn, string code, System.Func<bool> selected)
+        {
+            goodsIn.ScannerCode = code;
+            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Until(selected);
+        }
+
+        [Fact]
+        public void ProjectTransportAndPurchaseDocumentAreChosenByListAndByCode()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness("All suppliers\n\n").Start();
+            var goodsIn = OpenGoodsIn(harness, server);
+
+            goodsIn.SelectProjectCommand.Execute(null);
+            Harness.Until(() => harness.Top is ProjectSelectGoodsInPageModel selectProject && selectProject.Projects.Count == 2);
+            var projects = (ProjectSelectGoodsInPageModel)harness.Top;
+            Harness.Tap(Harness.Find<ListView>(projects, "LstProjectSelect"), projects.Projects.Single(p => p.Code == "P-100"));
+            Harness.Until(() => goodsIn.SelectedProject.Code == "P-100");
+
+            goodsIn.SelectPurchaseDocumentCommand.Execute(null);
+            Harness.Until(() => harness.Top is PurchaseDocumentSelectPageModel selectDocument && selectDocument.PurchaseDocuments.Count == 2);
+            var documents = (PurchaseDocumentSelectPageModel)harness.Top;
+            Harness.Tap(Harness.Find<ListView>(documents, "LstPurchaseDocumentSelect"), documents.PurchaseDocuments.Single(d => d.Code == "PO-501"));
+            Harness.Until(() => goodsIn.SelectedPurchaseDocument.Code == "PO-501");
+
+            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport.Code == "T-1002");
+            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument.Code == "PO-500");
+
+            goodsIn.ScannerCode = "XX-1";
+            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("[alert] Warning: Unknown code."));
+        }
+
+        [Fact]
+        public void BlackBoxPackagesAreBookedWithAPhotoAndUploaded()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "belmeza-tests", System.Guid.NewGuid().ToString("N") + ".png");
+            Directory.CreateDirectory(Path.GetDirectoryName(photo));
+            using (var bitmap = new SkiaSharp.SKBitmap(8, 6))
+            using (var file = File.Create(photo))
+                bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
+
+            using var server = Harness.StartServer();
+            using var harness = new Harness(photo + "\n").Start();
+            var goodsIn = OpenGoodsIn(harness, server);
+            Enter(goodsIn, "P-100", () => goodsIn.SelectedProject.Code == "P-100");
+            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport.Code == "T-1002");
+            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument.Code == "PO-500");
+
+            goodsIn.StartBlackBoxPageCommand.Execute(null);
+            Harness.Until(() => harness.Top is CreateBlackBoxPageModel);
+            var create = (CreateBlackBoxPageModel)harness.Top;
+            create.BlackBoxPackageCode = "BB-A";
+            create.BlackBoxPackage.LeasePackageName = "Doors, damaged crate";
+            create.TakeFotoCommand.Execute(null);
+            Harness.Until(() => create.BlackBoxPackage.LogoPath != null);
+            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Until(() => create.BlackBoxPackage.Code == null);
+            create.BlackBoxPackageCode = "BB-B";
+            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Until(() => goodsIn.CntChangesText == "2 changes");
+
+            goodsIn.UploadCommand.Execute(null);
+            Harness.Until(() => goodsIn.CntChangesText == "0 changes");
+            var booked = server.Data.blackBoxes.Select(bb => bb.code).ToList();
+            Assert.Equal(new[] { "BB-A", "BB-B" }, booked);
+            Assert.All(server.Data.blackBoxes, bb => Assert.Equal(500, bb.purchaseOrderMasterId));
+            var withPhoto = server.Data.blackBoxes.Single(bb => bb.code == "BB-A");
+            Harness.Until(() => server.Data.uploads.Any(u => u.item.id == withPhoto.transId));
+            Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(server.Data.uploads.Single().path));
+        }
+    }
+}
