@@ -63,6 +63,27 @@ namespace BelmezaServer
         public int purchaseOrderMasterId;
     }
 
+    /// <summary>A factory product on the PC; its project is checked when it is packed.</summary>
+    public class FacProductData : BTSFacProduct
+    {
+        public string projectCode;
+        /// <summary>The PC asks before it packs this product (e.g. a part that failed an earlier check).</summary>
+        public string confirmBeforePacking;
+        /// <summary>The PC wants the product page shown when the product is packed.</summary>
+        public bool showDetails;
+    }
+
+    /// <summary>The PC program's factory data: containers, packages, products.</summary>
+    public class Factory
+    {
+        public bool qsActive = true;
+        public List<BTSFacContainer> containers = new List<BTSFacContainer>();
+        public List<BTSFacPackage> packages = new List<BTSFacPackage>();
+        public List<FacProductData> products = new List<FacProductData>();
+        /// <summary>The labels printed, by object name.</summary>
+        public List<string> printed = new List<string>();
+    }
+
     public class ServerData
     {
         public List<User> users = new List<User>();
@@ -81,6 +102,7 @@ namespace BelmezaServer
         public List<Logo> logos = new List<Logo>();
         public List<Upload> uploads = new List<Upload>();
         public List<BlackBox> blackBoxes = new List<BlackBox>();
+        public Factory factory = new Factory();
 
         /// <summary>The folder of the data file: shipped files are looked up there, uploads stored below it.</summary>
         [JsonIgnore] public string BaseDir;

@@ -562,7 +562,7 @@ namespace BELMEZA.Scan.PageModels
 								{
 									using (var progress = _userDialogs.Progress(rscMessages.uploadPhoto))
 									{
-										progress.PercentComplete = 100;
+										progress.PercentComplete = 0;
 										var cntTotal = (int)photoStream.Length;
 										var cntSent = 0;
 										while (true)
