@@ -58,6 +58,12 @@ namespace BelmezaServer
                     return GetOrderInfo((BTSGetOrderInfo)request);
                 case BTSCommand.uploadGoodsIn:
                     return UploadGoodsIn((BTSGoodsIn)request);
+                case BTSCommand.getLinks:
+                    return GetLinks((BTSGetLinks)request);
+                case BTSCommand.getLink:
+                    return GetLink((BTSGetLink)request);
+                case BTSCommand.getLogo:
+                    return GetLogo((BTSGetLogo)request);
                 case BTSCommand.getIdFromCode:
                     return GetIdFromCode((BTSGetIdFromCode)request);
                 default:

@@ -1,0 +1,69 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using BELMEZA.Scan.LoadControl.PageModels;
+using BELMEZA.Scan.PageModels;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace BELMEZA.Scan.Tests
+{
+    public class DocumentTests
+    {
+        static string Opened(Harness harness, int nth) => Regex.Matches(harness.Shown, @"\[pdf viewer\] (\S+)")[nth].Groups[1].Value;
+
+        [Fact]
+        public void ATransportsDocumentIsDownloadedOpenedAndTakenFromTheCacheUntilItChanges()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness().Start();
+            Harness.UseServer(server);
+            var loadControl = harness.Open<TransportPageModel>("Load control");
+            loadControl.ScannerCode = "T-1001";
+            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1001");
+            var original = File.ReadAllBytes(server.Data.FilePath("files/T-1001-delivery-note.pdf"));
+
+            harness.Person("Delivery note T-1001\n");
+            loadControl.LoadDocuments.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("[pdf viewer]"));
+            Assert.Contains("  1. Delivery note T-1001\n  2. Loading list T-1001\n", harness.Shown.Replace("\r", ""));
+            Assert.Equal(original, File.ReadAllBytes(Opened(harness, 0)));
+
+            // The cached copy is used while the server's hash is unchanged.
+            var cached = Directory.GetFiles(FileSystem.CacheDirectory, "T-1001-delivery-note.pdf", SearchOption.AllDirectories).Single();
+            File.WriteAllText(cached, "cached copy");
+            harness.Person("1\n");
+            loadControl.LoadDocuments.Execute(null);
+            Harness.Until(() => Regex.Matches(harness.Shown, @"\[pdf viewer\]").Count == 2);
+            Assert.Equal("cached copy", File.ReadAllText(Opened(harness, 1)));
+
+            // A changed document on the server is fetched again.
+            server.Data.links.First().file = "files/T-1001-loading-list.pdf";
+            harness.Person("1\n");
+            loadControl.LoadDocuments.Execute(null);
+            Harness.Until(() => Regex.Matches(harness.Shown, @"\[pdf viewer\]").Count == 3);
+            Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/T-1001-loading-list.pdf")), File.ReadAllBytes(Opened(harness, 2)));
+
+            loadControl.ScannerCode = "T-1002";
+            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1002");
+            harness.Person("\n");
+            loadControl.LoadDocuments.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("There are no documents for WhTransport T-1002."));
+        }
+
+        [Fact]
+        public void TheProfileListBringsItsLogosIntoTheCache()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness("\n").Start();
+            Harness.UseServer(server);
+            var welcome = (WelcomePageModel)harness.Top;
+            welcome.SelectProfileCommand.Execute(null);
+            var logo = Path.Combine(FileSystem.CacheDirectory, "ScannerProfile_1", "logo.png");
+            Harness.Until(() => File.Exists(logo + ".hash"));
+            Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/profile-wh.png")), File.ReadAllBytes(logo));
+        }
+    }
+}
