@@ -2232,7 +2232,7 @@ namespace BELMEZA.Scan {
 		}
 
 		/// <summary>
-		/// Looks up a localized string similar to Packed in pick request.
+		/// Looks up a localized string similar to {0} {1} packed for the pick request.
 		/// </summary>
 		public static string QuantityPickRequestPacked {
 			get {
@@ -2241,7 +2241,7 @@ namespace BELMEZA.Scan {
 		}
 
 		/// <summary>
-		/// Looks up a localized string similar to In transport.
+		/// Looks up a localized string similar to {0} {1} to the transport.
 		/// </summary>
 		public static string QuantityTransport {
 			get {
@@ -2250,7 +2250,7 @@ namespace BELMEZA.Scan {
 		}
 
 		/// <summary>
-		/// Looks up a localized string similar to Packed in transport.
+		/// Looks up a localized string similar to {0} {1} packed for the transport.
 		/// </summary>
 		public static string QuantityTransportPacked {
 			get {

@@ -58,6 +58,18 @@ namespace BelmezaServer
                     return GetOrderInfo((BTSGetOrderInfo)request);
                 case BTSCommand.uploadGoodsIn:
                     return UploadGoodsIn((BTSGoodsIn)request);
+                case BTSCommand.getLeasePackageInfo:
+                    return GetLeasePackageInfo((BTSGetLeasePackageInfo)request);
+                case BTSCommand.getColliInfo:
+                    return GetColliInfo((BTSGetColliInfo)request);
+                case BTSCommand.getColliTypeInfo:
+                    return GetColliTypeInfo((BTSGetColliTypeInfo)request ?? new BTSGetColliTypeInfo());
+                case BTSCommand.getPackagingProductInfo:
+                    return GetPackagingProductInfo((BTSGetPackagingProductInfo)request ?? new BTSGetPackagingProductInfo());
+                case BTSCommand.printWhLabel:
+                    return PrintWhLabel((BTSPrint)request);
+                case BTSCommand.uploadPicking:
+                    return UploadPicking((BTSPicking)request);
                 case BTSCommand.getLinks:
                     return GetLinks((BTSGetLinks)request);
                 case BTSCommand.getLink:
