@@ -77,5 +77,27 @@ namespace BELMEZA.Scan.Tests
             Assert.Matches(@"^Version \d+\.\d+ \(build \d+\)$", about.VersionText);
             Assert.Matches("^Device ID: [0-9a-f]{16}$", about.DeviceID);
         }
+
+        [Fact]
+        public void TheResetCommandsClearTheirStoreAndDatabase()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness().Start();
+            Harness.UseServer(server);
+            var loadControl = harness.Open<TransportPageModel>("Load control");
+            loadControl.ScannerCode = "T-1001";
+            loadControl.EntryCodeReturnCommand.Execute(null);
+            var transports = FreshMvvm.FreshIOC.Container.Resolve<ITransportDb>();
+            Harness.Until(() => transports.GetAllTransports().Result.Count == 1);
+
+            var preferences = harness.Open<PreferencesPageModel>("Preferences");
+            harness.Person("y\n\n");
+            preferences.ResetLoadControlDbCommand.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("Restart the app"));
+            Assert.Empty(transports.GetAllTransports().Result);
+
+            preferences.ResetPreferencesCommand.Execute(null);
+            Assert.Null(Preferences.Get("WcfServerName", null, "BELMEZA.scan"));
+        }
     }
 }
