@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using BELMEZA.Scan.GoodsIn.PageModels;
 using BELMEZA.Scan.LoadControl.PageModels;
 using BELMEZA.Scan.PageModels;
 using Xamarin.Essentials;
@@ -64,6 +65,31 @@ namespace BELMEZA.Scan.Tests
             var logo = Path.Combine(FileSystem.CacheDirectory, "ScannerProfile_1", "logo.png");
             Harness.Until(() => File.Exists(logo + ".hash"));
             Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/profile-wh.png")), File.ReadAllBytes(logo));
+        }
+
+        [Fact]
+        public void AnUploadWithWarningsOffersItsReport()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness().Start();
+            Harness.UseServer(server);
+            var goodsIn = harness.Open<GoodsInPageModel>("Goods in");
+            Harness.Until(() => goodsIn.SelectedTransport != null && goodsIn.SelectedPurchaseDocument != null);
+            goodsIn.ScannerCode = "P-100";
+            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Until(() => goodsIn.SelectedProject.Code == "P-100");
+            goodsIn.StartBlackBoxPageCommand.Execute(null);
+            Harness.Until(() => harness.Top is CreateBlackBoxPageModel);
+            var create = (CreateBlackBoxPageModel)harness.Top;
+            create.BlackBoxPackageCode = "LP-4001";
+            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Until(() => goodsIn.CntChangesText == "1 changes");
+
+            harness.Person("y\n");
+            goodsIn.UploadCommand.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("[pdf viewer]"));
+            Assert.Contains("Uploaded with warnings", harness.Shown);
+            Assert.Contains("LP-4001: the package code is already in use", File.ReadAllText(Opened(harness, 0)));
         }
     }
 }

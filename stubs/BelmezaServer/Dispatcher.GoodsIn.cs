@@ -47,17 +47,22 @@ namespace BelmezaServer
 
         /// <summary>
         /// Creates the black-box packages of the upload; the reply maps each local package id to
-        /// its server package id and the id its photo is uploaded for.
+        /// its server package id and the id its photo is uploaded for. A package whose code is in
+        /// use already is not created and is listed in the upload report (failedFile).
         /// </summary>
         BTSGoodsInResult UploadGoodsIn(BTSGoodsIn request)
         {
             var transport = _data.transports.FirstOrDefault(t => t.transportId == request.transportId);
             var result = new BTSGoodsInResult { leasePackageTransIdList = new Dictionary<int, (int, int)>(), transportPicking = transport?.picking == true };
+            var failed = new List<string>();
             foreach (var change in request.changeBlackBoxPackages ?? new List<BTSGoodsIn.BTSChangeBlackBoxPackage>())
             {
                 var code = change.AutoCode || string.IsNullOrWhiteSpace(change.Code) ? null : change.Code.Trim();
                 if (code != null && _data.leasePackages.Any(lp => string.Equals(lp.code, code, StringComparison.OrdinalIgnoreCase)))
-                    return new BTSGoodsInResult { result = BTSResult.Error, msg = $"The package code {code} is already in use." };
+                {
+                    failed.Add($"{code}: the package code is already in use, the package was not created.");
+                    continue;
+                }
                 var id = _data.leasePackages.Select(lp => lp.leasePackageId).DefaultIfEmpty(4000).Max() + 1;
                 var transId = _data.blackBoxes.Select(bb => bb.transId).DefaultIfEmpty(9000).Max() + 1;
                 _data.leasePackages.Add(new BTSLeasePackage
@@ -75,6 +80,8 @@ namespace BelmezaServer
                     (transport.transportItems ??= new List<BTSTransportItem>()).Add(new BTSTransportItem { code = code ?? $"BB-{id}", name = change.LeasePackageName, leasePackageId = id, isBlackBox = true });
                 result.leasePackageTransIdList[change.LeasePackageId] = (id, transId);
             }
+            if (failed.Count > 0)
+                result.failedFile = Report.Store(_data, "Goods-in upload", failed);
             return result;
         }
     }

@@ -122,10 +122,12 @@ namespace BelmezaServer
 
         /// <summary>
         /// Applies the change log in its order: new colli and packages get server ids and codes,
-        /// packages are assigned, material counts move between transports and packages.
+        /// packages are assigned, material counts move between transports and packages. A move of
+        /// more than is left is cut to what is left and listed in the upload report (failedFile).
         /// </summary>
         BTSPickingResult UploadPicking(BTSPicking request)
         {
+            var warnings = new List<string>();
             var colloIds = new Dictionary<int, int>();
             var packageIds = new Dictionary<int, int>();
             int Collo(int id) => colloIds.TryGetValue(id, out var serverId) ? serverId : id;
@@ -185,7 +187,7 @@ namespace BelmezaServer
                         break;
                     case BTSChangeLog.BTSChangeT.Pack:
                         foreach (var change in (request.changeMaterials ?? new List<BTSPicking.BTSChangeMaterial>()).Where(c => c.ChangeLogId == log.Id))
-                            MoveMaterial(change, Package);
+                            MoveMaterial(change, Package, warnings);
                         break;
                 }
             }
@@ -202,6 +204,7 @@ namespace BelmezaServer
                 colliTransIdList = colloIds, leasePackageTransIdList = packageIds, transportNotPicking = notPicking,
                 NewColloId = newCollo?.colliId ?? 0, NewColloCode = newCollo?.code,
                 NewLeasePackageId = newPackage?.leasePackageId ?? 0, NewLeasePackageCode = newPackage?.code,
+                failedFile = warnings.Count > 0 ? Report.Store(_data, "Picking upload", warnings) : null,
             };
         }
 
@@ -217,11 +220,19 @@ namespace BelmezaServer
         }
 
         /// <summary>Moves Cnt of a material from its source parent to the target parent.</summary>
-        void MoveMaterial(BTSPicking.BTSChangeMaterial change, Func<int, int> package)
+        void MoveMaterial(BTSPicking.BTSChangeMaterial change, Func<int, int> package, List<string> warnings)
         {
             var source = MaterialOf(change.SourceParent, package);
-            var from = source.FirstOrDefault(m => m.Id == change.SourceId) ?? throw new InvalidOperationException($"Unknown material {change.SourceId}");
-            from.cnt -= change.Cnt;
+            var from = source.FirstOrDefault(m => m.Id == change.SourceId);
+            if (from == null)
+            {
+                warnings.Add($"Material {change.SourceId} is no longer there; {change.Cnt} were not moved.");
+                return;
+            }
+            var cnt = Math.Min(change.Cnt, from.cnt);
+            if (cnt < change.Cnt)
+                warnings.Add($"{from.productCode} {from.productName}: only {cnt} of {change.Cnt} {from.unitName} were left to move.");
+            from.cnt -= cnt;
             if (from.cnt <= 0)
                 source.Remove(from);
             var target = MaterialOf(change.TargetParent, package);
@@ -238,7 +249,7 @@ namespace BelmezaServer
                 };
                 target.Add(to);
             }
-            to.cnt += change.Cnt;
+            to.cnt += cnt;
         }
     }
 }

@@ -108,6 +108,9 @@ namespace BelmezaServer
         [JsonIgnore] public string BaseDir;
         [JsonIgnore] public string UploadDir;
 
+        /// <summary>Upload reports (PDF) by the path handed out as failedFile.</summary>
+        [JsonIgnore] public readonly Dictionary<string, byte[]> reports = new Dictionary<string, byte[]>();
+
         /// <summary>Every command and upload works on the data under this lock.</summary>
         [JsonIgnore] public readonly object Lock = new object();
 

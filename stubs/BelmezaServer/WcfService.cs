@@ -134,14 +134,22 @@ namespace BelmezaServer
             return user;
         }
 
-        /// <summary>Opens a shipped document by the path getLink handed out; 0 when there is none.</summary>
+        /// <summary>Opens a shipped document or an upload report by the path handed out; 0 when there is none.</summary>
         int OpenFile(string path)
         {
-            var link = _data.links.FirstOrDefault(l => l.file == path);
-            if (link == null || !File.Exists(_data.FilePath(link.file)))
-                return 0;
+            Stream content;
+            lock (_data.Lock)
+            {
+                var link = _data.links.FirstOrDefault(l => l.file == path);
+                if (link != null && File.Exists(_data.FilePath(link.file)))
+                    content = File.OpenRead(_data.FilePath(link.file));
+                else if (path != null && _data.reports.TryGetValue(path, out var report))
+                    content = new MemoryStream(report);
+                else
+                    return 0;
+            }
             var handle = Interlocked.Increment(ref _lastHandle);
-            _downloads[handle] = File.OpenRead(_data.FilePath(link.file));
+            _downloads[handle] = content;
             return handle;
         }
 
