@@ -22,7 +22,7 @@ namespace BELMEZA.Scan.Tests
             var loadControl = harness.Open<TransportPageModel>("Load control");
             loadControl.ScannerCode = "T-1001";
             loadControl.EntryCodeReturnCommand.Execute(null);
-            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1001");
+            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             var original = File.ReadAllBytes(server.Data.FilePath("files/T-1001-delivery-note.pdf"));
 
             harness.Person("Delivery note T-1001\n");
@@ -48,7 +48,7 @@ namespace BELMEZA.Scan.Tests
 
             loadControl.ScannerCode = "T-1002";
             loadControl.EntryCodeReturnCommand.Execute(null);
-            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1002");
+            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1002");
             harness.Person("\n");
             loadControl.LoadDocuments.Execute(null);
             Harness.Until(() => harness.Shown.Contains("There are no documents for WhTransport T-1002."));
@@ -77,7 +77,7 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => goodsIn.SelectedTransport != null && goodsIn.SelectedPurchaseDocument != null);
             goodsIn.ScannerCode = "P-100";
             goodsIn.EntryCodeReturnCommand.Execute(null);
-            Harness.Until(() => goodsIn.SelectedProject.Code == "P-100");
+            Harness.Until(() => goodsIn.SelectedProject?.Code == "P-100");
             goodsIn.StartBlackBoxPageCommand.Execute(null);
             Harness.Until(() => harness.Top is CreateBlackBoxPageModel);
             var create = (CreateBlackBoxPageModel)harness.Top;

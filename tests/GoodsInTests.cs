@@ -35,16 +35,16 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => harness.Top is ProjectSelectGoodsInPageModel selectProject && selectProject.Projects.Count == 2);
             var projects = (ProjectSelectGoodsInPageModel)harness.Top;
             Harness.Tap(Harness.Find<ListView>(projects, "LstProjectSelect"), projects.Projects.Single(p => p.Code == "P-100"));
-            Harness.Until(() => goodsIn.SelectedProject.Code == "P-100");
+            Harness.Until(() => goodsIn.SelectedProject?.Code == "P-100");
 
             goodsIn.SelectPurchaseDocumentCommand.Execute(null);
             Harness.Until(() => harness.Top is PurchaseDocumentSelectPageModel selectDocument && selectDocument.PurchaseDocuments.Count == 2);
             var documents = (PurchaseDocumentSelectPageModel)harness.Top;
             Harness.Tap(Harness.Find<ListView>(documents, "LstPurchaseDocumentSelect"), documents.PurchaseDocuments.Single(d => d.Code == "PO-501"));
-            Harness.Until(() => goodsIn.SelectedPurchaseDocument.Code == "PO-501");
+            Harness.Until(() => goodsIn.SelectedPurchaseDocument?.Code == "PO-501");
 
-            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport.Code == "T-1002");
-            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument.Code == "PO-500");
+            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport?.Code == "T-1002");
+            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument?.Code == "PO-500");
 
             goodsIn.ScannerCode = "XX-1";
             goodsIn.EntryCodeReturnCommand.Execute(null);
@@ -63,9 +63,9 @@ namespace BELMEZA.Scan.Tests
             using var server = Harness.StartServer();
             using var harness = new Harness(photo + "\n").Start();
             var goodsIn = OpenGoodsIn(harness, server);
-            Enter(goodsIn, "P-100", () => goodsIn.SelectedProject.Code == "P-100");
-            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport.Code == "T-1002");
-            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument.Code == "PO-500");
+            Enter(goodsIn, "P-100", () => goodsIn.SelectedProject?.Code == "P-100");
+            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport?.Code == "T-1002");
+            Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument?.Code == "PO-500");
 
             goodsIn.StartBlackBoxPageCommand.Execute(null);
             Harness.Until(() => harness.Top is CreateBlackBoxPageModel);

@@ -16,7 +16,7 @@ namespace BELMEZA.Scan.Tests
 
             loadControl.ScannerCode = "T-1001";
             loadControl.EntryCodeReturnCommand.Execute(null);
-            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1001");
+            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             Assert.Equal(3, loadControl.SelectedTransport.TransportItems.Count);
 
             loadControl.EditTransportCommand.Execute(null);
@@ -34,7 +34,7 @@ namespace BELMEZA.Scan.Tests
             var stored = server.Data.transports.Single(t => t.transportCode == "T-1001").transportItems;
             Harness.Until(() => stored.Count(ti => ti.isLoaded) == 2);
             Assert.False(stored.Single(ti => ti.code == "C-3002").isLoaded);
-            Harness.Until(() => !loadControl.SelectedTransport.ItemsModified);
+            Harness.Until(() => loadControl.SelectedTransport?.ItemsModified == false);
         }
 
         [Fact]
@@ -52,7 +52,7 @@ namespace BELMEZA.Scan.Tests
             harness.Person("n\n");
             loadControl.ScannerCode = "T-1001";
             loadControl.EntryCodeReturnCommand.Execute(null);
-            Harness.Until(() => loadControl.SelectedTransport.Code == "T-1001");
+            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             loadControl.SelectedTransport.TransportItems.First().setIsLoaded(true);
             loadControl.UnloadTransport.Execute(null);
             Harness.Until(() => harness.Shown.Contains("Unload transport T-1001?"));

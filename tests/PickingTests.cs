@@ -19,15 +19,15 @@ namespace BELMEZA.Scan.Tests
         {
             var pick = harness.Open<PickPageModel>("Picking");
             Harness.Until(() => pick.SelectedProject != null && pick.SelectedPickRequest != null);
-            Enter(pick, "P-100", () => pick.SelectedProject.Code == "P-100");
+            Enter(pick, "P-100", () => pick.SelectedProject?.Code == "P-100");
 
             pick.SelectPickRequestCommand.Execute(null);
             Harness.Until(() => harness.Top is TransportSelectPageModel select && select.Transports.Any(t => t.Code == "PR-1003"));
             var requests = (TransportSelectPageModel)harness.Top;
             Harness.Tap(Harness.Find<ListView>(requests, "LstTransportSelect"), requests.Transports.Single(t => t.Code == "PR-1003"));
-            Harness.Until(() => pick.SelectedPickRequest.Code == "PR-1003");
+            Harness.Until(() => pick.SelectedPickRequest?.Code == "PR-1003");
 
-            Enter(pick, "T-1001", () => pick.SelectedTransport.Code == "T-1001");
+            Enter(pick, "T-1001", () => pick.SelectedTransport?.Code == "T-1001");
             return pick;
         }
 
@@ -38,7 +38,7 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness().Start();
             Harness.UseServer(server);
             var pick = ChooseSelection(harness);
-            Assert.Equal(2, pick.SelectedPickRequest.CntMaterial);
+            Assert.Equal(2, pick.SelectedPickRequest?.CntMaterial);
 
             harness.Person("\n");
             pick.ScannerCode = "XX-1";
@@ -62,7 +62,7 @@ namespace BELMEZA.Scan.Tests
             newCollo.CurrentColloType = newCollo.ColloTypes.Single(ct => ct.ColloTypeCode == "CT-BOX");
             newCollo.NewColloCode = "C-NEW";
             newCollo.CreateColloCommand.Execute(null);
-            Harness.Until(() => pick.SelectedCollo.Code == "C-NEW");
+            Harness.Until(() => pick.SelectedCollo?.Code == "C-NEW");
 
             pick.SelectLeasePackageCommand.Execute(null);
             Harness.Until(() => harness.Top is LeasePackageSelectPageModel);
@@ -72,8 +72,8 @@ namespace BELMEZA.Scan.Tests
             newPackage.CurrentPackagingProduct = newPackage.PackagingProducts.Single(pp => pp.ProductCode == "PAL-EU");
             newPackage.NewLeasePackageCode = "LP-NEW";
             newPackage.CreateLeasePackageCommand.Execute(null);
-            Harness.Until(() => pick.SelectedLeasePackage.Code == "LP-NEW");
-            Assert.True(pick.SelectedLeasePackage.Id < 0);
+            Harness.Until(() => pick.SelectedLeasePackage?.Code == "LP-NEW");
+            Assert.True(pick.SelectedLeasePackage?.Id < 0);
 
             pick.EditPickRequestCommand.Execute(null);
             Harness.Until(() => harness.Top is PickRequestPageModel pickRequest && pickRequest.TransportProducts.Count == 2);
@@ -87,10 +87,10 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => material.CurrentMaterial.Cnt == 0 && pick.CntChangesText == "3 changes");
 
             pick.UploadCommand.Execute(null);
-            Harness.Until(() => pick.CntChangesText == "0 changes" && pick.SelectedLeasePackage.Id > 0);
+            Harness.Until(() => pick.CntChangesText == "0 changes" && pick.SelectedLeasePackage?.Id > 0);
             var package = server.Data.leasePackages.Single(lp => lp.code == "LP-NEW");
             var collo = server.Data.colli.Single(c => c.code == "C-NEW");
-            Assert.Equal(package.leasePackageId, pick.SelectedLeasePackage.Id);
+            Assert.Equal(package.leasePackageId, pick.SelectedLeasePackage?.Id);
             Assert.Equal(collo.colliId, package.colliId);
             Assert.Equal(12, package.material.Single(m => m.productCode == "D-900").cnt);
             Assert.DoesNotContain(server.Data.transports.Single(t => t.transportCode == "PR-1003").material, m => m.productCode == "D-900");
