@@ -95,5 +95,36 @@ namespace BELMEZA.Scan.Tests
             Assert.Equal(12, package.material.Single(m => m.productCode == "D-900").cnt);
             Assert.DoesNotContain(server.Data.transports.Single(t => t.transportCode == "PR-1003").material, m => m.productCode == "D-900");
         }
+
+        [Fact]
+        public void APackageIsMovedAnotherUnpackedAndDismissingTheChangesAsksFirst()
+        {
+            using var server = Harness.StartServer();
+            using var harness = new Harness().Start();
+            Harness.UseServer(server);
+            var pick = ChooseSelection(harness);
+            pick.EditPickRequestCommand.Execute(null);
+            Harness.Until(() => harness.Top is PickRequestPageModel pickRequest && pickRequest.LeasePackages.Count == 2 && pickRequest.TransportProducts.Count == 2);
+            var pickRequest = (PickRequestPageModel)harness.Top;
+
+            harness.Person("Assign to transport\n");
+            pickRequest.LeasePackageTappedCommand.Execute(pickRequest.LeasePackages.Single(lp => lp.Code == "LP-4002"));
+            Harness.Until(() => pick.CntChangesText == "1 changes");
+            var cache = FreshMvvm.FreshIOC.Container.Resolve<Picking.IPickingDb>().conn;
+            Assert.Equal(1001, cache.Table<Picking.Models.LeasePackage>().FirstAsync(lp => lp.Code == "LP-4002").Result.TransportId);
+            Assert.DoesNotContain(pickRequest.LeasePackages, lp => lp.Code == "LP-4002");
+
+            harness.Person("Unpack\n");
+            pickRequest.LeasePackageTappedCommand.Execute(pickRequest.LeasePackages.Single(lp => lp.Code == "LP-4003"));
+            Harness.Until(() => pickRequest.TransportProducts.Single(tp => tp.ProductCode == "H-120").Cnt == 34);
+
+            harness.Person("n\n");
+            pick.RemoveAllCommand.Execute(null);
+            Harness.Until(() => harness.Shown.Contains("Dismiss 2 pending changes?"));
+            Assert.Equal("2 changes", pick.CntChangesText);
+            harness.Person("y\n");
+            pick.RemoveAllCommand.Execute(null);
+            Harness.Until(() => pick.CntChangesText == "0 changes");
+        }
     }
 }
