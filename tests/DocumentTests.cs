@@ -21,12 +21,12 @@ namespace BELMEZA.Scan.Tests
             Harness.UseServer(server);
             var loadControl = harness.Open<TransportPageModel>("Load control");
             loadControl.ScannerCode = "T-1001";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             var original = File.ReadAllBytes(server.Data.FilePath("files/T-1001-delivery-note.pdf"));
 
             harness.Person("Delivery note T-1001\n");
-            loadControl.LoadDocuments.Execute(null);
+            Harness.Ui(() => loadControl.LoadDocuments.Execute(null));
             Harness.Until(() => harness.Shown.Contains("[pdf viewer]"));
             Assert.Contains("  1. Delivery note T-1001\n  2. Loading list T-1001\n", harness.Shown.Replace("\r", ""));
             Assert.Equal(original, File.ReadAllBytes(Opened(harness, 0)));
@@ -35,22 +35,22 @@ namespace BELMEZA.Scan.Tests
             var cached = Directory.GetFiles(FileSystem.CacheDirectory, "T-1001-delivery-note.pdf", SearchOption.AllDirectories).Single();
             File.WriteAllText(cached, "cached copy");
             harness.Person("1\n");
-            loadControl.LoadDocuments.Execute(null);
+            Harness.Ui(() => loadControl.LoadDocuments.Execute(null));
             Harness.Until(() => Regex.Matches(harness.Shown, @"\[pdf viewer\]").Count == 2);
             Assert.Equal("cached copy", File.ReadAllText(Opened(harness, 1)));
 
             // A changed document on the server is fetched again.
             server.Data.links.First().file = "files/T-1001-loading-list.pdf";
             harness.Person("1\n");
-            loadControl.LoadDocuments.Execute(null);
+            Harness.Ui(() => loadControl.LoadDocuments.Execute(null));
             Harness.Until(() => Regex.Matches(harness.Shown, @"\[pdf viewer\]").Count == 3);
             Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/T-1001-loading-list.pdf")), File.ReadAllBytes(Opened(harness, 2)));
 
             loadControl.ScannerCode = "T-1002";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1002");
             harness.Person("\n");
-            loadControl.LoadDocuments.Execute(null);
+            Harness.Ui(() => loadControl.LoadDocuments.Execute(null));
             Harness.Until(() => harness.Shown.Contains("There are no documents for WhTransport T-1002."));
         }
 
@@ -61,7 +61,7 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness("\n").Start();
             Harness.UseServer(server);
             var welcome = (WelcomePageModel)harness.Top;
-            welcome.SelectProfileCommand.Execute(null);
+            Harness.Ui(() => welcome.SelectProfileCommand.Execute(null));
             var logo = Path.Combine(FileSystem.CacheDirectory, "ScannerProfile_1", "logo.png");
             Harness.Until(() => File.Exists(logo + ".hash"));
             Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/profile-wh.png")), File.ReadAllBytes(logo));
@@ -76,17 +76,17 @@ namespace BELMEZA.Scan.Tests
             var goodsIn = harness.Open<GoodsInPageModel>("Goods in");
             Harness.Until(() => goodsIn.SelectedTransport != null && goodsIn.SelectedPurchaseDocument != null);
             goodsIn.ScannerCode = "P-100";
-            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => goodsIn.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => goodsIn.SelectedProject?.Code == "P-100");
-            goodsIn.StartBlackBoxPageCommand.Execute(null);
+            Harness.Ui(() => goodsIn.StartBlackBoxPageCommand.Execute(null));
             Harness.Until(() => harness.Top is CreateBlackBoxPageModel);
             var create = (CreateBlackBoxPageModel)harness.Top;
             create.BlackBoxPackageCode = "LP-4001";
-            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => goodsIn.CntChangesText == "1 changes");
 
             harness.Person("y\n");
-            goodsIn.UploadCommand.Execute(null);
+            Harness.Ui(() => goodsIn.UploadCommand.Execute(null));
             Harness.Until(() => harness.Shown.Contains("[pdf viewer]"));
             Assert.Contains("Uploaded with warnings", harness.Shown);
             Assert.Contains("LP-4001: the package code is already in use", File.ReadAllText(Opened(harness, 0)));

@@ -18,9 +18,9 @@ namespace BELMEZA.Scan.Tests
             System.Environment.SetEnvironmentVariable("BELMEZA_BT_DEVICES", $"BELMEZA-PC07|1a2b3c4d5e6f|{server.BtEndpoint}");
             var preferences = harness.Open<PreferencesPageModel>("Preferences");
 
-            preferences.BT_SelectDevice.Execute(null);
+            Harness.Ui(() => preferences.BT_SelectDevice.Execute(null));
             Harness.Until(() => preferences.BtDeviceName == "BELMEZA-PC07");
-            preferences.BT_TestDevice.Execute(null);
+            Harness.Ui(() => preferences.BT_TestDevice.Execute(null));
             Harness.Until(() => Preferences.Get("BtDeviceAddress", "0", "BELMEZA.scan") == "1a2b3c4d5e6f");
             Assert.Contains("Program: BELMEZA Factory\nVersion: 5.4.0\nMachine: BELMEZA-PC07\nUser: werk\nInterface: 3.00", harness.Shown.Replace("\r", ""));
         }
@@ -34,12 +34,12 @@ namespace BELMEZA.Scan.Tests
             var qualityControl = harness.Open<QualityControlPageModel>("Quality control");
 
             qualityControl.ItemBarcode = "FC-01";
-            qualityControl.CodeEnteredManual.Execute(null);
+            Harness.Ui(() => qualityControl.CodeEnteredManual.Execute(null));
             Harness.Until(() => harness.Top is FacContainerPageModel);
             var container = (FacContainerPageModel)harness.Top;
             Assert.Equal("FC-01", container.ContainerName);
 
-            container.ContainerToPackageCommand.Execute(null);
+            Harness.Ui(() => container.ContainerToPackageCommand.Execute(null));
             Harness.Until(() => harness.Top is FacPackagePageModel);
             var package = (FacPackagePageModel)harness.Top;
             Assert.Equal("FC-01-P02", package.PackageName);
@@ -53,9 +53,9 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => harness.Shown.Contains("SN-2001 belongs to project P-200"));
             Assert.Equal(new[] { "SN-1001", "SN-1003" }, server.Data.factory.products.Where(p => p.facPackageName == "FC-01-P02").Select(p => p.facProductName));
 
-            package.ClosePackageCommand.Execute(null);
+            Harness.Ui(() => package.ClosePackageCommand.Execute(null));
             Harness.Until(() => server.Data.factory.packages.Single(p => p.facPackageName == "FC-01-P02").closed);
-            package.PrintPackageLabelCommand.Execute(null);
+            Harness.Ui(() => package.PrintPackageLabelCommand.Execute(null));
             Harness.Until(() => server.Data.factory.printed.Contains("FC-01-P02"));
         }
 
@@ -72,21 +72,21 @@ namespace BELMEZA.Scan.Tests
             Harness.PairPc(server);
             var qualityControl = harness.Open<QualityControlPageModel>("Quality control");
             qualityControl.ItemBarcode = "SN-1002";
-            qualityControl.CodeEnteredManual.Execute(null);
+            Harness.Ui(() => qualityControl.CodeEnteredManual.Execute(null));
             Harness.Until(() => harness.Top is FacProductPageModel);
             var product = (FacProductPageModel)harness.Top;
             Assert.Equal("SN-1002", product.FacProductName);
 
-            product.SetStatusStoredCommand.Execute(null);
+            Harness.Ui(() => product.SetStatusStoredCommand.Execute(null));
             var stored = server.Data.factory.products.Single(p => p.facProductName == "SN-1002");
             Harness.Until(() => stored.status == FacProductStatusT.Stored);
 
             product.FacProductDescription = "Scratch on the left side";
-            product.TxtDescriptionCompleted.Execute(null);
+            Harness.Ui(() => product.TxtDescriptionCompleted.Execute(null));
             Harness.Until(() => stored.facProductDescription == "Scratch on the left side");
 
             harness.Person(photo + "\n");
-            product.TakePhotoCommand.Execute(null);
+            Harness.Ui(() => product.TakePhotoCommand.Execute(null));
             Harness.Until(() => server.Data.uploads.Count == 1);
             Assert.Equal(content, File.ReadAllBytes(server.Data.uploads.Single().path));
         }

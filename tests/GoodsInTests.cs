@@ -20,7 +20,7 @@ namespace BELMEZA.Scan.Tests
         static void Enter(GoodsInPageModel goodsIn, string code, System.Func<bool> selected)
         {
             goodsIn.ScannerCode = code;
-            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => goodsIn.EntryCodeReturnCommand.Execute(null));
             Harness.Until(selected);
         }
 
@@ -31,13 +31,13 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness("All suppliers\n\n").Start();
             var goodsIn = OpenGoodsIn(harness, server);
 
-            goodsIn.SelectProjectCommand.Execute(null);
+            Harness.Ui(() => goodsIn.SelectProjectCommand.Execute(null));
             Harness.Until(() => harness.Top is ProjectSelectGoodsInPageModel selectProject && selectProject.Projects.Count == 2);
             var projects = (ProjectSelectGoodsInPageModel)harness.Top;
             Harness.Tap(Harness.Find<ListView>(projects, "LstProjectSelect"), projects.Projects.Single(p => p.Code == "P-100"));
             Harness.Until(() => goodsIn.SelectedProject?.Code == "P-100");
 
-            goodsIn.SelectPurchaseDocumentCommand.Execute(null);
+            Harness.Ui(() => goodsIn.SelectPurchaseDocumentCommand.Execute(null));
             Harness.Until(() => harness.Top is PurchaseDocumentSelectPageModel selectDocument && selectDocument.PurchaseDocuments.Count == 2);
             var documents = (PurchaseDocumentSelectPageModel)harness.Top;
             Harness.Tap(Harness.Find<ListView>(documents, "LstPurchaseDocumentSelect"), documents.PurchaseDocuments.Single(d => d.Code == "PO-501"));
@@ -47,7 +47,7 @@ namespace BELMEZA.Scan.Tests
             Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument?.Code == "PO-500");
 
             goodsIn.ScannerCode = "XX-1";
-            goodsIn.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => goodsIn.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => harness.Shown.Contains("[alert] Warning: Unknown code."));
         }
 
@@ -67,20 +67,20 @@ namespace BELMEZA.Scan.Tests
             Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport?.Code == "T-1002");
             Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument?.Code == "PO-500");
 
-            goodsIn.StartBlackBoxPageCommand.Execute(null);
+            Harness.Ui(() => goodsIn.StartBlackBoxPageCommand.Execute(null));
             Harness.Until(() => harness.Top is CreateBlackBoxPageModel);
             var create = (CreateBlackBoxPageModel)harness.Top;
             create.BlackBoxPackageCode = "BB-A";
             create.BlackBoxPackage.LeasePackageName = "Doors, damaged crate";
-            create.TakeFotoCommand.Execute(null);
+            Harness.Ui(() => create.TakeFotoCommand.Execute(null));
             Harness.Until(() => create.BlackBoxPackage.LogoPath != null);
-            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => create.BlackBoxPackage.Code == null);
             create.BlackBoxPackageCode = "BB-B";
-            create.CreateBlackBoxCommand.Execute(null);
+            Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => goodsIn.CntChangesText == "2 changes");
 
-            goodsIn.UploadCommand.Execute(null);
+            Harness.Ui(() => goodsIn.UploadCommand.Execute(null));
             Harness.Until(() => goodsIn.CntChangesText == "0 changes");
             var booked = server.Data.blackBoxes.Select(bb => bb.code).ToList();
             Assert.Equal(new[] { "BB-A", "BB-B" }, booked);

@@ -15,22 +15,22 @@ namespace BELMEZA.Scan.Tests
             var loadControl = harness.Open<TransportPageModel>("Load control");
 
             loadControl.ScannerCode = "T-1001";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             Assert.Equal(3, loadControl.SelectedTransport.TransportItems.Count);
 
-            loadControl.EditTransportCommand.Execute(null);
+            Harness.Ui(() => loadControl.EditTransportCommand.Execute(null));
             Harness.Until(() => harness.Top is TransportItemsPageModel);
             var items = (TransportItemsPageModel)harness.Top;
             foreach (var code in new[] { "C-3001", "LP-4001" })
             {
                 items.ScannerCode = code;
-                items.EntryCodeReturnCommand.Execute(null);
+                Harness.Ui(() => items.EntryCodeReturnCommand.Execute(null));
             }
             Harness.Until(() => items.TransportItems.Count(ti => ti.IsLoaded) == 2);
             Assert.Equal("C: 1/2   P: 1/1", items.ItemsInTransportText);
 
-            loadControl.TransportSave.Execute(null);
+            Harness.Ui(() => loadControl.TransportSave.Execute(null));
             var stored = server.Data.transports.Single(t => t.transportCode == "T-1001").transportItems;
             Harness.Until(() => stored.Count(ti => ti.isLoaded) == 2);
             Assert.False(stored.Single(ti => ti.code == "C-3002").isLoaded);
@@ -46,15 +46,15 @@ namespace BELMEZA.Scan.Tests
             var loadControl = harness.Open<TransportPageModel>("Load control");
 
             loadControl.ScannerCode = "T-9999";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => harness.Shown.Contains("[alert] Invalid transport"));
 
             harness.Person("n\n");
             loadControl.ScannerCode = "T-1001";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
             loadControl.SelectedTransport.TransportItems.First().setIsLoaded(true);
-            loadControl.UnloadTransport.Execute(null);
+            Harness.Ui(() => loadControl.UnloadTransport.Execute(null));
             Harness.Until(() => harness.Shown.Contains("Unload transport T-1001?"));
             Assert.True(loadControl.SelectedTransport.TransportItems.First().IsLoaded);
         }

@@ -21,7 +21,7 @@ namespace BELMEZA.Scan.Tests
             Assert.DoesNotContain(qualityControl.CurrentPage.ToolbarItems, item => item.Text == "Scan");
 
             harness.Person("SN-1002\n");
-            scanner.Read();
+            Harness.Ui(() => scanner.Read());
             Harness.Until(() => harness.Top is FacProductPageModel product && product.FacProductName == "SN-1002");
             Assert.Equal("SN-1002", qualityControl.ItemBarcode);
         }

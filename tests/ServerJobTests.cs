@@ -21,14 +21,14 @@ namespace BELMEZA.Scan.Tests
             preferences.WcfUserName = "lager";
             preferences.WcfPassword = "lager1";
 
-            preferences.Wcf_TestConnection.Execute(null);
-            Harness.Until(() => Preferences.Get("WcfServerName", null, "BELMEZA.scan") == server.ServerName);
+            Harness.Ui(() => preferences.Wcf_TestConnection.Execute(null));
+            Harness.Until(() => Preferences.Get("WcfPassword", null, "BELMEZA.scan") == "lager1");
+            Assert.Equal(server.ServerName, Preferences.Get("WcfServerName", null, "BELMEZA.scan"));
             Assert.Contains("Program: DwConnect\nVersion: 8.2.1\nMachine: BELMEZA-SRV01\nUser: lager", harness.Shown.Replace("\r", ""));
-            Assert.Equal("lager1", Preferences.Get("WcfPassword", null, "BELMEZA.scan"));
             Assert.False(Preferences.Get("WcfUseHttps", true, "BELMEZA.scan"));
 
             preferences.WcfPassword = "wrong";
-            preferences.Wcf_TestConnection.Execute(null);
+            Harness.Ui(() => preferences.Wcf_TestConnection.Execute(null));
             Harness.Until(() => harness.Shown.Contains("wrong user name or password"));
         }
 
@@ -44,7 +44,7 @@ namespace BELMEZA.Scan.Tests
             var logon = (LogonPageModel)PopupNavigation.Instance.PopupStack[0].BindingContext;
             logon.WcfUserName = "lager";
             logon.WcfPassword = "lager1";
-            logon.OKCommand.Execute(null);
+            Harness.Ui(() => logon.OKCommand.Execute(null));
 
             Harness.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Assert.True(await logon.PopupClosedTask);
@@ -58,7 +58,7 @@ namespace BELMEZA.Scan.Tests
             Harness.UseServer(server);
             var welcome = (WelcomePageModel)harness.Top;
 
-            welcome.SelectProfileCommand.Execute(null);
+            Harness.Ui(() => welcome.SelectProfileCommand.Execute(null));
             Harness.Until(() => Preferences.Get("ScanProfileId", 0, "BELMEZA.scan") == 1);
             Assert.Contains("  1. Warehouse\n  2. Quality control\n", harness.Shown.Replace("\r", ""));
             Assert.Equal(7, Preferences.Get("ActiveFeatures", 0, "BELMEZA.scan"));
@@ -86,17 +86,17 @@ namespace BELMEZA.Scan.Tests
             Harness.UseServer(server);
             var loadControl = harness.Open<TransportPageModel>("Load control");
             loadControl.ScannerCode = "T-1001";
-            loadControl.EntryCodeReturnCommand.Execute(null);
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
             var transports = FreshMvvm.FreshIOC.Container.Resolve<ITransportDb>();
             Harness.Until(() => transports.GetAllTransports().Result.Count == 1);
 
             var preferences = harness.Open<PreferencesPageModel>("Preferences");
             harness.Person("y\n\n");
-            preferences.ResetLoadControlDbCommand.Execute(null);
+            Harness.Ui(() => preferences.ResetLoadControlDbCommand.Execute(null));
             Harness.Until(() => harness.Shown.Contains("Restart the app"));
             Assert.Empty(transports.GetAllTransports().Result);
 
-            preferences.ResetPreferencesCommand.Execute(null);
+            Harness.Ui(() => preferences.ResetPreferencesCommand.Execute(null));
             Assert.Null(Preferences.Get("WcfServerName", null, "BELMEZA.scan"));
         }
     }

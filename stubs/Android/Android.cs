@@ -26,7 +26,93 @@ namespace Android.Content.PM
 
 namespace Android.OS
 {
+    using System.Collections.Concurrent;
+    using System.Threading;
+
     public class Bundle : Dictionary<string, object> { }
+
+    /// <summary>
+    /// The app's main (UI) thread: one thread that runs what is posted to it in order. Its
+    /// SynchronizationContext brings awaits in UI code back to it.
+    /// </summary>
+    public sealed class Looper
+    {
+        readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+        readonly Thread _thread;
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        Looper()
+        {
+            _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+            _thread.Start();
+        }
+
+        public Thread Thread => _thread;
+        public bool IsCurrentThread => Thread.CurrentThread == _thread;
+
+        internal void Post(Action action) => _queue.Add(action);
+
+        void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
+            foreach (var action in _queue.GetConsumingEnumerable())
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(ex);
+                }
+            }
+        }
+
+        /// <summary>Runs the action on this looper's thread and waits for it.</summary>
+        internal void Send(Action action)
+        {
+            if (IsCurrentThread)
+            {
+                action();
+                return;
+            }
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(() =>
+                {
+                    try { action(); }
+                    catch (Exception ex) { error = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        sealed class LooperSynchronizationContext : SynchronizationContext
+        {
+            readonly Looper _looper;
+            public LooperSynchronizationContext(Looper looper) { _looper = looper; }
+            public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+            public override void Send(SendOrPostCallback d, object state) => _looper.Send(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
+
+    public class Handler
+    {
+        readonly Looper _looper;
+        public Handler(Looper looper) { _looper = looper; }
+
+        public bool Post(Action action)
+        {
+            _looper.Post(action);
+            return true;
+        }
+    }
 }
 
 namespace Android.Net
@@ -133,14 +219,14 @@ namespace Android.Content
                 _receivers.RemoveAll(r => r.receiver == receiver);
         }
 
-        /// <summary>Delivers the intent in-process to each receiver whose filter names its action.</summary>
+        /// <summary>Delivers the intent in-process, on the main thread, to each receiver whose filter names its action.</summary>
         public void SendBroadcast(Intent intent)
         {
             List<BroadcastReceiver> targets;
             lock (_receivers)
                 targets = _receivers.FindAll(r => r.filter.HasAction(intent.Action)).ConvertAll(r => r.receiver);
             foreach (var receiver in targets)
-                receiver.OnReceive(this, intent);
+                new OS.Handler(OS.Looper.MainLooper).Post(() => receiver.OnReceive(this, intent));
             DataWedge.Receive(this, intent);
         }
     }
@@ -231,12 +317,15 @@ namespace Android.App
         internal void PerformPause() => OnPause();
     }
 
-    /// <summary>How the host drives an activity's lifecycle (as Android's Instrumentation does).</summary>
+    /// <summary>How the host drives an activity's lifecycle (as Android's Instrumentation does), on the main thread.</summary>
     public class Instrumentation
     {
-        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
-        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
-        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => RunOnMainSync(() => activity.PerformCreate(icicle));
+        public void CallActivityOnResume(Activity activity) => RunOnMainSync(activity.PerformResume);
+        public void CallActivityOnPause(Activity activity) => RunOnMainSync(activity.PerformPause);
+
+        /// <summary>Runs the action on the main thread, as a touch on the screen is, and waits for it.</summary>
+        public void RunOnMainSync(Action runner) => Looper.MainLooper.Send(runner);
     }
 }
 

@@ -80,6 +80,11 @@ namespace Xamarin.Forms.Platform.Android
     {
         public static void Attach(Application application)
         {
+            application.DescendantAdded += (s, e) =>
+            {
+                if (e.Element is ItemsView itemsView)
+                    itemsView.ScrollToRequested += (sender, args) => ScrollTo((ItemsView)sender, args);
+            };
             application.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -89,6 +94,21 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         static readonly HashSet<Page> _watched = new HashSet<Page>();
+
+        /// <summary>A list scrolls at once to the asked item (a carousel makes it current) and reports the scroll.</summary>
+        static void ScrollTo(ItemsView itemsView, ScrollToRequestEventArgs args)
+        {
+            var items = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var index = args.Mode == ScrollToMode.Position ? args.Index : items.IndexOf(args.Item);
+            if (index < 0 || index >= items.Count)
+                return;
+            if (itemsView is CarouselView carousel)
+            {
+                carousel.Position = index;
+                carousel.CurrentItem = items[index];
+            }
+            itemsView.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index, CenterItemIndex = index, LastVisibleItemIndex = index });
+        }
 
         static void Show(Page page)
         {
@@ -175,12 +195,11 @@ namespace Xamarin.Forms.Platform.Android
 
     public class HeadlessPlatformServices : IPlatformServices
     {
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
         public string RuntimePlatform => Device.Android;
 
-        /// <summary>There is no UI thread: the action runs at once on the calling thread.</summary>
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => new Handler(Looper.MainLooper).Post(action);
 
         public Ticker CreateTicker() => new HeadlessTicker();
 
@@ -229,11 +248,11 @@ namespace Xamarin.Forms.Platform.Android
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ =>
+            timer = new Timer(_ => BeginInvokeOnMainThread(() =>
             {
                 if (!callback())
                     timer.Dispose();
-            }, null, interval, interval);
+            }), null, interval, interval);
         }
 
         public void QuitApplication() { }
