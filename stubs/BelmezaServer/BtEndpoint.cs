@@ -3,59 +3,30 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using BELMEZA.Scan.Communication;
 
 namespace BelmezaServer
 {
-    sealed class BtEndpoint : IDisposable
+    sealed class BtEndpoint : LoopbackListener
     {
-        readonly TcpListener _listener;
         readonly PcProgram _pc;
 
-        public IPEndPoint Endpoint => (IPEndPoint)_listener.LocalEndpoint;
-
-        public BtEndpoint(IPEndPoint endpoint, PcProgram pc)
+        public BtEndpoint(IPEndPoint endpoint, PcProgram pc) : base(endpoint)
         {
             _pc = pc;
-            _listener = new TcpListener(endpoint);
-            _listener.Start();
-            Task.Run(AcceptLoop);
         }
 
-        async Task AcceptLoop()
+        protected override void Serve(Stream stream)
         {
-            while (true)
+            var link = new Frames(stream);
+            while (link.Read(out var command, out var json))
             {
-                TcpClient client;
-                try { client = await _listener.AcceptTcpClientAsync(); }
-                catch (Exception) { return; }
-                _ = Task.Run(() => Serve(client));
+                if (command == BTSCommand.Exit)
+                    return;
+                _pc.Handle(link, command, json);
             }
         }
-
-        void Serve(TcpClient client)
-        {
-            using (client)
-            using (var stream = client.GetStream())
-            {
-                try
-                {
-                    var link = new Frames(stream);
-                    while (link.Read(out var command, out var json))
-                    {
-                        if (command == BTSCommand.Exit)
-                            return;
-                        _pc.Handle(link, command, json);
-                    }
-                }
-                catch (IOException) { }
-            }
-        }
-
-        public void Dispose() => _listener.Stop();
     }
 
     /// <summary>One Bluetooth link: reads and writes frames, and raw bytes after sendPhoto.</summary>

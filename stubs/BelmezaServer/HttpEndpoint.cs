@@ -4,75 +4,48 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace BelmezaServer
 {
-    sealed class HttpEndpoint : IDisposable
+    sealed class HttpEndpoint : LoopbackListener
     {
-        readonly TcpListener _listener;
         readonly WcfService _service;
 
-        public IPEndPoint Endpoint => (IPEndPoint)_listener.LocalEndpoint;
-
-        public HttpEndpoint(IPEndPoint endpoint, WcfService service)
+        public HttpEndpoint(IPEndPoint endpoint, WcfService service) : base(endpoint)
         {
             _service = service;
-            _listener = new TcpListener(endpoint);
-            _listener.Start();
-            Task.Run(AcceptLoop);
         }
 
-        async Task AcceptLoop()
+        protected override void Serve(Stream stream)
         {
             while (true)
             {
-                TcpClient client;
-                try { client = await _listener.AcceptTcpClientAsync(); }
-                catch (Exception) { return; }
-                _ = Task.Run(() => Serve(client));
-            }
-        }
-
-        void Serve(TcpClient client)
-        {
-            using (client)
-            using (var stream = client.GetStream())
-            {
-                try
+                var requestLine = ReadLine(stream);
+                if (string.IsNullOrEmpty(requestLine))
+                    return;
+                var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                string line;
+                while (!string.IsNullOrEmpty(line = ReadLine(stream)))
                 {
-                    while (true)
-                    {
-                        var requestLine = ReadLine(stream);
-                        if (string.IsNullOrEmpty(requestLine))
-                            return;
-                        var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                        string line;
-                        while (!string.IsNullOrEmpty(line = ReadLine(stream)))
-                        {
-                            var colon = line.IndexOf(':');
-                            if (colon > 0)
-                                headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
-                        }
-                        var body = new byte[headers.TryGetValue("Content-Length", out var length) ? int.Parse(length) : 0];
-                        for (int read = 0; read < body.Length;)
-                        {
-                            int n = stream.Read(body, read, body.Length - read);
-                            if (n <= 0)
-                                return;
-                            read += n;
-                        }
-                        var path = requestLine.Split(' ')[1];
-                        headers.TryGetValue("SOAPAction", out var action);
-                        var (status, reply) = path.EndsWith("/Dw.WcfService.svc", StringComparison.OrdinalIgnoreCase) && action != null
-                            ? _service.Handle(action.Trim('"'), Encoding.UTF8.GetString(body))
-                            : (404, null);
-                        Write(stream, status, reply);
-                    }
+                    var colon = line.IndexOf(':');
+                    if (colon > 0)
+                        headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
                 }
-                catch (IOException) { }
+                var body = new byte[headers.TryGetValue("Content-Length", out var length) ? int.Parse(length) : 0];
+                for (int read = 0; read < body.Length;)
+                {
+                    int n = stream.Read(body, read, body.Length - read);
+                    if (n <= 0)
+                        return;
+                    read += n;
+                }
+                var path = requestLine.Split(' ')[1];
+                headers.TryGetValue("SOAPAction", out var action);
+                var (status, reply) = path.EndsWith("/Dw.WcfService.svc", StringComparison.OrdinalIgnoreCase) && action != null
+                    ? _service.Handle(action.Trim('"'), Encoding.UTF8.GetString(body))
+                    : (404, null);
+                Write(stream, status, reply);
             }
         }
 
@@ -100,6 +73,5 @@ namespace BelmezaServer
             return line.Length == 0 ? null : line.ToString();
         }
 
-        public void Dispose() => _listener.Stop();
     }
 }
