@@ -121,7 +121,7 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => pick.CntChangesText == "1 changes");
             var cache = FreshMvvm.FreshIOC.Container.Resolve<Picking.IPickingDb>().conn;
             Assert.Equal(1001, cache.Table<Picking.Models.LeasePackage>().FirstAsync(lp => lp.Code == "LP-4002").Result.TransportId);
-            Assert.DoesNotContain(pickRequest.LeasePackages, lp => lp.Code == "LP-4002");
+            Harness.Until(() => !pickRequest.LeasePackages.Any(lp => lp.Code == "LP-4002"));
 
             harness.Person("Unpack\n");
             Harness.Ui(() => pickRequest.LeasePackageTappedCommand.Execute(pickRequest.LeasePackages.Single(lp => lp.Code == "LP-4003")));

@@ -59,10 +59,10 @@ namespace BELMEZA.Scan.Tests
             var welcome = (WelcomePageModel)harness.Top;
 
             Harness.Ui(() => welcome.SelectProfileCommand.Execute(null));
-            Harness.Until(() => Preferences.Get("ScanProfileId", 0, "BELMEZA.scan") == 1);
-            Assert.Contains("  1. Warehouse\n  2. Quality control\n", harness.Shown.Replace("\r", ""));
-            Assert.Equal(7, Preferences.Get("ActiveFeatures", 0, "BELMEZA.scan"));
             Harness.Until(() => welcome.ScanProfileName == "Warehouse");
+            Assert.Contains("  1. Warehouse\n  2. Quality control\n", harness.Shown.Replace("\r", ""));
+            Assert.Equal(1, Preferences.Get("ScanProfileId", 0, "BELMEZA.scan"));
+            Assert.Equal(7, Preferences.Get("ActiveFeatures", 0, "BELMEZA.scan"));
             Assert.False(welcome.StartQsPageEnabled);
 
             harness.Open<TransportPageModel>("Load control");
