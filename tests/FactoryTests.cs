@@ -71,6 +71,9 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness().Start();
             Harness.PairPc(server);
             var qualityControl = harness.Open<QualityControlPageModel>("Quality control");
+            qualityControl.ItemBarcode = "XX-9";
+            Harness.Ui(() => qualityControl.CodeEnteredManual.Execute(null));
+            Harness.Until(() => harness.Shown.Contains("[alert] Unknown code XX-9"));
             qualityControl.ItemBarcode = "SN-1002";
             Harness.Ui(() => qualityControl.CodeEnteredManual.Execute(null));
             Harness.Until(() => harness.Top is FacProductPageModel);

@@ -173,7 +173,6 @@ namespace Android.Content
     public class Intent
     {
         readonly Dictionary<string, string> _extras = new Dictionary<string, string>();
-        public Intent() { }
         public Intent(string action) { Action = action; }
         public string Action { get; set; }
         public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
@@ -184,11 +183,7 @@ namespace Android.Content
     public class IntentFilter
     {
         readonly List<string> _actions = new List<string>();
-        readonly List<string> _categories = new List<string>();
-        public IntentFilter() { }
-        public IntentFilter(string action) { AddAction(action); }
-        public void AddAction(string action) => _actions.Add(action);
-        public void AddCategory(string category) => _categories.Add(category);
+        public IntentFilter(string action) { _actions.Add(action); }
         public bool HasAction(string action) => _actions.Contains(action);
     }
 

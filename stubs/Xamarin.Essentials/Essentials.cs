@@ -175,16 +175,11 @@ namespace Xamarin.Essentials
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 
-    public class MediaPickerOptions
-    {
-        public string Title { get; set; }
-    }
-
     /// <summary>The camera and the gallery are the console: the person types the photo's file path.</summary>
     public static class MediaPicker
     {
-        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Read("[camera] photo file"));
-        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Read("[gallery] photo file"));
+        public static Task<FileResult> CapturePhotoAsync() => Task.FromResult(Read("[camera] photo file"));
+        public static Task<FileResult> PickPhotoAsync() => Task.FromResult(Read("[gallery] photo file"));
 
         static FileResult Read(string prompt)
         {
