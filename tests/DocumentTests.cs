@@ -19,10 +19,7 @@ namespace BELMEZA.Scan.Tests
             using var server = Harness.StartServer();
             using var harness = new Harness().Start();
             Harness.UseServer(server);
-            var loadControl = harness.Open<TransportPageModel>("Load control");
-            loadControl.ScannerCode = "T-1001";
-            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
-            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
+            var loadControl = LoadControlTests.FetchTransport(harness, "T-1001");
             var original = File.ReadAllBytes(server.Data.FilePath("files/T-1001-delivery-note.pdf"));
 
             harness.Person("Delivery note T-1001\n");
@@ -46,9 +43,7 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => Regex.Matches(harness.Shown, @"\[pdf viewer\]").Count == 3);
             Assert.Equal(File.ReadAllBytes(server.Data.FilePath("files/T-1001-loading-list.pdf")), File.ReadAllBytes(Opened(harness, 2)));
 
-            loadControl.ScannerCode = "T-1002";
-            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
-            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1002");
+            LoadControlTests.Fetch(loadControl, "T-1002");
             harness.Person("\n");
             Harness.Ui(() => loadControl.LoadDocuments.Execute(null));
             Harness.Until(() => harness.Shown.Contains("There are no documents for WhTransport T-1002."));

@@ -6,17 +6,28 @@ namespace BELMEZA.Scan.Tests
 {
     public class LoadControlTests
     {
+        /// <summary>Opens load control and fetches a transport by its typed code.</summary>
+        internal static TransportPageModel FetchTransport(Harness harness, string code)
+        {
+            var loadControl = harness.Open<TransportPageModel>("Load control");
+            Fetch(loadControl, code);
+            return loadControl;
+        }
+
+        internal static void Fetch(TransportPageModel loadControl, string code)
+        {
+            loadControl.ScannerCode = code;
+            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
+            Harness.Until(() => loadControl.SelectedTransport?.Code == code);
+        }
+
         [Fact]
         public void ATransportIsFetchedItsItemsAreMarkedLoadedAndSavedToTheServer()
         {
             using var server = Harness.StartServer();
             using var harness = new Harness().Start();
             Harness.UseServer(server);
-            var loadControl = harness.Open<TransportPageModel>("Load control");
-
-            loadControl.ScannerCode = "T-1001";
-            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
-            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
+            var loadControl = FetchTransport(harness, "T-1001");
             Assert.Equal(3, loadControl.SelectedTransport.TransportItems.Count);
 
             Harness.Ui(() => loadControl.EditTransportCommand.Execute(null));
@@ -50,9 +61,7 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => harness.Shown.Contains("[alert] Invalid transport"));
 
             harness.Person("n\n");
-            loadControl.ScannerCode = "T-1001";
-            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
-            Harness.Until(() => loadControl.SelectedTransport?.Code == "T-1001");
+            Fetch(loadControl, "T-1001");
             loadControl.SelectedTransport.TransportItems.First().setIsLoaded(true);
             Harness.Ui(() => loadControl.UnloadTransport.Execute(null));
             Harness.Until(() => harness.Shown.Contains("Unload transport T-1001?"));

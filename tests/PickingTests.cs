@@ -21,7 +21,8 @@ namespace BELMEZA.Scan.Tests
         static PickPageModel ChooseSelection(Harness harness)
         {
             var pick = harness.Open<PickPageModel>("Picking");
-            Harness.Until(() => pick.SelectedProject != null && pick.SelectedPickRequest != null);
+            // The first appearance restores the stored selections and then settles the toolbar.
+            Harness.Until(() => !pick.CurrentPage.ToolbarItems.Contains(Harness.Find<ToolbarItem>(pick, "mmiShowChangeLog")));
             Enter(pick, "P-100", () => pick.SelectedProject?.Code == "P-100");
 
             Harness.Ui(() => pick.SelectPickRequestCommand.Execute(null));

@@ -84,9 +84,7 @@ namespace BELMEZA.Scan.Tests
             using var server = Harness.StartServer();
             using var harness = new Harness().Start();
             Harness.UseServer(server);
-            var loadControl = harness.Open<TransportPageModel>("Load control");
-            loadControl.ScannerCode = "T-1001";
-            Harness.Ui(() => loadControl.EntryCodeReturnCommand.Execute(null));
+            LoadControlTests.FetchTransport(harness, "T-1001");
             var transports = FreshMvvm.FreshIOC.Container.Resolve<ITransportDb>();
             Harness.Until(() => transports.GetAllTransports().Result.Count == 1);
 
