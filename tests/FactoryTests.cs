@@ -15,7 +15,7 @@ namespace BELMEZA.Scan.Tests
         {
             using var server = Harness.StartServer();
             using var harness = new Harness("1\ny\n").Start();
-            System.Environment.SetEnvironmentVariable("BELMEZA_BT_DEVICES", $"BELMEZA-PC07|1a2b3c4d5e6f|{server.BtEndpoint}");
+            Harness.ListPairedPc(server);
             var preferences = harness.Open<PreferencesPageModel>("Preferences");
 
             Harness.Ui(() => preferences.BT_SelectDevice.Execute(null));
