@@ -24,6 +24,10 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(selected);
         }
 
+        /// <summary>The one view of its kind on the page, as the person sees it.</summary>
+        static T View<T>(Element element) where T : Element
+            => element as T ?? ((IElementController)element).LogicalChildren.Select(View<T>).FirstOrDefault(found => found != null);
+
         [Fact]
         public void ProjectTransportAndPurchaseDocumentAreChosenByListAndByCode()
         {
@@ -64,7 +68,7 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness(photo + "\n").Start();
             var goodsIn = OpenGoodsIn(harness, server);
             Enter(goodsIn, "P-100", () => goodsIn.SelectedProject?.Code == "P-100");
-            Enter(goodsIn, "T-1002", () => goodsIn.SelectedTransport?.Code == "T-1002");
+            Enter(goodsIn, "T-1004", () => goodsIn.SelectedTransport?.Code == "T-1004");
             Enter(goodsIn, "PO-500", () => goodsIn.SelectedPurchaseDocument?.Code == "PO-500");
 
             Harness.Ui(() => goodsIn.StartBlackBoxPageCommand.Execute(null));
@@ -74,18 +78,29 @@ namespace BELMEZA.Scan.Tests
             create.BlackBoxPackage.LeasePackageName = "Doors, damaged crate";
             Harness.Ui(() => create.TakeFotoCommand.Execute(null));
             Harness.Until(() => create.BlackBoxPackage.LogoPath != null);
+            var photoFolder = Path.GetDirectoryName(create.BlackBoxPackage.LogoPath);
+            Harness.Ui(() =>
+            {
+                View<Editor>(create.CurrentPage).Text = "Corner broken";
+                View<Switch>(create.CurrentPage).IsToggled = false;
+            });
             Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => create.BlackBoxPackage.Code == null);
             create.BlackBoxPackageCode = "BB-B";
             Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => goodsIn.CntChangesText == "2 changes");
 
+            var document = goodsIn.SelectedPurchaseDocument;
             Harness.Ui(() => goodsIn.UploadCommand.Execute(null));
-            Harness.Until(() => goodsIn.CntChangesText == "0 changes");
+            Harness.Until(() => goodsIn.CntChangesText == "0 changes" && goodsIn.SelectedPurchaseDocument != document);
+            Assert.Equal("T-1004", goodsIn.SelectedTransport?.Code);
+            Assert.False(Directory.Exists(photoFolder));
             var booked = server.Data.blackBoxes.Select(bb => bb.code).ToList();
             Assert.Equal(new[] { "BB-A", "BB-B" }, booked);
             Assert.All(server.Data.blackBoxes, bb => Assert.Equal(500, bb.purchaseOrderMasterId));
+            Assert.All(server.Data.blackBoxes, bb => Assert.Equal(1004, server.Data.leasePackages.Single(lp => lp.leasePackageId == bb.leasePackageId).transportId));
             var withPhoto = server.Data.blackBoxes.Single(bb => bb.code == "BB-A");
+            Assert.Equal(("Corner broken", false), (withPhoto.description, withPhoto.stackable));
             Harness.Until(() => server.Data.uploads.Any(u => u.item.id == withPhoto.transId));
             Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(server.Data.uploads.Single().path));
         }

@@ -48,7 +48,7 @@ namespace BelmezaServer
                 .Where(t => request.transportIds == null || request.transportIds.Contains(t.transportId))
                 .Where(t => request.transportCode == null || string.Equals(t.transportCode, request.transportCode, StringComparison.OrdinalIgnoreCase))
                 .Where(t => request.projectId == NoId || t.projectId == request.projectId)
-                .Where(t => request.outgoing == BTSTristate.DontCare || t.outgoing == (request.outgoing == BTSTristate.Yes));
+                .Where(t => request.transportIds != null || request.transportCode != null || request.outgoing == BTSTristate.DontCare || t.outgoing == (request.outgoing == BTSTristate.Yes));
             return new BTSTransportInfo { transports = transports.Select(t => TransportReply(t, request.includeItems, request.includeMaterial, request.includeProductLogo)).ToList() };
         }
 

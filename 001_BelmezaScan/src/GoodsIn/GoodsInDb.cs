@@ -205,7 +205,7 @@ namespace BELMEZA.Scan.GoodsIn
         .ToList()
         .ForEach(cbbp =>
         {
-          documentCache.CleanupImages(new sIdOt(cbbp.LeasePackageId, objectT.whLeasePackage), "BlackBoxPackageImages");
+          documentCache.CleanupImages(new sIdOt(cbbp.LeasePackageId, objectT.whBlackBoxDetail), "BlackBoxPackageImages");
         });
         c.Execute("DELETE FROM ChangeLog WHERE Id <= ?", maxId);
         c.Execute("DELETE FROM ChangeBlackBoxPackage WHERE ChangeLogId <= ?", maxId);

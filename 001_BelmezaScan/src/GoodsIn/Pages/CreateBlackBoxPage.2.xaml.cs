@@ -123,7 +123,7 @@ namespace BELMEZA.Scan.GoodsIn.Pages
             };
             Grid.SetColumn(stackableSwitch, 3);
             Grid.SetRow(stackableSwitch, 3);
-            stackableSwitch.SetBinding(Switch.IsToggledProperty, new Binding("BlackBoxPackage.Stackable", BindingMode.OneWay));
+            stackableSwitch.SetBinding(Switch.IsToggledProperty, new Binding("BlackBoxPackage.Stackable", BindingMode.TwoWay));
             packageGrid.Children.Add(stackableSwitch);
 
             packageGrid.Children.Add(CreateFieldLabel(resources, rscMessages.CreateBlackBox_Weight, 0, 4));
@@ -187,7 +187,7 @@ namespace BELMEZA.Scan.GoodsIn.Pages
             Grid.SetColumn(descriptionEditor, 0);
             Grid.SetRow(descriptionEditor, 0);
             Grid.SetColumnSpan(descriptionEditor, 4);
-            descriptionEditor.SetBinding(Editor.TextProperty, new Binding("BlackBoxPackage.LeasePackageDescription", BindingMode.OneWay, nullableStringConverter));
+            descriptionEditor.SetBinding(Editor.TextProperty, new Binding("BlackBoxPackage.LeasePackageDescription", BindingMode.TwoWay, nullableStringConverter));
             detailsGrid.Children.Add(descriptionEditor);
 
             detailsGrid.Children.Add(CreateFieldLabel(resources, rscMessages.CreateBlackBox_SupplierPackageCode, 0, 1));
