@@ -44,6 +44,14 @@ namespace BELMEZA.Scan.Tests
             var pick = ChooseSelection(harness);
             Assert.Equal(2, pick.SelectedPickRequest?.CntMaterial);
 
+            // The server did not cut the project list, so the list comes without a warning.
+            Harness.Ui(() => pick.SelectProjectCommand.Execute(null));
+            Harness.Until(() => harness.Top is ProjectSelectPageModel select && select.SelectedProject?.Code == "P-100");
+            var projects = (ProjectSelectPageModel)harness.Top;
+            Assert.DoesNotContain("narrow the filter", harness.Shown);
+            Harness.Tap(Harness.Find<ListView>(projects, "LstProjectSelect"), projects.SelectedProject);
+            Harness.Until(() => harness.Top == pick);
+
             harness.Person("\n");
             pick.ScannerCode = "XX-1";
             Harness.Ui(() => pick.EntryCodeReturnCommand.Execute(null));
@@ -66,17 +74,18 @@ namespace BELMEZA.Scan.Tests
             newCollo.CurrentColloType = newCollo.ColloTypes.Single(ct => ct.ColloTypeCode == "CT-BOX");
             newCollo.NewColloCode = "C-NEW";
             Harness.Ui(() => newCollo.CreateColloCommand.Execute(null));
-            Harness.Until(() => pick.SelectedCollo?.Code == "C-NEW");
+            Harness.Until(() => pick.SelectedCollo?.Code == "C-NEW" && harness.Top == pick);
 
             Harness.Ui(() => pick.SelectLeasePackageCommand.Execute(null));
             Harness.Until(() => harness.Top is LeasePackageSelectPageModel);
             Harness.Ui(() => ((LeasePackageSelectPageModel)harness.Top).CreatePackageCommand.Execute(null));
             Harness.Until(() => harness.Top is CreateLeasePackagePageModel createPackage && createPackage.PackagingProducts.Count == 2);
             var newPackage = (CreateLeasePackagePageModel)harness.Top;
+            Assert.Equal("2 packaging products, 1 of the project", newPackage.PackagingProductLoadedText);
             newPackage.CurrentPackagingProduct = newPackage.PackagingProducts.Single(pp => pp.ProductCode == "PAL-EU");
             newPackage.NewLeasePackageCode = "LP-NEW";
             Harness.Ui(() => newPackage.CreateLeasePackageCommand.Execute(null));
-            Harness.Until(() => pick.SelectedLeasePackage?.Code == "LP-NEW");
+            Harness.Until(() => pick.SelectedLeasePackage?.Code == "LP-NEW" && harness.Top == pick);
             Assert.True(pick.SelectedLeasePackage?.Id < 0);
 
             Harness.Ui(() => pick.EditPickRequestCommand.Execute(null));

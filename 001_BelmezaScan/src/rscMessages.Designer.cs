@@ -306,7 +306,7 @@ namespace BELMEZA.Scan {
 		}
 
 		/// <summary>
-		/// Looks up a localized string similar to {0} of {1} packaging products.
+		/// Looks up a localized string similar to {0} packaging products, {1} of the project.
 		/// </summary>
 		public static string cntPackagingProductsLoaded {
 			get {

@@ -25,7 +25,7 @@ namespace BelmezaServer
                 .ToList();
             return new BTSProjectInfo
             {
-                cntProjects = projects.Count,
+                cntProjects = projects.Count > request.maxProjects ? projects.Count : 0,
                 projects = projects.Take(request.maxProjects).Select(p => new BTSProject
                 {
                     projectId = p.projectId, projectCode = p.projectCode, projectName = p.projectName,

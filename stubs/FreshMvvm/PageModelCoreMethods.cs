@@ -41,8 +41,12 @@ namespace FreshMvvm
                 await _currentPage.Navigation.PushAsync(page, animate);
         }
 
+        /// <summary>Pops the top page of the container that shows the page model: the menu's detail, else the page's own stack.</summary>
         public Task PopPageModel(bool modal = false, bool animate = true)
-            => modal ? _currentPage.Navigation.PopModalAsync(animate) : _currentPage.Navigation.PopAsync(animate);
+        {
+            var navigation = (Application.Current?.MainPage as FreshMasterDetailNavigationContainer)?.Detail?.Navigation ?? _currentPage.Navigation;
+            return modal ? navigation.PopModalAsync(animate) : navigation.PopAsync(animate);
+        }
 
         public Task PopPageModel(object data, bool modal = false, bool animate = true)
         {
