@@ -46,8 +46,12 @@ namespace BELMEZA.Scan.Tests
 
             harness.Scan(package, "SN-1001");
             Harness.Until(() => package.FacProducts.Count == 1);
+            // New products are packed with the default action chosen on the page.
+            var defaultAction = Harness.View<Xamarin.Forms.Picker>(package.CurrentPage);
+            Harness.Ui(() => defaultAction.SelectedIndex = defaultAction.Items.IndexOf("Stored"));
             harness.Scan(package, "SN-1003", "Yes\n");
             Harness.Until(() => package.FacProducts.Count == 2);
+            Assert.Equal(new[] { FacProductStatusT.Checked, FacProductStatusT.Stored }, server.Data.factory.products.Where(p => p.facPackageName == "FC-01-P02").Select(p => p.status));
             Assert.Contains("SN-1003 has status Q2. Pack it anyway?", harness.Shown);
             harness.Scan(package, "SN-2001", "\n");
             Harness.Until(() => harness.Shown.Contains("SN-2001 belongs to project P-200"));

@@ -24,10 +24,6 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(selected);
         }
 
-        /// <summary>The one view of its kind on the page, as the person sees it.</summary>
-        static T View<T>(Element element) where T : Element
-            => element as T ?? ((IElementController)element).LogicalChildren.Select(View<T>).FirstOrDefault(found => found != null);
-
         [Fact]
         public void ProjectTransportAndPurchaseDocumentAreChosenByListAndByCode()
         {
@@ -81,8 +77,8 @@ namespace BELMEZA.Scan.Tests
             var photoFolder = Path.GetDirectoryName(create.BlackBoxPackage.LogoPath);
             Harness.Ui(() =>
             {
-                View<Editor>(create.CurrentPage).Text = "Corner broken";
-                View<Switch>(create.CurrentPage).IsToggled = false;
+                Harness.View<Editor>(create.CurrentPage).Text = "Corner broken";
+                Harness.View<Switch>(create.CurrentPage).IsToggled = false;
             });
             Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => create.BlackBoxPackage.Code == null);

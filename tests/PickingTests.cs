@@ -103,6 +103,9 @@ namespace BELMEZA.Scan.Tests
             Harness.Ui(() => material.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => material.CurrentMaterial?.ProductCode == "H-120" && pick.CntChangesText == "4 changes");
             Assert.Equal(23, material.CurrentMaterial.Cnt);
+            // One press of the device's back key goes back one page.
+            Harness.Ui(() => harness.Activity.OnBackPressed());
+            Harness.Until(() => harness.Top is PickRequestPageModel);
 
             Harness.Ui(() => pick.UploadCommand.Execute(null));
             Harness.Until(() => pick.CntChangesText == "0 changes" && pick.SelectedLeasePackage?.Id > 0);

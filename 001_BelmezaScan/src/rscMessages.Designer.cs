@@ -1908,7 +1908,7 @@ namespace BELMEZA.Scan {
 		}
 
 		/// <summary>
-		/// Looks up a localized string similar to Load control has unsaved changes. Dismiss them?.
+		/// Looks up a localized string similar to Dismiss changes.
 		/// </summary>
 		public static string PreferencesModel_saveLoadControlChangesDismiss {
 			get {

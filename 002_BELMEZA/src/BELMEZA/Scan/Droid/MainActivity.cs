@@ -87,9 +87,7 @@ namespace BELMEZA.Scan.Droid
 
     public override void OnBackPressed()
 		{
-			// popup support: need for popup back button event, otherwise page exit
-			base.OnBackPressed();
-			// Lets Rg.Plugins.Popup handle the back press for an open popup.
+			// popup support: an open popup gets the back button event, otherwise the page exits
 			Popup.SendBackPressed(base.OnBackPressed);
 		}
 
