@@ -1,5 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using BELMEZA.Scan.Communication;
 using BELMEZA.Scan.PageModels;
 using Xamarin.Essentials;
@@ -10,6 +16,15 @@ namespace BELMEZA.Scan.Tests
     /// <summary>The PC program over Bluetooth (cBt and the stand-in PC on loopback).</summary>
     public class FactoryTests
     {
+        /// <summary>A PC on a loopback port, played by the test, as the only paired device.</summary>
+        static TcpListener PairedTestPc(string name)
+        {
+            var pc = new TcpListener(IPAddress.Loopback, 0);
+            pc.Start();
+            Environment.SetEnvironmentVariable("BELMEZA_BT_DEVICES", $"{name}|0a0b0c0d0e0f|{pc.LocalEndpoint}");
+            return pc;
+        }
+
         [Fact]
         public void APcIsPickedTestedAndSaved()
         {
@@ -23,6 +38,40 @@ namespace BELMEZA.Scan.Tests
             Harness.Ui(() => preferences.BT_TestDevice.Execute(null));
             Harness.Until(() => Preferences.Get("BtDeviceAddress", "0", "BELMEZA.scan") == "1a2b3c4d5e6f");
             Assert.Contains("Program: BELMEZA Factory\nVersion: 5.4.0\nMachine: BELMEZA-PC07\nUser: werk\nInterface: 3.00", harness.Shown.Replace("\r", ""));
+
+            // A PC whose reply header arrives in two parts is understood all the same.
+            var slowPc = PairedTestPc("SLOW-PC");
+            var answering = Task.Run(() =>
+            {
+                using var client = slowPc.AcceptTcpClient();
+                client.NoDelay = true;
+                var stream = client.GetStream();
+                stream.ReadExactly(new byte[8]);
+                var body = Encoding.UTF8.GetBytes("{\"programName\":\"Slow PC\"}");
+                stream.Write(BitConverter.GetBytes((int)BTSCommand.getDwProject));
+                Thread.Sleep(300);
+                stream.Write(BitConverter.GetBytes(body.Length));
+                stream.Write(body);
+                stream.ReadExactly(new byte[8]);
+            });
+            harness.Person("1\n\n");
+            Harness.Ui(() => preferences.BT_SelectDevice.Execute(null));
+            Harness.Until(() => preferences.BtDeviceName == "SLOW-PC");
+            Harness.Ui(() => preferences.BT_TestDevice.Execute(null));
+            Harness.Until(() => harness.Shown.Contains("Program: Slow PC"));
+            Assert.True(answering.Wait(10000));
+            slowPc.Stop();
+
+            // A device that does not answer the greeting of the Bluetooth test page leaves the app usable.
+            var silentPc = PairedTestPc("SILENT-PC");
+            Harness.Ui(() => preferences.ShowBTPage.Execute(null));
+            Harness.Until(() => harness.Top is BTPageModel);
+            var btPage = (BTPageModel)harness.Top;
+            harness.Person("1\n");
+            Assert.True(Task.Run(() => Harness.Ui(() => btPage.ScanDevices.Execute(null))).Wait(10000));
+            Assert.True(Task.Run(() => Harness.Ui(() => { })).Wait(10000));
+            FreshMvvm.FreshIOC.Container.Resolve<BELMEZA.Scan.Bluetooth.IBt>().closeConnection();
+            silentPc.Stop();
         }
 
         [Fact]
@@ -38,6 +87,11 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => harness.Top is FacContainerPageModel);
             var container = (FacContainerPageModel)harness.Top;
             Assert.Equal("FC-01", container.ContainerName);
+            // After "change container", a typed container is loaded and entry and scanner are off again.
+            Harness.Ui(() => container.ChangeContainerCommand.Execute(null));
+            Assert.True(container.EntryContainerEnabled);
+            Harness.Ui(() => container.EntryContainerNameReturnCommand.Execute(null));
+            Harness.Until(() => !container.EntryContainerEnabled);
 
             Harness.Ui(() => container.ContainerToPackageCommand.Execute(null));
             Harness.Until(() => harness.Top is FacPackagePageModel);
@@ -96,6 +150,8 @@ namespace BELMEZA.Scan.Tests
             Harness.Ui(() => product.TakePhotoCommand.Execute(null));
             Harness.Until(() => server.Data.uploads.Count == 1);
             Assert.Equal(content, File.ReadAllBytes(server.Data.uploads.Single().path));
+            // The photo's copy in the app's folder goes once it is sent.
+            Harness.Until(() => !File.Exists(Path.Combine(FileSystem.AppDataDirectory, Path.GetFileName(photo))));
         }
     }
 }

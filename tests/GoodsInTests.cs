@@ -54,11 +54,8 @@ namespace BELMEZA.Scan.Tests
         [Fact]
         public void BlackBoxPackagesAreBookedWithAPhotoAndUploaded()
         {
-            var photo = Path.Combine(Path.GetTempPath(), "belmeza-tests", System.Guid.NewGuid().ToString("N") + ".png");
-            Directory.CreateDirectory(Path.GetDirectoryName(photo));
-            using (var bitmap = new SkiaSharp.SKBitmap(8, 6))
-            using (var file = File.Create(photo))
-                bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
+            // Compression is off without an image size in the profile, so the photo goes up as taken.
+            var photo = Harness.ExifRotatedPhoto();
 
             using var server = Harness.StartServer();
             using var harness = new Harness(photo + "\n").Start();
@@ -85,6 +82,12 @@ namespace BELMEZA.Scan.Tests
             create.BlackBoxPackageCode = "BB-B";
             Harness.Ui(() => create.CreateBlackBoxCommand.Execute(null));
             Harness.Until(() => goodsIn.CntChangesText == "2 changes");
+
+            // Removing the transport offers to upload the changes first; cancelling keeps it.
+            harness.Person("\n");
+            Harness.Ui(() => goodsIn.RemoveTransportCommand.Execute(null));
+            Assert.Contains("Upload 2 changes?", harness.Shown);
+            Assert.Equal("T-1004", goodsIn.SelectedTransport?.Code);
 
             var document = goodsIn.SelectedPurchaseDocument;
             Harness.Ui(() => goodsIn.UploadCommand.Execute(null));

@@ -46,6 +46,13 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => stored.Count(ti => ti.isLoaded) == 2);
             Assert.False(stored.Single(ti => ti.code == "C-3002").isLoaded);
             Harness.Until(() => loadControl.SelectedTransport?.ItemsModified == false);
+
+            // A confirmed unload is stored with the transport's items.
+            var cache = FreshMvvm.FreshIOC.Container.Resolve<ITransportDb>();
+            Assert.Equal(2, cache.GetAllTransports().Result.Single().TransportItems.Count(ti => ti.IsLoaded));
+            harness.Person("y\n");
+            Harness.Ui(() => loadControl.UnloadTransport.Execute(null));
+            Harness.Until(() => cache.GetAllTransports().Result.Single().TransportItems.All(ti => !ti.IsLoaded));
         }
 
         [Fact]

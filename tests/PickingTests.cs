@@ -17,14 +17,25 @@ namespace BELMEZA.Scan.Tests
         /// <summary>The packages of the chosen pick request and transport that the app keeps for offline picking.</summary>
         static int CachedPackages() => FreshMvvm.FreshIOC.Container.Resolve<Picking.IPickingDb>().conn.Table<Picking.Models.LeasePackage>().CountAsync().Result;
 
-        /// <summary>Project by code, pick request from the list, transport by code.</summary>
-        static PickPageModel ChooseSelection(Harness harness)
+        static PickPageModel OpenPicking(Harness harness)
         {
             var pick = harness.Open<PickPageModel>("Picking");
             // The first appearance restores the stored selections and then settles the toolbar.
             Harness.Until(() => !pick.CurrentPage.ToolbarItems.Contains(Harness.Find<ToolbarItem>(pick, "mmiShowChangeLog")));
-            Enter(pick, "P-100", () => pick.SelectedProject?.Code == "P-100");
+            return pick;
+        }
 
+        /// <summary>Project by code, pick request from the list, transport by code.</summary>
+        static PickPageModel ChooseSelection(Harness harness)
+        {
+            var pick = OpenPicking(harness);
+            Enter(pick, "P-100", () => pick.SelectedProject?.Code == "P-100");
+            ChoosePickRequestAndTransport(harness, pick);
+            return pick;
+        }
+
+        static void ChoosePickRequestAndTransport(Harness harness, PickPageModel pick)
+        {
             Harness.Ui(() => pick.SelectPickRequestCommand.Execute(null));
             Harness.Until(() => harness.Top is TransportSelectPageModel select && select.Transports.Any(t => t.Code == "PR-1003"));
             var requests = (TransportSelectPageModel)harness.Top;
@@ -32,7 +43,6 @@ namespace BELMEZA.Scan.Tests
             Harness.Until(() => pick.SelectedPickRequest?.Code == "PR-1003" && CachedPackages() == 2);
 
             Enter(pick, "T-1001", () => pick.SelectedTransport?.Code == "T-1001");
-            return pick;
         }
 
         [Fact]
@@ -41,7 +51,17 @@ namespace BELMEZA.Scan.Tests
             using var server = Harness.StartServer();
             using var harness = new Harness().Start();
             Harness.UseServer(server);
-            var pick = ChooseSelection(harness);
+            // With no project chosen yet, a tap on the project panel opens the project list.
+            var pick = OpenPicking(harness);
+            var projectPanel = Harness.Find<StackLayout>(pick, "panelPickRequest").Children.OfType<StackLayout>().Single(panel => panel.GestureRecognizers.Count > 0);
+            Assert.True(projectPanel.IsEnabled);
+            Harness.Ui(() => ((TapGestureRecognizer)projectPanel.GestureRecognizers[0]).Command.Execute(null));
+            Harness.Until(() => harness.Top is ProjectSelectPageModel select && select.Projects.Any(p => p.Code == "P-100"));
+            var projectList = (ProjectSelectPageModel)harness.Top;
+            Harness.Tap(Harness.Find<ListView>(projectList, "LstProjectSelect"), projectList.Projects.Single(p => p.Code == "P-100"));
+            Harness.Until(() => harness.Top == pick && pick.SelectedProject?.Code == "P-100");
+
+            ChoosePickRequestAndTransport(harness, pick);
             Assert.Equal(2, pick.SelectedPickRequest?.CntMaterial);
 
             // The server did not cut the project list, so the list comes without a warning.
@@ -56,6 +76,19 @@ namespace BELMEZA.Scan.Tests
             pick.ScannerCode = "XX-1";
             Harness.Ui(() => pick.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => harness.Shown.Contains("[alert] Error: Unknown code."));
+
+            // The pick date filter takes out the pick request picked outside it; transports without a pick date stay.
+            Harness.Ui(() => pick.SelectPickRequestCommand.Execute(null));
+            Harness.Until(() => harness.Top is TransportSelectPageModel select && select.Transports.Any(t => t.Code == "PR-1003"));
+            var requests = (TransportSelectPageModel)harness.Top;
+            var pickDates = requests.Transports.Single(t => t.Code == "PR-1003").DtPick;
+            Harness.Ui(() =>
+            {
+                requests.DtPickEndFilter = pickDates.dtEnd.AddDays(30);
+                requests.DtPickStartFilter = pickDates.dtEnd.AddDays(1);
+            });
+            Harness.Until(() => requests.Transports.Any(t => t.Code == "T-1001") && !requests.Transports.Any(t => t.Code == "PR-1003"));
+            Assert.Equal(requests.Transports.Count, requests.Transports.Select(t => t.Code).Distinct().Count());
         }
 
         [Fact]
@@ -71,7 +104,11 @@ namespace BELMEZA.Scan.Tests
             Harness.Ui(() => ((ColloSelectPageModel)harness.Top).CreateColloCommand.Execute(null));
             Harness.Until(() => harness.Top is CreateColloPageModel createCollo && createCollo.ColloTypes.Count == 2);
             var newCollo = (CreateColloPageModel)harness.Top;
-            newCollo.CurrentColloType = newCollo.ColloTypes.Single(ct => ct.ColloTypeCode == "CT-BOX");
+            // The type is chosen by scanning its code; the untyped entry at the top of the list has none.
+            newCollo.ScanColloTypeCode = true;
+            newCollo.ScannerCode = "ct-box";
+            Harness.Ui(() => newCollo.EntryCodeReturnCommand.Execute(null));
+            Harness.Until(() => newCollo.CurrentColloType?.ColloTypeCode == "CT-BOX" && !newCollo.ScanColloTypeCode);
             newCollo.NewColloCode = "C-NEW";
             Harness.Ui(() => newCollo.CreateColloCommand.Execute(null));
             Harness.Until(() => pick.SelectedCollo?.Code == "C-NEW" && harness.Top == pick);
@@ -98,7 +135,19 @@ namespace BELMEZA.Scan.Tests
             Assert.Equal(12, material.AddCnt);
             Harness.Ui(() => material.AddCommand.Execute(null));
             Harness.Until(() => material.CurrentMaterial.Cnt == 0 && pick.CntChangesText == "3 changes");
-            // A typed code of another material scrolls to it and packs one unit.
+            // With the interactive switch on, a typed code only selects its material.
+            var doors = material.CurrentMaterial;
+            Harness.Ui(() => material.ScanEvalInteractive = true);
+            material.ScannerCode = "H-120";
+            Harness.Ui(() => material.EntryCodeReturnCommand.Execute(null));
+            Harness.Until(() => material.CurrentMaterial?.ProductCode == "H-120");
+            Assert.Equal((24d, "3 changes"), (material.CurrentMaterial.Cnt, pick.CntChangesText));
+            Harness.Ui(() =>
+            {
+                material.ScanEvalInteractive = false;
+                material.CurrentMaterial = doors;
+            });
+            // Without it, a typed code of another material scrolls to it and packs one unit.
             material.ScannerCode = "H-120";
             Harness.Ui(() => material.EntryCodeReturnCommand.Execute(null));
             Harness.Until(() => material.CurrentMaterial?.ProductCode == "H-120" && pick.CntChangesText == "4 changes");
@@ -125,6 +174,16 @@ namespace BELMEZA.Scan.Tests
             using var harness = new Harness().Start();
             Harness.UseServer(server);
             var pick = ChooseSelection(harness);
+
+            // A package of another transport, without content, is fetched by its code once the person confirms.
+            Harness.Ui(() => pick.SelectLeasePackageCommand.Execute(null));
+            Harness.Until(() => harness.Top is LeasePackageSelectPageModel);
+            var packages = (LeasePackageSelectPageModel)harness.Top;
+            harness.Person("y\n");
+            packages.ScannerCode = "LP-4004";
+            Harness.Ui(() => packages.EntryCodeReturnCommand.Execute(null));
+            Harness.Until(() => pick.SelectedLeasePackage?.Code == "LP-4004" && harness.Top == pick);
+
             Harness.Ui(() => pick.EditPickRequestCommand.Execute(null));
             Harness.Until(() => harness.Top is PickRequestPageModel pickRequest && pickRequest.LeasePackages.Count == 2 && pickRequest.TransportProducts.Count == 2);
             var pickRequest = (PickRequestPageModel)harness.Top;

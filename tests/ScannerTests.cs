@@ -29,26 +29,13 @@ namespace BELMEZA.Scan.Tests
         [Fact]
         public void AnExifRotatedPhotoIsScaledAndTurnedUpright()
         {
-            // 40 x 30 stored, left half red; EXIF orientation 6 (turn 90 degrees clockwise to show).
-            var path = Path.Combine(Path.GetTempPath(), "belmeza-tests", Guid.NewGuid().ToString("N") + ".jpg");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var bitmap = new SKBitmap(40, 30))
-            {
-                using (var canvas = new SKCanvas(bitmap))
-                {
-                    canvas.Clear(SKColors.Blue);
-                    canvas.DrawRect(0, 0, 20, 30, new SKPaint { Color = SKColors.Red });
-                }
-                var jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 95).ToArray();
-                byte[] exif = { 0xFF, 0xE1, 0x00, 0x22, (byte)'E', (byte)'x', (byte)'i', (byte)'f', 0, 0,
-                    (byte)'I', (byte)'I', 0x2A, 0x00, 0x08, 0x00, 0x00, 0x00, 0x01, 0x00,
-                    0x12, 0x01, 0x03, 0x00, 0x01, 0x00, 0x00, 0x00, 0x06, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-                using var file = File.Create(path);
-                file.Write(jpeg, 0, 2);
-                file.Write(exif, 0, exif.Length);
-                file.Write(jpeg, 2, jpeg.Length - 2);
-            }
+            // No size asked for: turned upright at its own size.
+            var unscaled = Harness.ExifRotatedPhoto();
+            new MediaService().ResizeImage(unscaled, 0, 0);
+            using (var upright = SKBitmap.Decode(unscaled))
+                Assert.Equal((30, 40), (upright.Width, upright.Height));
 
+            var path = Harness.ExifRotatedPhoto();
             new MediaService().ResizeImage(path, 6, 8);
 
             using var result = SKBitmap.Decode(path);

@@ -26,6 +26,8 @@ namespace BELMEZA.Scan.Tests
             Assert.Equal(server.ServerName, Preferences.Get("WcfServerName", null, "BELMEZA.scan"));
             Assert.Contains("Program: DwConnect\nVersion: 8.2.1\nMachine: BELMEZA-SRV01\nUser: lager", harness.Shown.Replace("\r", ""));
             Assert.False(Preferences.Get("WcfUseHttps", true, "BELMEZA.scan"));
+            // The test connection logs off again.
+            Harness.Until(() => server.OpenSessions == 0);
 
             preferences.WcfPassword = "wrong";
             Harness.Ui(() => preferences.Wcf_TestConnection.Execute(null));

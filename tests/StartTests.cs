@@ -43,5 +43,14 @@ namespace BELMEZA.Scan.Tests
             Assert.Same(Acr.UserDialogs.UserDialogs.Instance, FreshIOC.Container.Resolve<IDwUserDialogs>());
             Assert.Equal("Welcome", harness.Menu.Detail.Title);
         }
+
+        [Fact]
+        public void TheStoredStartPageIsShownAtStart()
+        {
+            using var harness = new Harness();
+            Preferences.Set("startPageModelName", "QualityControlPageModel", "BELMEZA.scan");
+            harness.Start();
+            Harness.Until(() => harness.Menu.Detail.Title == "Quality control");
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace BELMEZA.Scan
             else
             {
                 // The predicate runs per row, so all rows are matched in memory, not in SQL.
-                var rowsToDelete = await conn.Table<Transport>().Where(tr => predicate(tr)).ToListAsync();
+                var rowsToDelete = (await conn.Table<Transport>().ToListAsync()).Where(predicate).ToList();
                 if (rowsToDelete.Count > 0)
                     await conn.RunInTransactionAsync(c =>
                         rowsToDelete.ForEach(tr =>

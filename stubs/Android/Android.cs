@@ -153,6 +153,7 @@ namespace Android.Content.Res
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public long StartOffset => 0;
         public long Length { get; }
+        public void Close() { }
     }
 
     /// <summary>The app's assets: the Assets folder beside the program.</summary>
@@ -341,9 +342,16 @@ namespace Android.Media
     {
         string _source;
         public event EventHandler Prepared;
+        /// <summary>Raised when the sound has played: at once, as the sound is a console line.</summary>
+        public event EventHandler Completion;
         public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length) => _source = fd.Path;
         public void Prepare() => Prepared?.Invoke(this, EventArgs.Empty);
-        public void Start() => Xamarin.Forms.Platform.Android.ConsolePerson.Say($"[sound] {Path.GetFileName(_source)}");
+        public void Start()
+        {
+            Xamarin.Forms.Platform.Android.ConsolePerson.Say($"[sound] {Path.GetFileName(_source)}");
+            Completion?.Invoke(this, EventArgs.Empty);
+        }
+        public void Release() => _source = null;
     }
 
     /// <summary>Reads a JPEG's EXIF orientation through SkiaSharp's codec.</summary>

@@ -68,7 +68,7 @@ namespace BelmezaServer
             return buffer;
         }
 
-        /// <summary>Header and body in one write, as the app reads the header with one read.</summary>
+        /// <summary>Header and body in one write.</summary>
         public void Write(BTSCommand command, string json)
         {
             var body = json == null ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(json);

@@ -9,18 +9,21 @@ namespace BelmezaServer
     {
         readonly HttpEndpoint _http;
         readonly BtEndpoint _bt;
+        readonly WcfService _wcf;
 
         public ServerData Data { get; }
         public string ServiceUrl => $"http://{_http.Endpoint}/Dw.WcfService.svc";
         /// <summary>host:port as the app's WcfServerName preference takes it.</summary>
         public string ServerName => _http.Endpoint.ToString();
         public string BtEndpoint => _bt?.Endpoint.ToString();
+        public int OpenSessions => _wcf.OpenSessions;
 
         StandInServer(ServerData data, IPEndPoint http, IPEndPoint bt)
         {
             Data = data;
             var dispatcher = new Dispatcher(data);
-            _http = new HttpEndpoint(http, new WcfService(data, dispatcher));
+            _wcf = new WcfService(data, dispatcher);
+            _http = new HttpEndpoint(http, _wcf);
             if (bt != null)
                 _bt = new BtEndpoint(bt, new PcProgram(data, dispatcher));
         }

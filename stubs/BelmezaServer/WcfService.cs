@@ -27,6 +27,9 @@ namespace BelmezaServer
         readonly ConcurrentDictionary<int, (string fileName, MemoryStream content)> _uploads = new ConcurrentDictionary<int, (string, MemoryStream)>();
         int _lastHandle;
 
+        /// <summary>Sessions logged on and not yet logged off.</summary>
+        public int OpenSessions => _sessions.Count;
+
         public WcfService(ServerData data, Dispatcher dispatcher)
         {
             _data = data;

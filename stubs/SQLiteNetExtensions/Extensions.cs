@@ -41,7 +41,10 @@ namespace SQLiteNetExtensions.Extensions
                 conn.Delete(element);
         }
 
-        /// <summary>Updates the row, then points its one-to-many children at it and updates them.</summary>
+        /// <summary>
+        /// Updates the row, then points its one-to-many children at it: only their foreign key
+        /// column is written, the rest of each child row stays as stored.
+        /// </summary>
         public static void UpdateWithChildren(this SQLiteConnection conn, object element)
         {
             conn.Update(element);
@@ -55,8 +58,12 @@ namespace SQLiteNetExtensions.Extensions
                 {
                     var foreignKey = child.GetType().GetRuntimeProperties()
                         .FirstOrDefault(p => p.GetCustomAttribute<ForeignKeyAttribute>()?.ForeignType == type);
-                    foreignKey?.SetValue(child, primaryKey);
-                    conn.Update(child);
+                    if (foreignKey == null)
+                        continue;
+                    foreignKey.SetValue(child, primaryKey);
+                    var mapping = conn.GetMapping(child.GetType());
+                    conn.Execute($"UPDATE \"{mapping.TableName}\" SET \"{mapping.FindColumnWithPropertyName(foreignKey.Name).Name}\" = ? WHERE \"{mapping.PK.Name}\" = ?",
+                        primaryKey, mapping.PK.GetValue(child));
                 }
             }
         }

@@ -232,9 +232,12 @@ namespace BELMEZA.Scan.Bluetooth
 
 				// command = read(4) + read(4)
 				var dataCommand = new byte[8];
-				// A single Read may return fewer than 8 bytes; in that case the reply is dropped
-				// and null is returned, with no retry.
-				if (Stream.Read(dataCommand, 0, 8) == 8)
+				// A single Read may return fewer than 8 bytes, so the header is read until it is
+				// complete or the stream ends.
+				int header = 0, headerRead;
+				while (header < 8 && (headerRead = Stream.Read(dataCommand, header, 8 - header)) > 0)
+					header += headerRead;
+				if (header == 8)
 				{
 					var commandRead = (BTSCommand)BitConverter.ToInt32(dataCommand, 0);
 					if (commandRead == BTSCommand.Error)

@@ -286,7 +286,7 @@ namespace BELMEZA.Scan.Database
 
 			try
 			{
-				var item = JsonConvert.DeserializeObject<TRecentItem>(recentItem.Json);
+				var item = JsonConvert.DeserializeObject<TRecentItem>(recentItem.Json, RecentItem.JsonSettings);
 				// A JSON "null" deserialises to null and is handled like corrupt data.
 				if (item == null)
 					throw new Exception();

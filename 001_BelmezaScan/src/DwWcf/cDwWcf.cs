@@ -141,9 +141,11 @@ namespace BELMEZA.Scan.DwWcf
                     {
                         initIOC();
 
+                        var dwConnectClient = _dwConnectClient;
+                        var sessionToken = SessionToken;
                         Task.Run(() =>
                         {
-                            _dwConnectClient?.Logoff(SessionToken);
+                            dwConnectClient.Logoff(sessionToken);
                         });
                     }
                 }
@@ -169,8 +171,8 @@ namespace BELMEZA.Scan.DwWcf
 
         private void keepAlive()
         {
-            _areKeepAlive = new AutoResetEvent(false);
-            while (!_areKeepAlive.WaitOne(TimeSpan.FromMinutes(15.0)))
+            var areKeepAlive = _areKeepAlive = new AutoResetEvent(false);
+            while (!areKeepAlive.WaitOne(TimeSpan.FromMinutes(15.0)))
             {
                 if (_dwConnectClient != null)
                 {
@@ -183,8 +185,8 @@ namespace BELMEZA.Scan.DwWcf
                     }
                 }
             }
-            _areKeepAlive?.Dispose();
-            _areKeepAlive = null;
+            areKeepAlive.Dispose();
+            Interlocked.CompareExchange(ref _areKeepAlive, null, areKeepAlive);
         }
 
         public async Task<bool> setScanProfile()
@@ -560,7 +562,7 @@ namespace BELMEZA.Scan.DwWcf
             try
             {
                 TResult ret = await this.doAppDataRequest<TResult>(command, btsInfo, checkScanProfile: true);
-                if (ret.result == BTSResult.Error)
+                if (ret?.result == BTSResult.Error)
                 {
                     await this._userDialogs.AlertAsync(ret.msg, beep: true, title: rscMessages.DwWcfError);
                 }
@@ -756,6 +758,7 @@ namespace BELMEZA.Scan.DwWcf
                     {
                         return false;
                     }
+                    sessionToken = this.SessionToken;
 
                     byte[] chunk = new byte[32768];
 

@@ -199,9 +199,9 @@ namespace BELMEZA.Scan.GoodsIn
       else
       {
         // Package images are cleaned up before the rows are deleted, since the rows supply the
-        // package ids.
+        // package ids; images of changes after maxId stay for their upload.
         c.Table<ChangeBlackBoxPackage>()
-        .Where(cbbp => cbbp.LogoPath != null)
+        .Where(cbbp => cbbp.LogoPath != null && cbbp.ChangeLogId <= maxId)
         .ToList()
         .ForEach(cbbp =>
         {

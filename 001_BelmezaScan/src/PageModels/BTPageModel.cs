@@ -92,8 +92,9 @@ namespace BELMEZA.Scan.PageModels
 						{
 							var readBuffer = new byte[100];
 							// Reads at most 100 bytes in a single call; a longer reply is cut off
-							// at whatever this one read returns.
-							var bytes = _bt.Stream.Read(readBuffer, 0, 100);
+							// at whatever this one read returns. The read is awaited, so a device
+							// that does not answer leaves the page usable.
+							var bytes = await _bt.Stream.ReadAsync(readBuffer, 0, 100);
 
 							// A read of zero bytes adds no message.
 							if (bytes > 0)

@@ -277,6 +277,8 @@ namespace BELMEZA.Scan.PageModels
                         else
                         {
                             init(facContainer);
+                            // A loaded container is replaced only after ChangeContainerCommand.
+                            EntryContainerEnabled = false;
                             return true;
                         }
                     }

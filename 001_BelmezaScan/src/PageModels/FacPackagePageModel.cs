@@ -43,6 +43,7 @@ namespace BELMEZA.Scan.PageModels
     private KeyValuePair<FacProductStatusT, string> _newProductDefaultAction;
 
     private Queue<Barcode> _barCodeQueue = new Queue<Barcode>();
+    private bool _barCodeQueueDraining;
     private string _entryBarCodePlaceholder;
     private bool _pagePushed;
 
@@ -503,7 +504,13 @@ namespace BELMEZA.Scan.PageModels
     private async void ScannedDataCollected(Barcode newBarcode)
     {
       lock (_barCodeQueue)
+      {
         _barCodeQueue.Enqueue(newBarcode);
+        // A drain loop that is already running takes this scan in its turn.
+        if (_barCodeQueueDraining)
+          return;
+        _barCodeQueueDraining = true;
+      }
 
       do
       {
@@ -514,7 +521,10 @@ namespace BELMEZA.Scan.PageModels
         lock (_barCodeQueue)
         {
           if (!_barCodeQueue.Any())
+          {
+            _barCodeQueueDraining = false;
             break;
+          }
 
           barcode = _barCodeQueue.Dequeue();
         }

@@ -267,9 +267,9 @@ namespace BELMEZA.Scan.PageModels
 			catch (Exception ex)
 			{
 				await _userDialogs.AlertAsync(ex.Message, rscMessages.Error);
-				// init dereferences its argument immediately, so passing null throws inside this
-				// catch block.
-				init(null);
+				// An empty product resets the page; init dereferences its argument, so it takes no
+				// null.
+				init(new FacProduct());
 			}
 		}
 
@@ -580,10 +580,11 @@ namespace BELMEZA.Scan.PageModels
 										}
 									}
 
-									// The captured file is deleted only after a complete send. A
-									// failure during sending also lands in the "Cannot delete"
-									// toast.
+									// The captured file and its local copy are deleted only after a
+									// complete send. A failure during sending also lands in the
+									// "Cannot delete" toast.
 									System.IO.File.Delete(photo.FullPath);
+									System.IO.File.Delete(PhotoPath);
 								}
 								catch (Exception e)
 								{

@@ -269,7 +269,7 @@ namespace BELMEZA.Scan.PageModels {
               if (WcfDwProject) {
                 version = await _dwWcf.testConnectDwProject(WcfUseHttps, WcfSkipCertificateCheck, WcfServerName);
               } else {
-                version = await _dwWcf.testLogon(WcfUseHttps, WcfSkipCertificateCheck, WcfServerName, WcfUserName, _dwWcf.decrypt(WcfPassword));
+                version = await _dwWcf.testLogon(WcfUseHttps, WcfSkipCertificateCheck, WcfServerName, WcfUserName, WcfPassword);
               }
 
               if (await _userDialogs.ConfirmAsync(version, rscMessages.DwProjectConnectionOK, rscMessages.Save, rscMessages.Cancel)) {

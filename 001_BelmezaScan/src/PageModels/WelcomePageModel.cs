@@ -357,7 +357,7 @@ namespace BELMEZA.Scan.PageModels
                 }
             }
             if(tLoadLogo != null)
-                await tLoadLogo.ConfigureAwait(false);
+                await tLoadLogo;
             // The reset is called while _scanProfileId still holds the previous profile, and it
             // only runs if there was one. Its failure must not block the switch.
             if(changeSelection)

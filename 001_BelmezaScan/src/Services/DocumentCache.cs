@@ -136,8 +136,9 @@ namespace BELMEZA.Scan.Services
                     }
 
                     // A null server hash never equals a stored hash, but equals null when nothing
-                    // is stored, in which case an existing file is reused without downloading.
-                    if (hash != linkInfo.hash)
+                    // is stored, in which case an existing file is reused without downloading and
+                    // a missing one is downloaded.
+                    if (hash != linkInfo.hash || !File.Exists(filePath))
                     {
                         if (await _dwWcf.downloadFile(filePath, linkInfo.urlExpanded))
                         {
@@ -328,7 +329,7 @@ namespace BELMEZA.Scan.Services
                     try
                     {
                         var result = await _dwWcf.AppDataRequest<BTSLogos>(BTSCommand.getLogo, new BTSGetLogo() { items = loadRequests.Distinct().Select(it => it.ToBTSItem()).ToList() }).ConfigureAwait(false);
-                        if (result.logos != null)
+                        if (result?.logos != null)
                         {
                             foreach (var logo in result.logos)
                             {

@@ -27,7 +27,7 @@ namespace BELMEZA.Scan.Database.Models
 		/// Null and default-valued members are left out of the JSON, and on reading missing members
 		/// are filled with their defaults.
 		/// </summary>
-		static JsonSerializerSettings JsonSettings { get; } = new JsonSerializerSettings()
+		internal static JsonSerializerSettings JsonSettings { get; } = new JsonSerializerSettings()
 		{
 			NullValueHandling = NullValueHandling.Ignore,
 			DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,

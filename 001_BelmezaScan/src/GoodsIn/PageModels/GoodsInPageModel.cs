@@ -82,7 +82,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 						// Leaving the current project: pending changes must be offered for upload
 						// or discard before transport and order are reset, since the change log is
 						// tied to the selection it was recorded under.
-						await saveChanges(false).ConfigureAwait(false);
+						if (!(await saveChanges(false).ConfigureAwait(false)).success) return;
 						SelectedTransport = null;
 						SelectedPurchaseDocument = null;
 					}
@@ -94,7 +94,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 					// into an empty Transport, so Id can be compared directly.
 					if (transportSelectModelParam.selectedTransport.Id != SelectedTransport.Id)
 					{
-						await saveChanges(false).ConfigureAwait(false);
+						if (!(await saveChanges(false).ConfigureAwait(false)).success) return;
 						// A transport from another project is not taken over; the previous
 						// transport stays selected.
 						if (transportSelectModelParam.selectedTransport.ProjectId == SelectedProject.Id)
@@ -106,7 +106,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 					PurchaseDocument selectedPurchaseDocument = purchaseDocumentSelectModelParam.selectedPurchaseDocument;
 					if (selectedPurchaseDocument.Id != SelectedPurchaseDocument.Id)
 					{
-						await saveChanges(false).ConfigureAwait(false);
+						if (!(await saveChanges(false).ConfigureAwait(false)).success) return;
 						// The order decides the project: if it belongs to another project, that
 						// project is loaded first so project, transport and order stay consistent.
 						if (selectedPurchaseDocument.ProjectId != SelectedProject.Id)
@@ -130,7 +130,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 					// page) clears a valid project after offering to save changes.
 					if (SelectedProject.Valid)
 					{
-						await saveChanges(false).ConfigureAwait(false);
+						if (!(await saveChanges(false).ConfigureAwait(false)).success) return;
 						SelectedProject = null;
 					}
 				}
@@ -351,7 +351,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 			{
 				// Offering to save before removing the transport keeps changes from being uploaded
 				// with the wrong transport id.
-				await saveChanges(false).ConfigureAwait(false);
+				if (!(await saveChanges(false).ConfigureAwait(false)).success) return;
 				SelectedTransport = null;
 			}
 			catch (Exception exception)
@@ -788,8 +788,9 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 							if (!await confirmClearData(_userDialogs))
 								return result;
 							// Discarding skips the upload and maxId stays 0, so ClearLog(0) below
-							// removes the whole log.
+							// removes the whole log; the caller may then go on.
 							saveChanges = false;
+							result.success = true;
 						}
 					}
 					if (saveChanges)
@@ -898,7 +899,8 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 								compress = Tristate.No;
 						}
 					}
-					await _mediaService.ResizeImageAsync(changeBlackBoxPackage.LogoPath, imageSize.width, imageSize.height);
+					if (compress == Tristate.Yes)
+						await _mediaService.ResizeImageAsync(changeBlackBoxPackage.LogoPath, imageSize.width, imageSize.height);
 					await _dwWcf.uploadLogoFile(changeBlackBoxPackage.LogoPath, new sIdOt(kvp.Value.bbpTransId, objectT.whBlackBoxDetail));
 				}
 			}

@@ -28,6 +28,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
     IDwUserDialogs _userDialogs;
     IDwWcf         _dwWcf;
     bool           _viewAppeared = false;
+    Task           _loadProjects = Task.CompletedTask;
 
     ScannerHandler _scannerHandler;
     bool            _applyRuntimeFilter = false;
@@ -166,14 +167,15 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
     /// <summary>
     /// Saves the current filter state and reloads the list. Before the view first appears no reload
-    /// runs here, because ViewIsAppearing loads the list itself.
+    /// runs here, because ViewIsAppearing loads the list itself. Reloads run on the main thread,
+    /// each after the one before, so two loads never clear and fill the list at once.
     /// </summary>
     void applyFilter()
     {
       Preferences.Set("ProjectSelectRuntimeDate", _dtProjectRuntime.serializeRelativeRange(), "goodsInProfile");
       Preferences.Set("ApplyRuntimeFilter", _applyRuntimeFilter, "goodsInProfile");
       if (_viewAppeared)
-        Task.Run(LoadProjects);
+        Device.BeginInvokeOnMainThread(() => _loadProjects = _loadProjects.ContinueWith(_ => LoadProjects(), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap());
     }
 
     public Project SelectedProject

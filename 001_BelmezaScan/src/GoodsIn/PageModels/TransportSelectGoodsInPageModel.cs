@@ -224,6 +224,8 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
                     _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
                     var res = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
                         new Communication.BTSGetTransportInfo() { transportCode = code, includeItems = false, includeMaterial = false });
+                    // Hidden before any alert or confirm can show; the finally repeats it.
+                    _userDialogs.HideLoading();
 
                     if (res?.transports?.Count > 0)
                     {

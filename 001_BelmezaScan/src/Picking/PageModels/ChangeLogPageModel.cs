@@ -188,13 +188,13 @@ namespace BELMEZA.Scan.Picking.PageModels {
             } else {
                 info.appendLine("An Transport {0}", transportCode(bTSChangeMaterial.TargetParent.id));
             }
-            // The product is first looked up by the target parent id, with the table chosen by the
+            // The product is first looked up by the target product id, with the table chosen by the
             // target type.
             Material material = null;
             if (bTSChangeMaterial.TargetParent.ot == FacProductObjectT.WhTransport) {
-                material = await _pickingDb.conn.FindAsync<TransportProduct>(tp => tp.Id == bTSChangeMaterial.TargetParent.id);
+                material = await _pickingDb.conn.FindAsync<TransportProduct>(tp => tp.Id == bTSChangeMaterial.TargetId);
             } else {
-                material = await _pickingDb.conn.FindAsync<PackageProduct>(pp => pp.Id == bTSChangeMaterial.TargetParent.id);
+                material = await _pickingDb.conn.FindAsync<PackageProduct>(pp => pp.Id == bTSChangeMaterial.TargetId);
             }
             // Fallback: search by LeaseId, trying TransportProduct before PackageProduct.
             if (material == null) {

@@ -254,9 +254,8 @@ namespace BELMEZA.Scan.Picking.PageModels
       if (_scanColloCode)
       {
         var uCode = code.ToUpper();
-        // Throws NullReferenceException if a type has a null ColloTypeCode; the exception is shown
-        // by the callers' alert handlers.
-        var newColloType = ColloTypes.FirstOrDefault(ct => ct.ColloTypeCode.ToUpper() == uCode);
+        // A type with a null ColloTypeCode, such as the untyped placeholder, never matches.
+        var newColloType = ColloTypes.FirstOrDefault(ct => ct.ColloTypeCode?.ToUpper() == uCode);
         if (newColloType != null)
         {
           CurrentColloType = newColloType;
@@ -318,7 +317,7 @@ namespace BELMEZA.Scan.Picking.PageModels
           // types for saving; types still left in localDbColloTypes are no longer sent by the
           // server and go to SaveItems as the second argument.
           newColloTypes.RemoveAt(0);      // untypedCollo not to be stored in the DB or deleted, if unused
-          await _pickingDb.SaveItems(newColloTypes, localDbColloTypes).ConfigureAwait(false);
+          await _pickingDb.SaveItems(newColloTypes, localDbColloTypes);
         }
         else
         {
@@ -332,7 +331,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         // failure also goes to the catch.
         if (tLoadLogo != null)
         {
-          await tLoadLogo.ConfigureAwait(false);
+          await tLoadLogo;
         }
       }
       catch (Exception ex)

@@ -326,7 +326,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 
                     // The second list holds the cached products the server no longer returned.
                     // Only products still on the server are in the first list.
-                    await _pickingDb.SaveItems<PackagingProduct>(packagingProducts, pickingPackagingProducts).ConfigureAwait(false); ;
+                    await _pickingDb.SaveItems<PackagingProduct>(packagingProducts, pickingPackagingProducts); ;
                 }
                 else if (PackagingProducts.Count == 0)
                 {
@@ -336,7 +336,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 
                 if (tLoadLogo != null)
                 {
-                    await tLoadLogo.ConfigureAwait(false);
+                    await tLoadLogo;
                 }
             }
             catch (Exception ex)

@@ -418,7 +418,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 						// before the page is popped with the selection.
 						await _pickingDb.UpsertItem<LeasePackage>(foreignLeasePackage);
 
-						if (leasePackageInfo?.leasePackages != null)
+						if (btsLeasePackage.material != null)
 						{
 							var packageProducts = btsLeasePackage.material.Select(m => new PackageProduct(m)).ToList();
 							await _pickingDb.UpsertItems<PackageProduct>(packageProducts);

@@ -567,8 +567,8 @@ namespace BELMEZA.Scan.Picking.PageModels
 
         /// <summary>
         /// Finds the material by product code, ignoring case via ToUpper. An unknown code warns and
-        /// returns false. When the scan mode is fixed interactive, one unit is processed straight
-        /// away; otherwise the material is only selected.
+        /// returns false. Unless the scan mode is interactive, one unit is processed straight away;
+        /// in interactive mode, fixed or not, the material is only selected.
         /// </summary>
         private async ValueTask<bool> evalCode(string code)
         {
@@ -589,7 +589,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                 }
                 if (material != null)
                 {
-                    if (ScanEvalInteractiveEnabled)
+                    if (!ScanEvalInteractive)
                     {
                         await processMaterial(material, 1);
                     }
@@ -651,9 +651,9 @@ namespace BELMEZA.Scan.Picking.PageModels
                 addCnt = 0;
             }
             string msg = null;
-            // Example: Cnt 3 and addCnt 5 ask the user, then process 3 or nothing. A Cnt of 0
-            // already forced addCnt to 0 above, so this check cannot fire for it.
-            if (material.Cnt < addCnt)
+            // Example: Cnt 3 and addCnt 5 ask the user, then process 3 or nothing. A Cnt of 0 or
+            // less already forced addCnt to 0 above, so this check does not fire for it.
+            if (addCnt > 0 && material.Cnt < addCnt)
             {
                 // Alert
                 if (await _userDialogs.ConfirmAsync(string.Format(rscMessages.LimitQuantityToProcess, material.Cnt, material.UnitName), true, rscMessages.InvalidQuantity, rscMessages.OK, rscMessages.Cancel))
@@ -708,7 +708,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                         if (Materials[e.CenterItemIndex].Id == material.Id)
                         {
                             page.MaterialSrolled = new MaterialPage.dlgMaterialSrolled(resetMaterialProcessed);
-                            await Task.Run(() => updateDb());
+                            await updateDb();
                             RaisePropertyChanged("MaterialProcessedText");
                         }
                     });

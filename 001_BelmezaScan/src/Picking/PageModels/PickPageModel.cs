@@ -119,14 +119,13 @@ namespace BELMEZA.Scan.Picking.PageModels
                 {
                   if ( !( await saveChanges().ConfigureAwait( false ) ).success ) return;
                   // A transport from another project is not taken over. The current transport is
-                  // dropped only when the pick request also no longer belongs to the selected
-                  // project.
+                  // dropped only when it no longer belongs to the selected project either.
                   if ( transportSelectionModelParam.selectedTransport.ProjectId == SelectedProject.Id )
                   {
                     SelectedTransport = transportSelectionModelParam.selectedTransport;
                     await updateContent().ConfigureAwait( false );
                   }
-                  else if ( SelectedPickRequest.ProjectId != SelectedProject.Id ) SelectedTransport = null;
+                  else if ( SelectedTransport.ProjectId != SelectedProject.Id ) SelectedTransport = null;
                   SelectedCollo = null;
                   SelectedLeasePackage = null;
                 }
@@ -156,12 +155,13 @@ namespace BELMEZA.Scan.Picking.PageModels
             {
               var changesSaved = false;
               // With auto upload enabled, pending changes are uploaded once at least 3 are
-              // recorded. When that succeeds, saveChangesAndReload reloads the content itself, so
-              // the chosen collo is only set directly when no upload took place.
+              // recorded. When that succeeds, saveChangesAndReload reloads the content itself and
+              // selects the server's collo for a new one, so the chosen collo is set directly when
+              // no upload took place or when it already exists on the server.
               if ( autoUpload ) changesSaved = ( await saveChangesAndReload( 3 , colloSelectionModelParam.SelectedCollo.Id , SelectedLeasePackage.Id ) ).success;
               // setSelectedCollo bypasses the setter's equality check. The recent item is written
               // even when it is the same instance.
-              if ( !changesSaved ) setSelectedCollo( colloSelectionModelParam.SelectedCollo );
+              if ( !changesSaved || colloSelectionModelParam.SelectedCollo.Id > 0 ) setSelectedCollo( colloSelectionModelParam.SelectedCollo );
             }
             else if ( SelectedCollo.ProjectId != SelectedProject.Id ) SelectedCollo = null;
             break;
@@ -172,7 +172,7 @@ namespace BELMEZA.Scan.Picking.PageModels
               // Same as the collo case, except the currently selected collo is kept and the newly
               // chosen package is passed to the upload.
               if ( autoUpload ) changesSaved = ( await saveChangesAndReload( 3 , SelectedCollo.Id , leasePackageSelectionModelParam.SelectedLeasePackage.Id ) ).success;
-              if ( !changesSaved ) setSelectedLeasePackage( leasePackageSelectionModelParam.SelectedLeasePackage );
+              if ( !changesSaved || leasePackageSelectionModelParam.SelectedLeasePackage.Id > 0 ) setSelectedLeasePackage( leasePackageSelectionModelParam.SelectedLeasePackage );
             }
             else if ( SelectedLeasePackage.ProjectId != SelectedProject.Id ) SelectedLeasePackage = null;
             break;

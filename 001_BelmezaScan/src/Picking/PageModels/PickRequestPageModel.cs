@@ -993,7 +993,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 					}
 					else if (modified)
 					{
-						if (_modelParam.TransportId != 0 && leasePackage.TransportId == _modelParam.PickRequestId)
+						if (_modelParam.TransportId != 0 && leasePackage.TransportId != _modelParam.PickRequestId)
 						{
 							LeasePackages.Remove(leasePackage);
 						}
@@ -1104,7 +1104,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 					if (!leasePackage.IsBlackBox)
 					{
 						buttons.Add(rscMessages.Unpack);
-						if (_modelParam.Instance == PickPageModel.ModelParamBase.InstanceT.Transport)
+						if (_modelParam.Instance == PickPageModel.ModelParamBase.InstanceT.Transport && _modelParam.TransportId != 0)
 						{
 							buttons.Add(rscMessages.UnpackToPickRequest);
 						}

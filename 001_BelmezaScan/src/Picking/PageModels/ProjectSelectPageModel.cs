@@ -36,6 +36,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         private sDateRange _dtPickFilter = sDateRange.Empty;
         private bool _infoVisible = true;
         private string _projectCode;
+        private Task _loadProjects = Task.CompletedTask;
 
         public ProjectSelectPageModel(IDwUserDialogs userDialogs, IDwWcf iDwWcf)
         {
@@ -63,7 +64,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         {
             // Projects are loaded before the scanner is enabled, so a scan cannot pop the page
             // while the list is still being filled.
-            await LoadProjects();
+            await (_loadProjects = LoadProjects());
             _scannerHandler.enableScanner(true);
             base.ViewIsAppearing(sender, e);
             // Scrolling only happens once loading has set SelectedProject, which is why it comes
@@ -136,9 +137,9 @@ namespace BELMEZA.Scan.Picking.PageModels
         private void applyFilter()
         {
             Preferences.Set("ProjectSelectFilterPickDate", _dtPickFilter.serializeRelativeRange(), "BELMEZA.scan");
-            // Runs on a background task and is not awaited, so a quick second date change can
-            // start an overlapping load that clears the same list.
-            Task.Run(LoadProjects);
+            // Reloads run on the main thread, each after the one before, so a quick second date
+            // change cannot start an overlapping load that clears the same list.
+            Device.BeginInvokeOnMainThread(() => _loadProjects = _loadProjects.ContinueWith(_ => LoadProjects(), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap());
         }
 
         public Project SelectedProject

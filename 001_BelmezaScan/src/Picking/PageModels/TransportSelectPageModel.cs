@@ -37,6 +37,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         public string EntryBarCodePlaceholder { get; set; } = rscMessages.scanTransportCodePlaceholder;
         private bool _infoVisible = true;
         private string _transportCode;
+        private Task _loadTransports = Task.CompletedTask;
 
         public TransportSelectPageModel(IDwUserDialogs userDialogs, IDwWcf iDwWcf)
         {
@@ -61,7 +62,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 
         protected override async void ViewIsAppearing(object sender, System.EventArgs e)
         {
-            await LoadTransports();
+            await (_loadTransports = LoadTransports());
             _scannerHandler.enableScanner(true);
             base.ViewIsAppearing(sender, e);
             if (SelectedTransport?.Valid ?? false)
@@ -134,7 +135,8 @@ namespace BELMEZA.Scan.Picking.PageModels
         private void applyFilter()
         {
             Preferences.Set("TransportSelectFilterPickDate", _dtPickFilter.serializeRelativeRange(), "BELMEZA.scan");
-            Task.Run(LoadTransports);
+            // Reloads run on the main thread, each after the one before.
+            Device.BeginInvokeOnMainThread(() => _loadTransports = _loadTransports.ContinueWith(_ => LoadTransports(), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap());
         }
 
 
@@ -327,7 +329,12 @@ namespace BELMEZA.Scan.Picking.PageModels
                 _userDialogs.HideLoading();
                 if (transportInfo?.transports?.Count > 0)
                 {
-                    Transports.AddRange(from t in transportInfo.transports select new Transport(t), false);
+                    // The request takes no pick date, so the filter is applied here; transports
+                    // without a pick date stay in the list.
+                    Transports.AddRange(from t in transportInfo.transports
+                                        let transport = new Transport(t)
+                                        where !transport.HasDtPick || (transport.DtPick.dtStart <= _dtPickFilter.dtEnd && _dtPickFilter.dtStart <= transport.DtPick.dtEnd)
+                                        select transport, false);
                     // Preselects the transport matching the id of the role being chosen.
                     int transportId = _modelParam.Instance == PickPageModel.ModelParamBase.InstanceT.PickRequest 
                         ? _modelParam.PickRequestId : _modelParam.TransportId;

@@ -15,7 +15,7 @@ public partial class MaterialPage : global::FreshMvvm.FreshBaseContentPage {
         var __grid1 = new global::Xamarin.Forms.Grid {};
 
         __grid1.ColumnDefinitions = new global::Xamarin.Forms.ColumnDefinitionCollectionTypeConverter ().ConvertFromInvariantString ("0.25*, 0.65*") as global::Xamarin.Forms.ColumnDefinitionCollection;
-        __grid1.RowDefinitions = new global::Xamarin.Forms.RowDefinitionCollectionTypeConverter ().ConvertFromInvariantString ("auto, auto, auto, auto, auto") as global::Xamarin.Forms.RowDefinitionCollection;
+        __grid1.RowDefinitions = new global::Xamarin.Forms.RowDefinitionCollectionTypeConverter ().ConvertFromInvariantString ("auto, auto, auto, auto, auto, auto") as global::Xamarin.Forms.RowDefinitionCollection;
 
         var __label2 = new global::Xamarin.Forms.Label {};
 

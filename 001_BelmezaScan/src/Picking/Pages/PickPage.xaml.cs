@@ -55,9 +55,6 @@ namespace BELMEZA.Scan.Picking.Pages
             var projectTap = new TapGestureRecognizer();
             projectTap.SetBinding(TapGestureRecognizer.CommandProperty, "SelectProjectCommand");
             panelProject.GestureRecognizers.Add(projectTap);
-            // Tapping the project panel is disabled together with the remove button, since both
-            // follow SelectedProject.Valid.
-            panelProject.SetBinding(VisualElement.IsEnabledProperty, "SelectedProject.Valid");
 
             var lblProject = new Label();
             lblProject.SetBinding(Label.TextProperty, "SelectedProject.Code");

@@ -25,7 +25,7 @@ namespace BELMEZA.Scan.Picking.Pages {
 
       // Every path starts at PRPageModel, so the page's binding context must expose that property.
       // Until it is set, the lists and headers stay empty and the bindings simply fail to resolve.
-      lvProducts.SetBinding (ItemsView<CollectionView>.ItemsSourceProperty, new Binding(
+      lvProducts.SetBinding (ItemsView.ItemsSourceProperty, new Binding(
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.TransportProducts), BindingMode.OneWay));
       lbHeaderProd.SetBinding (Label.TextProperty, new Binding (
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.MaterialsInTransportText), BindingMode.OneWay));
@@ -44,7 +44,7 @@ namespace BELMEZA.Scan.Picking.Pages {
 
       // Lease packages use the same binding pattern as products, with their own selection, flag
       // and tap command.
-      lvLeasePackages.SetBinding (ItemsView<CollectionView>.ItemsSourceProperty, new Binding(
+      lvLeasePackages.SetBinding (ItemsView.ItemsSourceProperty, new Binding(
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.LeasePackages), BindingMode.OneWay));
       lbHeaderLeasePackages.SetBinding (Label.TextProperty, new Binding (
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.LeasePackagesInTransportText), BindingMode.OneWay));
@@ -56,7 +56,7 @@ namespace BELMEZA.Scan.Picking.Pages {
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.LeasePackageTappedCommand), BindingMode.OneWay));
 
       // Parcels follow the same pattern.
-      lvColli.SetBinding (ItemsView<CollectionView>.ItemsSourceProperty, new Binding(
+      lvColli.SetBinding (ItemsView.ItemsSourceProperty, new Binding(
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.Colli), BindingMode.OneWay));
       lbHeaderColli.SetBinding (Label.TextProperty, new Binding (
         nameof (PickTypeCarouselData.PRPageModel) + "." + nameof (PickRequestPageModel.ColliInTransportText), BindingMode.OneWay));

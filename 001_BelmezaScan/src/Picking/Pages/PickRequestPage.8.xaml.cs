@@ -1,6 +1,7 @@
 using BELMEZA.Scan.Picking.Models;
 using BELMEZA.Scan.Picking.PageModels;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -73,22 +74,19 @@ namespace BELMEZA.Scan.Picking.Pages
                     // outer size.
                     foreach (ViewCell viewCell in _listView.TemplatedItems)
                     {
-                        // Each cell is built as a Grid, so the grid's children are searched for
-                        // the picker.
-                        foreach (Grid grid in viewCell.View.GetChildElements(new Point()))
+                        // Each cell is built as a Grid, so the grids among its children are
+                        // searched for the picker.
+                        foreach (Grid grid in viewCell.View.GetChildElements(new Point()).OfType<Grid>())
                         {
                             var picker = grid.GetChildElements(new Point()).FindByType<Picker>("PickerOutside");
 
                             // A row without a PickerOutside is skipped.
                             if (picker != null)
                             {
-                                if (picker == sender)
-                                {
-                                    // A picker inside a row is bound to that row's Collo.
-                                    var collo = (picker.BindingContext as Collo);
+                                // A picker inside a row is bound to that row's Collo.
+                                var collo = (picker.BindingContext as Collo);
 
-                                    collo.SSizeOutside = model.Collo.SSizeOutside;
-                                }
+                                collo.SSizeOutside = model.Collo.SSizeOutside;
                             }
                         }
                     }

@@ -41,7 +41,11 @@ namespace BELMEZA.Scan
 			{
 				player.Start();
 			};
+			// The player is released once the sound has played; the descriptor is closed once
+			// the player has taken its data source.
+			player.Completion += (s, e) => player.Release();
 			player.SetDataSource(fd.FileDescriptor, fd.StartOffset, fd.Length);
+			fd.Close();
 			player.Prepare();
 
 			_runningPlayerTask = null;

@@ -121,15 +121,6 @@ namespace BELMEZA.Scan
 			int originalHeight = originalImage.Height;
 			int originalWidth = originalImage.Width;
 
-			if (width == 0.0F)
-      {
-				width = originalWidth;
-			}
-			if (height == 0.0F)
-      {
-				height = originalHeight;
-			}
-
 			// Android considers "orientation" changes to modify the stored width/height. The portrait
 			// orientation of default image orientation. 1:N, 2:FlipH, 3:180, 4:180 FlipH, 5:90 FlipH, 6:90, 7:270 FlipH, 8:270 
 			if (fullPath != null)
@@ -148,6 +139,16 @@ namespace BELMEZA.Scan
 				float temp = width;
 				width = height;
 				height = temp;
+			}
+			// Zero sizes are filled only now, from the image as stored, so a size that was not asked
+			// for keeps it.
+			if (width == 0.0F)
+      {
+				width = originalWidth;
+			}
+			if (height == 0.0F)
+      {
+				height = originalHeight;
 			}
 			// Unchanged size and a tag of Normal or less means no work, so the caller keeps the
 			// original bytes.
