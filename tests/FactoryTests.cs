@@ -21,7 +21,7 @@ namespace BELMEZA.Scan.Tests
         {
             var pc = new TcpListener(IPAddress.Loopback, 0);
             pc.Start();
-            Environment.SetEnvironmentVariable("BELMEZA_BT_DEVICES", $"{name}|0a0b0c0d0e0f|{pc.LocalEndpoint}");
+            Harness.ListPairedDevice(name, "0a0b0c0d0e0f", pc.LocalEndpoint.ToString());
             return pc;
         }
 
