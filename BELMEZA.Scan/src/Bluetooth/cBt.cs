@@ -86,7 +86,7 @@ namespace BELMEZA.Scan.Bluetooth
 				// the PC the session is ending.
 				if ((Stream?.CanWrite) ?? false)
 				{
-					//write teminator
+					//write terminator
 					await doRequest<BTSBase>(BTSCommand.Exit, null);
 				}
 				Stream?.Close();
@@ -153,8 +153,8 @@ namespace BELMEZA.Scan.Bluetooth
 			_client = new BluetoothClient();
 			try
 			{
-				var b = new BluetoothAddress(deviceInfo.Address);
-				_client.Connect(b, BT_SERVICE_GUID);
+				var address = new BluetoothAddress(deviceInfo.Address);
+				_client.Connect(address, BT_SERVICE_GUID);
 
 				if (!_client.Connected)
 				{
@@ -245,35 +245,35 @@ namespace BELMEZA.Scan.Bluetooth
 						// should not happen. Ignore Error
 						await _userDialogs.AlertAsync("BELMEZA.project returned error", "internal error");
 					}
-					int iData = BitConverter.ToInt32(dataCommand, 4);
+					int dataLength = BitConverter.ToInt32(dataCommand, 4);
 
 					// A reply with a zero or negative length carries no payload and ends up
 					// returning null.
-					if (iData > 0)
+					if (dataLength > 0)
 					{
 						var data = new MemoryStream();
 						// The buffer is capped at 4096 bytes, so a 10000-byte payload is read in
 						// chunks of 4096, 4096 and 1808.
-						var buffer = new byte[Math.Min(iData, 4096)];
-						int x = 0;
+						var buffer = new byte[Math.Min(dataLength, 4096)];
+						int dataRead = 0;
 						do
 						{
-							int read = Stream.Read(buffer, 0, Math.Min(buffer.Length, iData - x));
+							int read = Stream.Read(buffer, 0, Math.Min(buffer.Length, dataLength - dataRead));
 							if (read <= 0)
 							{
 								break;
 							}
 							data.Write(buffer, 0, read);
-							x += read;
-						} while (iData > x);
+							dataRead += read;
+						} while (dataLength > dataRead);
 
-						// When the stream ends early, x falls short of iData and the partial
+						// When the stream ends early, dataRead falls short of dataLength and the partial
 						// payload is thrown away.
-						if (iData == x)
+						if (dataLength == dataRead)
 						{
-							// GetBuffer may return more than was written, so only the first x
+							// GetBuffer may return more than was written, so only the first dataRead
 							// bytes are decoded.
-							var jsonString = Encoding.UTF8.GetString(data.GetBuffer(), 0, x);
+							var jsonString = Encoding.UTF8.GetString(data.GetBuffer(), 0, dataRead);
 
 							// A MessageRequest is not the final reply: the dialog answer goes back
 							// to the PC and the loop reads the next frame.
@@ -375,9 +375,9 @@ namespace BELMEZA.Scan.Bluetooth
 			do // until not BTSDialogResult.Undefined
 			{
 				// When the text is empty the sheet shows the caption instead.
-				var z = (btsShowDialog.txt.Length > 0 ? btsShowDialog.txt : btsShowDialog.caption);
+				var message = (btsShowDialog.txt.Length > 0 ? btsShowDialog.txt : btsShowDialog.caption);
 				var showDetails = rscMessages.showDetails;
-				var txt = await _userDialogs.ActionSheetAsync(z, rscMessages.ShowOnPC, showDetails, null, buttons.Select(b => b.text).ToArray());  // geht via ToArray auch ein string[]
+				var txt = await _userDialogs.ActionSheetAsync(message, rscMessages.ShowOnPC, showDetails, null, buttons.Select(b => b.text).ToArray());  // geht via ToArray auch ein string[]
 				if (txt == rscMessages.ShowOnPC)
 				{
 					// With no custom buttons the answer is MessageOnly; with custom buttons it is
@@ -458,13 +458,13 @@ namespace BELMEZA.Scan.Bluetooth
 				try
 				{
 					closeConnection();
-					BtDeviceInfo pd;
-					pd = getPreferenceDeviceInfo();
-					if (pd.IsEmpty)
+					BtDeviceInfo deviceInfo;
+					deviceInfo = getPreferenceDeviceInfo();
+					if (deviceInfo.IsEmpty)
 					{
 						return null;
 					}
-					connect(pd);
+					connect(deviceInfo);
 
 					createStream();
 				}
@@ -550,13 +550,13 @@ namespace BELMEZA.Scan.Bluetooth
 			if (!(_client?.Connected ?? false))
 			{
 				closeConnection();
-				BtDeviceInfo pd;
-				pd = getPreferenceDeviceInfo();
-				if (pd.IsEmpty)
+				BtDeviceInfo deviceInfo;
+				deviceInfo = getPreferenceDeviceInfo();
+				if (deviceInfo.IsEmpty)
 				{
 					return null;
 				}
-				connect(pd);
+				connect(deviceInfo);
 
 				createStream();
 			}

@@ -86,7 +86,7 @@ namespace BELMEZA.Scan
 		}
 	}
 
-	public static class PerferenceKeys
+	public static class PreferenceKeys
 	{
 		public static void saveStringPreference(string key, string value)
 		{

@@ -764,9 +764,9 @@ namespace BELMEZA.Scan.DwWcf
 
                     string sendFileName = Path.GetFileName(filePath);
 
-                    using (var srceStream = File.OpenRead(filePath))
+                    using (var sourceStream = File.OpenRead(filePath))
                     {
-                        int uploadSize = (int)srceStream.Length;
+                        int uploadSize = (int)sourceStream.Length;
                         int totalBytes = 0;
 
                         int hUpload = dwWcfClient.BeginUpLogo(sessionToken, sendFileName);
@@ -783,7 +783,7 @@ namespace BELMEZA.Scan.DwWcf
                             progressDialog.PercentComplete = 0;
                             while (true)
                             {
-                                int bytes = srceStream.Read(chunk, 0, chunk.Length);
+                                int bytes = sourceStream.Read(chunk, 0, chunk.Length);
                                 if (bytes == 0)
                                 {
                                     break;
@@ -820,9 +820,9 @@ namespace BELMEZA.Scan.DwWcf
 
                             string sendFileName = Path.GetFileName(filePath);
 
-                            using (var srceStream = File.OpenRead(filePath))
+                            using (var sourceStream = File.OpenRead(filePath))
                             {
-                                int uploadSize = (int)srceStream.Length;
+                                int uploadSize = (int)sourceStream.Length;
                                 int totalBytes = 0;
 
                                 int hUpload = dwWcfClient.BeginUpLogo(sessionToken, sendFileName);
@@ -839,7 +839,7 @@ namespace BELMEZA.Scan.DwWcf
                                     progressDialog.PercentComplete = 0;
                                     while (true)
                                     {
-                                        int bytes = srceStream.Read(chunk, 0, chunk.Length);
+                                        int bytes = sourceStream.Read(chunk, 0, chunk.Length);
                                         if (bytes == 0)
                                         {
                                             break;

@@ -230,15 +230,15 @@ namespace BELMEZA.Scan.GoodsIn
     /// </summary>
     public static async Task reset()
     {
-      var ds = (GoodsInDb)FreshMvvm.FreshIOC.Container.Resolve<IGoodsInDb>();
+      var goodsInDb = (GoodsInDb)FreshMvvm.FreshIOC.Container.Resolve<IGoodsInDb>();
       try
       {
-        await ds.reinit();
-        ds.cntChanges = 0;
+        await goodsInDb.reinit();
+        goodsInDb.cntChanges = 0;
       }
       catch (Exception)
       {
-        await ds.cleanup();
+        await goodsInDb.cleanup();
       }
     }
   }

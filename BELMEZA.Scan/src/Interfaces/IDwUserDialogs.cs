@@ -18,7 +18,7 @@ namespace BELMEZA.Scan.Interfaces
     Task AlertAsync(AlertConfig config, bool beep, CancellationToken? cancelToken = null);
     Task<bool> ConfirmAsync(string message, bool beep, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
     Task<bool> ConfirmAsync(ConfirmConfig config, bool beep, CancellationToken? cancelToken = null);
-    Task<string> ActionSheetAsync(string title, bool beep, string cancel, string desctructive = null, CancellationToken? cancelToken = null, params string[] buttons);
+    Task<string> ActionSheetAsync(string title, bool beep, string cancel, string destructive = null, CancellationToken? cancelToken = null, params string[] buttons);
     /// <summary>
     /// Exposes the progress dialog currently shown so callers can check or update it before opening
     /// another.

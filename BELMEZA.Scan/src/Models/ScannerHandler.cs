@@ -17,12 +17,12 @@ namespace BELMEZA.Scan.Models {
 	/// camera toolbar button and reads the preferences.
 	/// </summary>
 	public class ScannerHandler {
-		public delegate void dlgSannedDataCollected(Barcode barcode);
+		public delegate void dlgScannedDataCollected(Barcode barcode);
 		private IScanner _scanner;
 		private bool _scannerActive;
 		private EventHandler<StatusEventArgs> _scannedDataCollectedRaw;
 		private FreshBasePageModel _pageModel;
-		private dlgSannedDataCollected _scannedDataCollected;
+		private dlgScannedDataCollected _scannedDataCollected;
 
 		public bool AllowUseScanner { get; set; } = true;
 
@@ -39,7 +39,7 @@ namespace BELMEZA.Scan.Models {
 		/// Scanner handler with beep options.
 		/// </summary>
 		/// <param name="scannedDataCollected">Scanned data collected.</param>
-		public ScannerHandler(dlgSannedDataCollected scannedDataCollected, FreshBasePageModel pageModel) {
+		public ScannerHandler(dlgScannedDataCollected scannedDataCollected, FreshBasePageModel pageModel) {
 			_scanner = FreshIOC.Container.Resolve<IScanner>();
 			_scannedDataCollected = scannedDataCollected;
 			// The typed callback is reached through this adapter, which also handles the beep.

@@ -44,8 +44,8 @@ namespace BELMEZA.Scan.PageModels
             // value it just read back to preferences.
             InfoVisible = _infoVisible = Preferences.Get("InfoVisibleFacContainer", true, "BELMEZA.scan");
 
-            if (initData is BTSFacContainer xContainer)
-                init(xContainer);
+            if (initData is BTSFacContainer container)
+                init(container);
         }
 
         /// <summary>
@@ -282,9 +282,9 @@ namespace BELMEZA.Scan.PageModels
                             return true;
                         }
                     }
-                    catch (BTNotConnectedException ex2)
+                    catch (BTNotConnectedException ex)
                     {
-                        await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, ex2.ErrorCode), rscMessages.ConnectionError);
+                        await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, ex.ErrorCode), rscMessages.ConnectionError);
                         init(null);
                     }
                 }

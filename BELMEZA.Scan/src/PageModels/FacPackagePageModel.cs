@@ -108,26 +108,26 @@ namespace BELMEZA.Scan.PageModels
       PackageClosed = _facPackage.closed;
       // Joins code and name with a dash only when both are present: "P1" and "Hall" give
       // "P1-Hall", code alone gives "P1", name alone gives "Hall".
-      var projectBoxText = new StringBuilder(_facPackage.projectCode);
+      var text = new StringBuilder(_facPackage.projectCode);
       if (!String.IsNullOrEmpty(_facPackage.projectName))
       {
-        if (projectBoxText.Length > 0)
-          projectBoxText.Append("-");
+        if (text.Length > 0)
+          text.Append("-");
 
-        projectBoxText.Append(_facPackage.projectName);
+        text.Append(_facPackage.projectName);
       }
-      ProjectName = projectBoxText.ToString();
+      ProjectName = text.ToString();
 
-      projectBoxText.Clear();
-      projectBoxText.Append(_facPackage.productCode);
+      text.Clear();
+      text.Append(_facPackage.productCode);
       if (!String.IsNullOrEmpty(_facPackage.productName))
       {
-        if (projectBoxText.Length > 0)
-          projectBoxText.Append("-");
+        if (text.Length > 0)
+          text.Append("-");
 
-        projectBoxText.Append(_facPackage.productName);
+        text.Append(_facPackage.productName);
       }
-      PackageProductName = projectBoxText.ToString();
+      PackageProductName = text.ToString();
 
 
       initContent(_facPackage.facPackageContent);
@@ -411,9 +411,9 @@ namespace BELMEZA.Scan.PageModels
           // status, and that one is adopted.
           if (!ValidPackage)
           {
-            BTSGetStatus st = await _bt.request<BTSGetStatus>(BTSCommand.getStatus);
-            if (st.facPackage != null)
-              init(st.facPackage);
+            BTSGetStatus status = await _bt.request<BTSGetStatus>(BTSCommand.getStatus);
+            if (status.facPackage != null)
+              init(status.facPackage);
           }
 
           if (ValidPackage)
@@ -707,9 +707,9 @@ namespace BELMEZA.Scan.PageModels
 
               case FacProductStatusT.Failed:
                 // A failed part is removed from the list if it was there.
-                var outFp = FacProducts.FirstOrDefault((p) => p.Equals(packProductResult.facProductName));
-                if (outFp != null)
-                  FacProducts.Remove(outFp);
+                var failedProduct = FacProducts.FirstOrDefault((p) => p.Equals(packProductResult.facProductName));
+                if (failedProduct != null)
+                  FacProducts.Remove(failedProduct);
                 break;
             }
           }

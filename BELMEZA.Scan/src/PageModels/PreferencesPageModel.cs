@@ -107,10 +107,10 @@ namespace BELMEZA.Scan.PageModels {
     public IAsyncCommand BT_SelectDevice {
       get {
         return new AsyncCommand(async () => {
-          var btDeviceinfo = await FreshIOC.Container.Resolve<IBt>().pickDevice();
+          var btDeviceInfo = await FreshIOC.Container.Resolve<IBt>().pickDevice();
 
           // An empty result leaves the current device unchanged.
-          if (!btDeviceinfo.IsEmpty) { BtDeviceInfo = btDeviceinfo; }
+          if (!btDeviceInfo.IsEmpty) { BtDeviceInfo = btDeviceInfo; }
         }, allowsMultipleExecutions: false);
       }
     }
@@ -503,12 +503,12 @@ namespace BELMEZA.Scan.PageModels {
 
     private void wcfSave() {
       // The password is stored only in encrypted form. It is decrypted again in restore.
-      PerferenceKeys.saveStringPreference("WcfServerName", WcfServerName);
+      PreferenceKeys.saveStringPreference("WcfServerName", WcfServerName);
       Preferences.Set("WcfUseHttps", WcfUseHttps, "BELMEZA.scan");
       Preferences.Set("WcfSkipCertificateCheck", WcfSkipCertificateCheck, "BELMEZA.scan");
       Preferences.Set("WcfDwProject", WcfDwProject, "BELMEZA.scan");
-      PerferenceKeys.saveStringPreference("WcfUserName", WcfUserName);
-      PerferenceKeys.saveStringPreference("WcfPassword", _dwWcf.encrypt(WcfPassword));
+      PreferenceKeys.saveStringPreference("WcfUserName", WcfUserName);
+      PreferenceKeys.saveStringPreference("WcfPassword", _dwWcf.encrypt(WcfPassword));
 
       // Clears the credentials held by the service once the new connection settings are stored.
       _dwWcf.resetCredentials();

@@ -64,14 +64,14 @@ namespace BELMEZA.Scan.PageModels
 			// When we use CoreMethodsPushPageModel to navigate back (e.g. in the done button), it calls the ReverseInit call.
 			base.ReverseInit(returnedData);
 
-			var a = returnedData as PageNavigationInfo;
-			if (a != null)
-				_pageNavigationInfo = a;
+			var navigationInfo = returnedData as PageNavigationInfo;
+			if (navigationInfo != null)
+				_pageNavigationInfo = navigationInfo;
 			else //nur für die alten Files, in denen das FacPAckage direckt als Parameter mitkam.
 			{
-				var om = returnedData as BTSFacPackage;
-				if (om != null)
-					_pageNavigationInfo = new PageNavigationInfo() {targetPageType = PageNavigationInfo.TargetPageT.FacPackage, facPackage = om};
+				var facPackage = returnedData as BTSFacPackage;
+				if (facPackage != null)
+					_pageNavigationInfo = new PageNavigationInfo() {targetPageType = PageNavigationInfo.TargetPageT.FacPackage, facPackage = facPackage};
 				else
 					_pageNavigationInfo = null;
 			}

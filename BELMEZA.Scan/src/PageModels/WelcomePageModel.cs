@@ -239,9 +239,9 @@ namespace BELMEZA.Scan.PageModels
         /// </summary>
         internal void addMasterPage<TPage>(string header) where TPage : FreshBasePageModel
         {
-            FreshMasterDetailNavigationContainer mdc = Application.Current.MainPage as FreshMasterDetailNavigationContainer;
-            if (!mdc.Pages.ContainsKey(header))
-                mdc.AddPage<TPage>(header);
+            FreshMasterDetailNavigationContainer masterDetail = Application.Current.MainPage as FreshMasterDetailNavigationContainer;
+            if (!masterDetail.Pages.ContainsKey(header))
+                masterDetail.AddPage<TPage>(header);
         }
 
         public IAsyncCommand OpenWebCommand
@@ -394,9 +394,9 @@ namespace BELMEZA.Scan.PageModels
                         {
                             // Only profiles that carry a logo are passed to the cache, together
                             // with their hash.
-                            var logosHash2Load = profiles.profiles.Where(sp => sp.profileLogo != null).Select(sp => new Interfaces.cItemLogoHash() { item = new sIdOt(sp.Id, objectT.ScannerProfile), hash = sp.profileLogoHash, logo = sp.profileLogo }).toListNull();
-                            if (logosHash2Load != null)
-                                tLoadLogo = _documentCache.LoadLogosAsync(logosHash2Load);
+                            var logosToLoad = profiles.profiles.Where(sp => sp.profileLogo != null).Select(sp => new Interfaces.cItemLogoHash() { item = new sIdOt(sp.Id, objectT.ScannerProfile), hash = sp.profileLogoHash, logo = sp.profileLogo }).toListNull();
+                            if (logosToLoad != null)
+                                tLoadLogo = _documentCache.LoadLogosAsync(logosToLoad);
                             // Profiles are kept in server sequence order, which is also the button
                             // order in the action sheet.
                             _profiles = profiles.profiles.OrderBy(sp => sp.sequence).Select(sp => (sp.Id, sp.name, sp.url, (activeFeaturesT)sp.activeFeatures)).ToList();

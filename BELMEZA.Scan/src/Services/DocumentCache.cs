@@ -277,11 +277,11 @@ namespace BELMEZA.Scan.Services
             // run in background
             await Task.Run(async () =>
             {
-                await run(itemLogoHashes);
+                await updateLogos(itemLogoHashes);
             });
         }
 
-        async Task run(List<cItemLogoHash> itemLogoHashes)
+        async Task updateLogos(List<cItemLogoHash> itemLogoHashes)
         {
             try
             {
@@ -388,10 +388,10 @@ namespace BELMEZA.Scan.Services
         /// </summary>
         DirectoryInfo imageCacheDir(sIdOt item, string cachePath, bool create)
         {
-            var rc = new DirectoryInfo(Path.Combine(FileSystem.CacheDirectory, cachePath, $"{prefixCache(item.ot)}{item.id}"));
+            var cacheDir = new DirectoryInfo(Path.Combine(FileSystem.CacheDirectory, cachePath, $"{prefixCache(item.ot)}{item.id}"));
             if (create)
-                rc.Create();
-            return rc;
+                cacheDir.Create();
+            return cacheDir;
         }
 
         /// <summary>
@@ -468,9 +468,9 @@ namespace BELMEZA.Scan.Services
             {
                 lock (_lockFileOp)
                 {
-                    using (var nStream = File.Open(localFileName, FileMode.Create))
+                    using (var logoStream = File.Open(localFileName, FileMode.Create))
                     {
-                        nStream.Write(logo, 0, logo.Length);
+                        logoStream.Write(logo, 0, logo.Length);
                     }
 
                     File.WriteAllText(hashPath, hash);

@@ -58,11 +58,11 @@ namespace BELMEZA.Scan.GoodsIn.Models
             if (btsDocument.supplierCompanyId != -1)
             {
                 // A null supplier list or a supplier not in it leaves name and logo unchanged.
-                var sip = btsSupplierInfos?.FirstOrDefault(si => si.companyId == btsDocument.supplierCompanyId);
-                if (sip != null)
+                var supplier = btsSupplierInfos?.FirstOrDefault(si => si.companyId == btsDocument.supplierCompanyId);
+                if (supplier != null)
                 {
-                    SupplierCompanyName = sip.name;
-                    SupplierCompanyLogo = sip.logo;
+                    SupplierCompanyName = supplier.name;
+                    SupplierCompanyLogo = supplier.logo;
                 }
             }
             RowState = DataRowState.Modified;

@@ -231,7 +231,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
         public ICommand ClearLogoCommand => new Command(() =>
                                                         {
-                                                            clearChachedLogo();
+                                                            clearCachedLogo();
                                                             BlackBoxPackage.Logo = null;
                                                             setShowLogo();
                                                         });
@@ -303,7 +303,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
             // bytes are dropped so the display uses the file.
             if (BlackBoxPackage.LogoPath != path)
             {
-                clearChachedLogo();
+                clearCachedLogo();
                 BlackBoxPackage.LogoPath = path;
             }
             BlackBoxPackage.Logo = null;
@@ -334,7 +334,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
             setShowLogo();
         }
 
-        void clearChachedLogo()
+        void clearCachedLogo()
         {
             if (BlackBoxPackage.LogoPath != null)
             {

@@ -42,7 +42,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 		private ScannerHandler _scannerHandler;
 		private bool _infoVisible = true;
 		private string _projectName;
-		private string _projectCode;
+		private string _scannerCode;
 
 		private Transport _selectedTransport;
 		private PurchaseDocument _selectedPurchaseDocument;
@@ -224,10 +224,10 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
 		public string ScannerCode
 		{
-			get => _projectCode;
+			get => _scannerCode;
 			set
 			{
-				_projectCode = value;
+				_scannerCode = value;
 				RaisePropertyChanged();
 			}
 		}

@@ -313,8 +313,8 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         _userDialogs.HideLoading();
         if (projectInfo?.projects?.Count > 0)
         {
-          var lstEmployees = projectInfo.projects.Select(p => new Project(p));
-          Projects.AddRange(lstEmployees, false);
+          var projects = projectInfo.projects.Select(p => new Project(p));
+          Projects.AddRange(projects, false);
 
           // The default project is reapplied after every reload; if it is not in the filtered
           // result, the selection is cleared to an empty Project.

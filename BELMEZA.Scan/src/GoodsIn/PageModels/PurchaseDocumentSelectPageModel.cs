@@ -53,7 +53,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
     }
     ModelParam _modelParam;
 
-    String     _projectCode = null;
+    String     _scannerCode = null;
 
     public PurchaseDocumentSelectPageModel(IDwUserDialogs  userDialogs,
                                            IDwWcf          iDwWcf,
@@ -133,11 +133,11 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
     public String ScannerCode
     {
-      get { return _projectCode; }
+      get { return _scannerCode; }
 
       set
       {
-        _projectCode = value;
+        _scannerCode = value;
         RaisePropertyChanged("ScannerCode");
       }
     }
@@ -212,12 +212,12 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
       // are skipped.
       String uCode = code.ToUpper();
 
-      PurchaseDocument projectFromList = PurchaseDocuments.FirstOrDefault(tr => tr.Code?.ToUpper() == uCode);
+      PurchaseDocument documentFromList = PurchaseDocuments.FirstOrDefault(tr => tr.Code?.ToUpper() == uCode);
 
       // A match in the loaded list is returned without a server call; otherwise the code is looked
       // up on the server as an order code.
-      if (projectFromList != null)
-        return await returnSelectedPurchaseDocument(projectFromList);
+      if (documentFromList != null)
+        return await returnSelectedPurchaseDocument(documentFromList);
 
       try
       {
@@ -296,10 +296,10 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         {
           PurchaseDocuments.AddRange(orderInfo.documents.Select(t => new PurchaseDocument(t, orderInfo.suppliers)), false);
 
-          Int32 PurchaseDocumentId = _modelParam.PurchaseDocumentId;
+          Int32 purchaseDocumentId = _modelParam.PurchaseDocumentId;
           // The value -1 means no document was preselected. An id that is not in the list also
           // gives null, which the setter turns into an empty document.
-          SelectedPurchaseDocument = (PurchaseDocumentId!=-1) ? PurchaseDocuments.FirstOrDefault(p => p.Id == PurchaseDocumentId) : null;
+          SelectedPurchaseDocument = (purchaseDocumentId!=-1) ? PurchaseDocuments.FirstOrDefault(p => p.Id == purchaseDocumentId) : null;
         }
 
       }

@@ -27,7 +27,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 
         private LoadControl.Models.Transport _selectedTransport = null;
         private ModelParam _modelParam;
-        private string _transportCode;
+        private string _scannerCode;
 
         public DWObservableCollection<LoadControl.Models.Transport> Transports { get; private set; }
        
@@ -102,11 +102,11 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         {
             get
             {
-                return _transportCode;
+                return _scannerCode;
             }
             set
             {
-                _transportCode = value;
+                _scannerCode = value;
                 RaisePropertyChanged(nameof(ScannerCode));
             }
         }
@@ -222,14 +222,14 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
                 if (!string.IsNullOrEmpty(code))
                 {
                     _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                    var res = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
+                    var transportInfo = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
                         new Communication.BTSGetTransportInfo() { transportCode = code, includeItems = false, includeMaterial = false });
                     // Hidden before any alert or confirm can show; the finally repeats it.
                     _userDialogs.HideLoading();
 
-                    if (res?.transports?.Count > 0)
+                    if (transportInfo?.transports?.Count > 0)
                     {
-                        var btsTransport = res.transports.First();
+                        var btsTransport = transportInfo.transports.First();
                         // The server may return a transport of another project; it is rejected
                         // with that project's code and name.
                         if (btsTransport.projectId != _modelParam.ProjectId)
@@ -238,7 +238,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
                             return false;
                         }
 
-                        return await returnSelectedTransport(new LoadControl.Models.Transport(res.transports.First()));
+                        return await returnSelectedTransport(new LoadControl.Models.Transport(transportInfo.transports.First()));
                     }
                     await _userDialogs.AlertAsync(string.Format(rscMessages.TransportSelectPage_unknownTransportCode, code), rscMessages.Error);
                 }
@@ -264,15 +264,15 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
                 Transports.Clear();
 
                 _userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-                var res = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
+                var transportInfo = await _dwWcf.AppDataRequest<Communication.BTSTransportInfo>(Communication.BTSCommand.getTransportInfo,
                     new Communication.BTSGetTransportInfo() { projectId = _modelParam.ProjectId, outgoing = Communication.BTSTristate.DontCare, includeItems = false, includeMaterial = false });
 
                 // Hidden before any alert can show; the finally repeats it for the error path.
                 _userDialogs.HideLoading();
 
-                if (res?.transports?.Count > 0)
+                if (transportInfo?.transports?.Count > 0)
                 {
-                    Transports.AddRange(res.transports.Select(t => new LoadControl.Models.Transport(t)), false);
+                    Transports.AddRange(transportInfo.transports.Select(t => new LoadControl.Models.Transport(t)), false);
 
                     // preselect transport
                     var transportId = _modelParam.TransportId;

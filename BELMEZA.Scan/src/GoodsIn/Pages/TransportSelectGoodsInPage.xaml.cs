@@ -13,11 +13,11 @@ namespace BELMEZA.Scan.GoodsIn.Pages
             InitializeComponent();
         }
 
-        public void scrollTo(Transport pickRequest)
+        public void scrollTo(Transport transport)
         {
             // Scrolls just far enough to show the row, without animation; the item must be one of
             // the bound Transports.
-            LstTransportSelect.ScrollTo(pickRequest, ScrollToPosition.MakeVisible, false);
+            LstTransportSelect.ScrollTo(transport, ScrollToPosition.MakeVisible, false);
         }
     }
 }

@@ -14,14 +14,14 @@ namespace BELMEZA.Scan.Picking.Models
 {
 	/// <summary>
 	/// Base for material rows; each concrete subclass supplies its own static id counter through
-	/// av, so local negative ids count down per table.
+	/// autoValue, so local negative ids count down per table.
 	/// </summary>
 	public abstract class Material : IORMRow, IComparable<Material>, ISqLiteItem, ISortableProduct
 	{
 		[PrimaryKey]
 		public int Id { get; set; }
 		[Ignore]
-		int ISqLiteItem.autoValue { set => av = value; }
+		int ISqLiteItem.autoValue { set => autoValue = value; }
 		[MaxLength(50)]
 		[Collation("NOCASE")]
 		public string ProductCode { get; set; }
@@ -47,7 +47,7 @@ namespace BELMEZA.Scan.Picking.Models
 		/// Must be backed by a static field in the subclass; the constructors below read and write
 		/// it while the base constructor is still running.
 		/// </summary>
-		protected abstract int av { get; set; }
+		protected abstract int autoValue { get; set; }
 		[NotNull]
 		public int LeaseId { get; set; } = -1;
 		[NotNull]
@@ -65,8 +65,8 @@ namespace BELMEZA.Scan.Picking.Models
 		{
 			// Decrements the subclass counter and takes the new value as the id, so the first
 			// local id is -2.
-			int av = --this.av;
-			Id = av;
+			int autoValue = --this.autoValue;
+			Id = autoValue;
 		}
 
 		public Material(BTSMaterial btsMaterial)
@@ -81,8 +81,8 @@ namespace BELMEZA.Scan.Picking.Models
 		/// </summary>
 		public Material(Material material)
 		{
-			int av = --this.av;
-			Id = av;
+			int autoValue = --this.autoValue;
+			Id = autoValue;
 			copyFrom(material);
 		}
 

@@ -17,7 +17,7 @@ namespace BELMEZA.Scan.Picking.Models
 		[Indexed]
 		[ForeignKey(typeof(LeasePackage))]
 		public int LeasePackageId { get; set; }
-		protected override int av { get => _autoValue; set => _autoValue = value; }
+		protected override int autoValue { get => _autoValue; set => _autoValue = value; }
 
 		private static int _autoValue = -1;
 

@@ -69,20 +69,20 @@ namespace BELMEZA.Scan.Picking.Models
       ProductSortT sortType = (ProductSortT)Preferences.Get(_preferenceKey, (int)ProductSortT.Sequence, "BELMEZA.scan");
       ProductSortT newSortType;
       string[] offers = new string[] { rscMessages.SortBySequence, rscMessages.SortByCode, rscMessages.SortByName, rscMessages.SortByStoreSequence };
-      string sReply = await userDialogs.ActionSheetAsync(rscMessages.SelectSort, rscMessages.Cancel, null, buttons: offers);
+      string reply = await userDialogs.ActionSheetAsync(rscMessages.SelectSort, rscMessages.Cancel, null, buttons: offers);
 
       // Matches the reply text against the offered captions; cancel or any other reply leaves the
       // sort unchanged and returns false.
-      if (sReply == rscMessages.SortBySequence)
+      if (reply == rscMessages.SortBySequence)
         newSortType = ProductSortT.Sequence;
       else
-      if (sReply == rscMessages.SortByCode)
+      if (reply == rscMessages.SortByCode)
         newSortType = ProductSortT.Code;
       else
-      if (sReply == rscMessages.SortByName)
+      if (reply == rscMessages.SortByName)
         newSortType = ProductSortT.Name;
       else
-      if (sReply == rscMessages.SortByStoreSequence)
+      if (reply == rscMessages.SortByStoreSequence)
         newSortType = ProductSortT.StoreSequence;
       else
         return false;

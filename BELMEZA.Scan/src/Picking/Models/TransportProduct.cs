@@ -15,7 +15,7 @@ namespace BELMEZA.Scan.Picking.Models
     /// other Material types.
     /// </summary>
     private static int _autoValue = -1;
-    protected override int av { get => _autoValue; set => _autoValue = value; }
+    protected override int autoValue { get => _autoValue; set => _autoValue = value; }
 
     [NotNull()]
     [Indexed()]

@@ -360,20 +360,20 @@ namespace BELMEZA.Scan.Picking.PageModels
             {
                 // Trimmed and cut to at most 50 characters before the uniqueness check and the
                 // save.
-                string tcode = NewLeasePackageCode?.Trim().cut(50);
-                bool tAutoPackageCode = false;
+                string code = NewLeasePackageCode?.Trim().cut(50);
+                bool autoPackageCode = false;
                 // A blank or whitespace-only code gets the placeholder code. The auto flag passed
                 // on is true only when the AutoPackageCode setting is on.
-                if (string.IsNullOrEmpty(tcode))
+                if (string.IsNullOrEmpty(code))
                 {
-                    tAutoPackageCode = _autoPackageCode;
-                    tcode = rscMessages.autoCode;
+                    autoPackageCode = _autoPackageCode;
+                    code = rscMessages.autoCode;
                 }
                 else
                 {
                     // The lookup compares the stored code with the upper-case form of the entered
                     // code.
-                    string uCode = tcode.ToUpper();
+                    string uCode = code.ToUpper();
                     //vorhandene LeasePackage mit gleichem Code?
                     LeasePackage lp = await _pickingDb.conn.Table<LeasePackage>().Where(lp => lp.Code == uCode).FirstOrDefaultAsync();
 
@@ -393,7 +393,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                 Preferences.Set("RecentPackagingProduct", CurrentPackagingProduct.Id, "BELMEZA.scan");
 
                 LeasePackage newLeasePackage = new LeasePackage(true);
-                newLeasePackage.Code = tcode;
+                newLeasePackage.Code = code;
                 newLeasePackage.Name = NewLeasePackageName?.Trim().cut(50);
 
                 newLeasePackage.PackageProductId = CurrentPackagingProduct.Id;
@@ -403,7 +403,7 @@ namespace BELMEZA.Scan.Picking.PageModels
                 newLeasePackage.TransportId = _modelParam.TransportId > 0 ? _modelParam.TransportId : _modelParam.PickRequestId;
                 newLeasePackage.ColloId = _modelParam.ColloId;
 
-                await _pickingDb.CreateLeasePackage(newLeasePackage, tAutoPackageCode);
+                await _pickingDb.CreateLeasePackage(newLeasePackage, autoPackageCode);
 
                 // The new package travels back to the calling page inside the same parameter
                 // object.

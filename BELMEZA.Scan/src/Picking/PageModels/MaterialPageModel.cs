@@ -60,7 +60,7 @@ namespace BELMEZA.Scan.Picking.PageModels
 
             // Initialise the sort for the baskets
             ProductSort.MaterialSort = new ProductSort("Material_Sort");
-            ((MaterialPage)CurrentPage).MaterialSrolled = new MaterialPage.dlgMaterialSrolled(resetMaterialProcessed);
+            ((MaterialPage)CurrentPage).MaterialScrolled = new MaterialPage.dlgMaterialScrolled(resetMaterialProcessed);
 
             // Seed the collections
             await fillMaterials();
@@ -703,11 +703,11 @@ namespace BELMEZA.Scan.Picking.PageModels
                     // This temporary scroll handler replaces resetMaterialProcessed. It restores
                     // that handler before writing, so a later scroll cannot trigger the same write
                     // again.
-                    page.MaterialSrolled = new MaterialPage.dlgMaterialSrolled(async (e) =>
+                    page.MaterialScrolled = new MaterialPage.dlgMaterialScrolled(async (e) =>
                     {
                         if (Materials[e.CenterItemIndex].Id == material.Id)
                         {
-                            page.MaterialSrolled = new MaterialPage.dlgMaterialSrolled(resetMaterialProcessed);
+                            page.MaterialScrolled = new MaterialPage.dlgMaterialScrolled(resetMaterialProcessed);
                             await updateDb();
                             RaisePropertyChanged("MaterialProcessedText");
                         }

@@ -49,7 +49,7 @@ namespace BELMEZA.Scan.Picking.PageModels
     private IPickingDb _pickingDb => _pickingDbInstance ?? ( _pickingDbInstance = FreshMvvm.FreshIOC.Container.Resolve<IPickingDb>() );
     private ScannerHandler _scannerHandler;
     private string _projectName;
-    private string _projectCode;
+    private string _scannerCode;
     private Transport _selectedTransport;
     private bool _viewAppeared;
     private PickRequest _selectedPickRequest;
@@ -305,10 +305,10 @@ namespace BELMEZA.Scan.Picking.PageModels
     }
     public string ScannerCode
     {
-      get { return _projectCode; }
+      get { return _scannerCode; }
       set
       {
-        _projectCode = value;
+        _scannerCode = value;
         RaisePropertyChanged( "ScannerCode" );
       }
     }

@@ -11,7 +11,7 @@ namespace BELMEZA.Scan.Picking.Pages {
         /// Handlers get the Xamarin.Forms scroll arguments as raised, so offsets and visible item
         /// indexes reach other parts unchanged.
         /// </summary>
-        public delegate void dlgMaterialSrolled(ItemsViewScrolledEventArgs e);
+        public delegate void dlgMaterialScrolled(ItemsViewScrolledEventArgs e);
 
         #endregion Delegates
 
@@ -24,14 +24,14 @@ namespace BELMEZA.Scan.Picking.Pages {
 
         public MaterialPage() {
             InitializeComponent();
-            CarouselMaterial.Scrolled += (s, e) => MaterialSrolled?.Invoke(e);
+            CarouselMaterial.Scrolled += (s, e) => MaterialScrolled?.Invoke(e);
         }
 
         /// <summary>
         /// Called with each scroll of the material carousel; the page model swaps it while it
         /// waits for a material to come into view.
         /// </summary>
-        public dlgMaterialSrolled MaterialSrolled { get; set; }
+        public dlgMaterialScrolled MaterialScrolled { get; set; }
 
         internal void hideMmiFixScanEvalInteractive() {
             this.ToolbarItems.Remove(mmiFixScanEvalInteractive);
