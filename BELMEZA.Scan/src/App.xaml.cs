@@ -49,7 +49,7 @@ namespace BELMEZA.Scan
 			// A work area gets a menu page only when its licence flag is set and the user's switch
 			// for it is on. The switches default to on, and all settings live in the
 			// "BELMEZA.scan" store.
-			activeFeaturesT							activeFeatures = (activeFeaturesT)Preferences.Get("ActiveFeatures", 15, "BELMEZA.scan");
+			activeFeaturesT							activeFeatures = (activeFeaturesT)Preferences.Get("ActiveFeatures", (int)activeFeaturesT.All, "BELMEZA.scan");
 			bool									bUseGoodsIn = activeFeatures.HasFlag(activeFeaturesT.GoodsIn) && Preferences.Get("UseGoodsInPage", true, "BELMEZA.scan");
 			bool									bUseCommission = activeFeatures.HasFlag(activeFeaturesT.Picking) && Preferences.Get("UseCommissionPage", true, "BELMEZA.scan");
 			bool									bUseTransport = activeFeatures.HasFlag(activeFeaturesT.LoadControl) && Preferences.Get("UseTransportPage", true, "BELMEZA.scan");
@@ -114,7 +114,7 @@ namespace BELMEZA.Scan
 
 		public	void	closeConnections()
 		{
-			IBt	iBt = (IBt) FreshIOC.Container.Resolve<IBt>();
+			IBt	iBt = FreshIOC.Container.Resolve<IBt>();
 
 			if	(iBt != null)
 				iBt.closeConnection();

@@ -376,8 +376,7 @@ namespace BELMEZA.Scan.Bluetooth
 			{
 				// When the text is empty the sheet shows the caption instead.
 				var message = (btsShowDialog.txt.Length > 0 ? btsShowDialog.txt : btsShowDialog.caption);
-				var showDetails = rscMessages.showDetails;
-				var txt = await _userDialogs.ActionSheetAsync(message, rscMessages.ShowOnPC, showDetails, null, buttons.Select(b => b.text).ToArray());  // geht via ToArray auch ein string[]
+				var txt = await _userDialogs.ActionSheetAsync(message, rscMessages.ShowOnPC, rscMessages.showDetails, null, buttons.Select(b => b.text).ToArray());  // geht via ToArray auch ein string[]
 				if (txt == rscMessages.ShowOnPC)
 				{
 					// With no custom buttons the answer is MessageOnly; with custom buttons it is
@@ -458,8 +457,7 @@ namespace BELMEZA.Scan.Bluetooth
 				try
 				{
 					closeConnection();
-					BtDeviceInfo deviceInfo;
-					deviceInfo = getPreferenceDeviceInfo();
+					var deviceInfo = getPreferenceDeviceInfo();
 					if (deviceInfo.IsEmpty)
 					{
 						return null;
@@ -488,8 +486,7 @@ namespace BELMEZA.Scan.Bluetooth
 					closeConnection();
 					break;
 				case 2:
-					var e2 = (Exception)exception;
-					await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, e2.Message), rscMessages.ConnectionError);
+					await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, exception.Message), rscMessages.ConnectionError);
 					closeConnection();
 					break;
 				}
@@ -506,7 +503,7 @@ namespace BELMEZA.Scan.Bluetooth
 					}
 					else
 					{
-						BTSBase btsBase = (BTSBase)oResult;
+						BTSBase btsBase = oResult;
 						if (btsBase != null && !string.IsNullOrEmpty(btsBase.msg))
 						{
 							await _userDialogs.AlertAsync(btsBase.msg);
@@ -536,8 +533,7 @@ namespace BELMEZA.Scan.Bluetooth
 				closeConnection();
 				break;
 			case 2:
-				var e2 = (System.Exception)exception;
-				await _userDialogs.AlertAsync(e2.Message, rscMessages.BT_deviceNotAvailable);
+				await _userDialogs.AlertAsync(exception.Message, rscMessages.BT_deviceNotAvailable);
 				closeConnection();
 				break;
 			}
@@ -550,8 +546,7 @@ namespace BELMEZA.Scan.Bluetooth
 			if (!(_client?.Connected ?? false))
 			{
 				closeConnection();
-				BtDeviceInfo deviceInfo;
-				deviceInfo = getPreferenceDeviceInfo();
+				var deviceInfo = getPreferenceDeviceInfo();
 				if (deviceInfo.IsEmpty)
 				{
 					return null;

@@ -69,10 +69,9 @@ namespace BELMEZA.Scan.Database
 				var itemModel = new TItem();
 				itemModel.autoValue = firstAutoValue;
 			}
-			catch (Exception ie)
+			catch (Exception)
 			{
 				// Any failure is swallowed and the table may stay uncreated without notice.
-				var msg = ie.Message;
 			}
 		}
 
@@ -93,23 +92,17 @@ namespace BELMEZA.Scan.Database
 
 		public async Task<List<TItem>> GetAllItems<TItem>() where TItem : ISqLiteItem, new()
 		{
-			var items = await conn.Table<TItem>().ToListAsync();
-
-			return items;
+			return await conn.Table<TItem>().ToListAsync();
 		}
 
 		public async Task<int> InsertItem<TItem>(TItem item) where TItem : ISqLiteItem
 		{
-			var cnt = await conn.InsertAsync(item).ConfigureAwait(false);
-
-			return cnt;
+			return await conn.InsertAsync(item).ConfigureAwait(false);
 		}
 
 		public async Task<int> UpdateItem<TItem>(TItem item) where TItem : ISqLiteItem
 		{
-			var cnt = await conn.UpdateAsync(item).ConfigureAwait(false);
-
-			return cnt;
+			return await conn.UpdateAsync(item).ConfigureAwait(false);
 		}
 
 		public async Task UpdateItems<TItem>(IEnumerable<TItem> items) where TItem : ISqLiteItem
@@ -126,9 +119,7 @@ namespace BELMEZA.Scan.Database
 		/// <typeparam name="TItem">The 1st type parameter.</typeparam>
 		public async Task<int> UpsertItem<TItem>(TItem item) where TItem : ISqLiteItem
 		{
-			var cnt = await conn.InsertOrReplaceAsync(item);
-
-			return cnt;
+			return await conn.InsertOrReplaceAsync(item);
 		}
 
 		public async Task UpsertItems<TItem>(IEnumerable<TItem> items) where TItem : ISqLiteItem
@@ -143,9 +134,7 @@ namespace BELMEZA.Scan.Database
 
 		public async Task<int> DeleteItem<TItem>(TItem item) where TItem : ISqLiteItem
 		{
-			var cnt = await conn.DeleteAsync(item).ConfigureAwait(false);
-
-			return cnt;
+			return await conn.DeleteAsync(item).ConfigureAwait(false);
 		}
 
 		/// <summary>
@@ -257,11 +246,11 @@ namespace BELMEZA.Scan.Database
 				// The item type is the primary key, so each type keeps at most one recent item and
 				// a new one replaces it.
 				var cnt = await conn.InsertOrReplaceAsync(recentItem).ConfigureAwait(false);
-				((IDbBase)this).StatusMessage = $"{cnt} record(s) added [RecentItem type: {itemType}])";
+				StatusMessage = $"{cnt} record(s) added [RecentItem type: {itemType}])";
 			}
 			catch (Exception e)
 			{
-				((IDbBase)this).StatusMessage = $"Failed to create RecentItem: {itemType}. Error: {e.Message}";
+				StatusMessage = $"Failed to create RecentItem: {itemType}. Error: {e.Message}";
 			}
 		}
 
@@ -277,7 +266,7 @@ namespace BELMEZA.Scan.Database
 			}
 			catch (Exception e)
 			{
-				((IDbBase)this).StatusMessage = $"Failed to find RecentItem: {itemType}. Error: {e.Message}";
+				StatusMessage = $"Failed to find RecentItem: {itemType}. Error: {e.Message}";
 			}
 
 			// Lookup errors and a missing entry both return the type's default value.
@@ -291,12 +280,12 @@ namespace BELMEZA.Scan.Database
 				if (item == null)
 					throw new Exception();
 
-				((IDbBase)this).StatusMessage = $"RecentItem found: {itemType}";
+				StatusMessage = $"RecentItem found: {itemType}";
 				return item;
 			}
 			catch (Exception e)
 			{
-				((IDbBase)this).StatusMessage = $"Failed to restore RecentItem: {itemType}. Error: {e.Message}";
+				StatusMessage = $"Failed to restore RecentItem: {itemType}. Error: {e.Message}";
 				// Remove corrupt recent item, otherwise it blocks startup of application
 				await ClearRecentItem(itemType);
 				return default;
@@ -306,8 +295,7 @@ namespace BELMEZA.Scan.Database
 		public async Task<int> ClearRecentItem(ItemTypeT itemType)
 		{
 			// Delete matches on primary key only, so a dummy with just the item type is enough.
-			var cnt = await conn.DeleteAsync(new RecentItem(itemType, null));
-			return cnt;
+			return await conn.DeleteAsync(new RecentItem(itemType, null));
 		}
 
 		#endregion

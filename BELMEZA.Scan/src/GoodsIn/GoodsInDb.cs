@@ -52,9 +52,8 @@ namespace BELMEZA.Scan.GoodsIn
         cbLog.Wait();
         cntChanges = cbLog.Result;
       }
-      catch (Exception e)
+      catch (Exception)
       {
-        var msg = e.Message;
       }
       return result;
     }
@@ -91,8 +90,7 @@ namespace BELMEZA.Scan.GoodsIn
     {
       get
       {
-        string pathToDatabase = Path.Combine(FileSystem.AppDataDirectory, "dwGoodsIn.db3");
-        return pathToDatabase;
+        return Path.Combine(FileSystem.AppDataDirectory, "dwGoodsIn.db3");
       }
     }
 
@@ -194,7 +192,7 @@ namespace BELMEZA.Scan.GoodsIn
         c.DeleteAll<ChangeLog>();
         c.DeleteAll<ChangeBlackBoxPackage>();
         cntChanges = 0;
-        documentCache.CleanupImages("BlackBoxPackageImages");
+        documentCache.CleanupImages(Services.DocumentCache.blackBoxImagePath);
       }
       else
       {
@@ -205,7 +203,7 @@ namespace BELMEZA.Scan.GoodsIn
         .ToList()
         .ForEach(cbbp =>
         {
-          documentCache.CleanupImages(new sIdOt(cbbp.LeasePackageId, objectT.whBlackBoxDetail), "BlackBoxPackageImages");
+          documentCache.CleanupImages(new sIdOt(cbbp.LeasePackageId, objectT.whBlackBoxDetail), Services.DocumentCache.blackBoxImagePath);
         });
         c.Execute("DELETE FROM ChangeLog WHERE Id <= ?", maxId);
         c.Execute("DELETE FROM ChangeBlackBoxPackage WHERE ChangeLogId <= ?", maxId);

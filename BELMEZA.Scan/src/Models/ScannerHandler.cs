@@ -54,8 +54,7 @@ namespace BELMEZA.Scan.Models {
 			// Only a camera scanner needs a toolbar button to start a read; hardware scanners
 			// trigger themselves.
 			if (_pageModel != null && _scanner is CameraScanner) {
-				var pgm = pageModel;
-				pgm.ToolbarItems ??= new ObservableCollection<ToolbarItem>();
+				pageModel.ToolbarItems ??= new ObservableCollection<ToolbarItem>();
 
 				var itmScan = new ToolbarItem("Scan", null, startScan, 0, 0);
 				pageModel.ToolbarItems.Add(itmScan);

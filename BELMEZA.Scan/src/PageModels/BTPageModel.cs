@@ -94,7 +94,7 @@ namespace BELMEZA.Scan.PageModels
 							// Reads at most 100 bytes in a single call; a longer reply is cut off
 							// at whatever this one read returns. The read is awaited, so a device
 							// that does not answer leaves the page usable.
-							var bytes = await _bt.Stream.ReadAsync(readBuffer, 0, 100);
+							var bytes = await _bt.Stream.ReadAsync(readBuffer, 0, readBuffer.Length);
 
 							// A read of zero bytes adds no message.
 							if (bytes > 0)

@@ -613,7 +613,7 @@ namespace BELMEZA.Scan.PageModels
 
       try
       {
-        var t = await _bt.requestEx<BTSBase>(BTSCommand.printFacLabel, new BTSGetObject { scannerCode = packageName, allowedObjectTypes = new[] { FacProductObjectT.FacPackage } });
+        await _bt.requestEx<BTSBase>(BTSCommand.printFacLabel, new BTSGetObject { scannerCode = packageName, allowedObjectTypes = new[] { FacProductObjectT.FacPackage } });
       }
       catch (Exception ex)
       {
@@ -634,8 +634,7 @@ namespace BELMEZA.Scan.PageModels
       }
       else
       {
-        var newProductDefaultAction = NewProductDefaultActionSelectedItem;
-        var status = newProductDefaultAction.Key;
+        var status = NewProductDefaultActionSelectedItem.Key;
 
         // In loadProductOnly mode, a new part is fetched and opened for editing only and is not
         // packed.

@@ -103,8 +103,7 @@ namespace BELMEZA.Scan.PageModels
 		/// </summary>
 		public ICommand ChangeProductCommand => new Command(() =>
 		{
-			var facProduct = new FacProduct(){Status = FacProductStatusT.None};
-			init(facProduct);
+			init(new FacProduct(){Status = FacProductStatusT.None});
 
 			AllowEnterName = true;
 
@@ -202,7 +201,7 @@ namespace BELMEZA.Scan.PageModels
 
 				// Checked needs a current package, because packProduct sends FacPackageName along
 				// with the status.
-				StatusCheckedEnabled = true && _facPackageName != null;
+				StatusCheckedEnabled = _facPackageName != null;
 				StatusStoredEnabled = true;
 				StatusFailedEnabled = true;
 
@@ -571,7 +570,7 @@ namespace BELMEZA.Scan.PageModels
 											// of cntTotal; for example, 1600 of 4000 bytes shows
 											// 40. A zero-length photo would divide by zero here.
 											byte[] bytes = new byte[800];
-											int sz = await photoStream.ReadAsync(bytes, 0, 800);
+											int sz = await photoStream.ReadAsync(bytes, 0, bytes.Length);
 											if (sz == 0)
 												break;
 											_bt.Stream.Write(bytes, 0, sz);

@@ -39,10 +39,8 @@ namespace BELMEZA.Scan.PageModels
 			base.ViewIsAppearing(sender, e);
 			taskCompletionSource = new TaskCompletionSource<bool>();
 			WcfUserName = _wcfUserName = Preferences.Get("WcfUserName", null, "BELMEZA.scan");
-			var wcfPassword = Preferences.Get("WcfPassword", null, "BELMEZA.scan");
 			// The stored password is kept encrypted and is decrypted only for the entry field.
-			var password = _dwWcf.decrypt(wcfPassword);
-			WcfPassword = _wcfPassword = password;
+			WcfPassword = _wcfPassword = _dwWcf.decrypt(Preferences.Get("WcfPassword", null, "BELMEZA.scan"));
         }
 
         public string WcfUserName

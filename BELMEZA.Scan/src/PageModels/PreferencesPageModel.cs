@@ -246,7 +246,7 @@ namespace BELMEZA.Scan.PageModels {
           // password was.
           if (_wcfHidePassword == Tristate.DontCare) { _wcfHidePassword = Tristate.Yes; }
 
-          WcfPassword = "<ohne passwort>";
+          WcfPassword = cDwWcf.NOPASS;
         });
       }
     }
@@ -419,7 +419,7 @@ namespace BELMEZA.Scan.PageModels {
           if (await GoodsInPageModel.confirmClearData(_userDialogs)) {
             await GoodsInDb.reset();
 
-            _documentCache.CleanupImages("BlackBoxPackageImages");
+            _documentCache.CleanupImages(Services.DocumentCache.blackBoxImagePath);
 
             await restartMessage();
           }

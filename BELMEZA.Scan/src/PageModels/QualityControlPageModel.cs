@@ -151,7 +151,7 @@ namespace BELMEZA.Scan.PageModels
 				if (_bt.BtActive)
 				{
 					int stat = 0;
-					object ex = null;
+					BTNotConnectedException ex = null;
 					try
 					{
 						// Without a code, the request is sent with a null payload and asks for the
@@ -164,9 +164,9 @@ namespace BELMEZA.Scan.PageModels
 						{
 							// Any interface version other than exactly "3.00" blocks navigation. A
 							// non-numeric version makes Double.Parse throw into the outer catch.
-							if (status.interfaceVersion != "3.00")
+							if (status.interfaceVersion != cBtCommunication.INTERFACE_VERSION)
 							{
-								var currentInterfaceVersion = Double.Parse("3.00", CultureInfo.InvariantCulture);
+								var currentInterfaceVersion = Double.Parse(cBtCommunication.INTERFACE_VERSION, CultureInfo.InvariantCulture);
 								var targetInterfaceVersion = Double.Parse(status.interfaceVersion, CultureInfo.InvariantCulture);
 								if (targetInterfaceVersion < currentInterfaceVersion)
 									await _userDialogs.AlertAsync(rscMessages.invalidInterfaceVersion_downgrade);
@@ -205,7 +205,7 @@ namespace BELMEZA.Scan.PageModels
 					// The alert is raised after the inner catch has finished, and it shows the
 					// exception's error code.
 					if(stat==1)
-						await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, ((BTNotConnectedException)ex).ErrorCode), rscMessages.ConnectionError);
+						await _userDialogs.AlertAsync(string.Format(rscMessages.QualityControlPage_noDwProjectConnection, ex.ErrorCode), rscMessages.ConnectionError);
 				}
 				else
 					_userDialogs.Toast(rscMessages.QualityControlPage_createConnection);

@@ -111,7 +111,7 @@ namespace BELMEZA.Scan.PageModels
         {
             // Without a stored profile, the default mask is used. A feature is shown only if the
             // profile enables it and the local switch for it is on (default on).
-            activeFeaturesT features = (activeFeaturesT)Preferences.Get("ActiveFeatures", 15, "BELMEZA.scan");
+            activeFeaturesT features = (activeFeaturesT)Preferences.Get("ActiveFeatures", (int)activeFeaturesT.All, "BELMEZA.scan");
             StartGoodsInPageEnabled = features.HasFlag(activeFeaturesT.GoodsIn) && Preferences.Get("UseGoodsInPage", true, "BELMEZA.scan");
             StartPickPageEnabled = features.HasFlag(activeFeaturesT.Picking) && Preferences.Get("UseCommissionPage", true, "BELMEZA.scan");
             StartTransportPageEnabled = features.HasFlag(activeFeaturesT.LoadControl) && Preferences.Get("UseTransportPage", true, "BELMEZA.scan");
@@ -311,10 +311,9 @@ namespace BELMEZA.Scan.PageModels
                 return;
             if (!await _dwWcf.getCredentials(this))
                 return;
-            Task tLoadLogo = null;
             // The logo download is started inside the list load but awaited only after the action
             // sheet closes, so logos are cached while the user is choosing.
-            tLoadLogo = await loadProfileList(tLoadLogo);
+            Task tLoadLogo = await loadProfileList(null);
 
             bool changeSelection = false;
             int profileId = 0;

@@ -65,9 +65,8 @@ namespace BELMEZA.Scan.Picking
 				t.Wait();
 				cntChanges = t.Result;
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				_ = ex.Message;
 			}
 			return conn;
 		}

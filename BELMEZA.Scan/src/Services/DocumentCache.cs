@@ -67,11 +67,8 @@ namespace BELMEZA.Scan.Services
 
             if ((linksResult.linkInfo?.Count ?? 0) > 0)
             {
-                string select = rscMessages.SelectDocument;
-                string display = rscMessages.showDetails;
-                string action = await _userDialogs.ActionSheetAsync(rscMessages.SelectDocument, rscMessages.Cancel, null, null,
+                string selectedString = await _userDialogs.ActionSheetAsync(rscMessages.SelectDocument, rscMessages.Cancel, null, null,
                     linksResult.linkInfo.Select(li => li.linkName).ToArray());
-                var selectedString = action;
                 if (selectedString == rscMessages.Cancel) return;
 
                 // Matched by name, so when two links share a name the first one is always taken.
@@ -296,7 +293,7 @@ namespace BELMEZA.Scan.Services
                         .Where(ilh => ilh.hash != null)
                         .Distinct())
                 {
-                    var localFileName = Path.Combine(new DirectoryInfo(getItemFileCachePath(ilh.item).FullName).FullName, "logo.png");
+                    var localFileName = Path.Combine(getItemFileCachePath(ilh.item).FullName, "logo.png");
                     var hashPath = localFileName + ".hash";
                     string localHash = "";
 
@@ -367,7 +364,7 @@ namespace BELMEZA.Scan.Services
             string imagePath = null;
             if (!item.empty)
             {
-                imagePath = Path.Combine(new DirectoryInfo(getItemFileCachePath(item).FullName).FullName, "logo.png");
+                imagePath = Path.Combine(getItemFileCachePath(item).FullName, "logo.png");
                 if (!File.Exists(imagePath))
                     imagePath = null;
             }
@@ -459,7 +456,7 @@ namespace BELMEZA.Scan.Services
         /// </summary>
         void writeClearImage(sIdOt item, string hash, byte[] logo)
         {
-            var localImagePath = new DirectoryInfo(getItemFileCachePath(item).FullName);
+            var localImagePath = getItemFileCachePath(item);
             localImagePath.Create();
             var localFileName = Path.Combine(localImagePath.FullName, "logo.png");
             var hashPath = localFileName + ".hash";
@@ -487,7 +484,7 @@ namespace BELMEZA.Scan.Services
         /// </summary>
         void deleteFileFromCache(sIdOt item)
         {
-            var localImagePath = new DirectoryInfo(getItemFileCachePath(item).FullName);
+            var localImagePath = getItemFileCachePath(item);
             var localFileName = Path.Combine(localImagePath.FullName, "logo.png");
             var hashPath = localFileName + ".hash";
             lock (_lockFileOp)

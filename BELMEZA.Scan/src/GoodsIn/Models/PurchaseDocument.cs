@@ -55,7 +55,7 @@ namespace BELMEZA.Scan.GoodsIn.Models
             ProjectId = btsDocument.projectId;
 
             // Supplier company id -1 means no supplier; name and logo then stay as they were.
-            if (btsDocument.supplierCompanyId != -1)
+            if (btsDocument.supplierCompanyId != cBtCommunication.NO_ID)
             {
                 // A null supplier list or a supplier not in it leaves name and logo unchanged.
                 var supplier = btsSupplierInfos?.FirstOrDefault(si => si.companyId == btsDocument.supplierCompanyId);

@@ -92,8 +92,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         {
             _scannerHandler.enableScanner(true);
 
-            var imageSize = Preferences.Get("ImageSize", "", "goodsInProfile");
-            _imageSize = new BTSSize(imageSize);
+            _imageSize = new BTSSize(Preferences.Get("ImageSize", "", "goodsInProfile"));
             RaisePropertyChanged(nameof(ResizeLogoVisible));
 
             base.ViewIsAppearing(sender, e);
@@ -298,7 +297,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
         async Task SavePhotoAsync(FileResult photo)
         {
             var path = await _documentCache.SaveImageToCache(new sIdOt(BlackBoxPackage.Id, objectT.whBlackBoxDetail),
-                                                               photo, "BlackBoxPackageImages");
+                                                               photo, Services.DocumentCache.blackBoxImagePath);
             // A new cache path replaces the old file, which is deleted first; the in-memory Logo
             // bytes are dropped so the display uses the file.
             if (BlackBoxPackage.LogoPath != path)
@@ -316,12 +315,11 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
             // with only a path, the file is resized in place and the result is not used here.
             if (BlackBoxPackage.Logo != null)
             {
-                var stream = BlackBoxPackage.Logo;
-                var resizedImage = await _mediaService.ResizeImageAsync(stream,
+                var resizedImage = await _mediaService.ResizeImageAsync(BlackBoxPackage.Logo,
                     _imageSize.width, _imageSize.height);
 
                 var path = await _documentCache.SaveImageToCache(new sIdOt(BlackBoxPackage.Id, objectT.whBlackBoxDetail),
-                    resizedImage, "BlackBoxPackageImages");
+                    resizedImage, Services.DocumentCache.blackBoxImagePath);
                 if (BlackBoxPackage.LogoPath != null)
                     _documentCache.TryDeleteFile(BlackBoxPackage.LogoPath);
                 BlackBoxPackage.LogoPath = path;

@@ -480,9 +480,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 			try
 			{
 				_userDialogs.ShowLoading(rscMessages.BT_btCommunication);
-				bool requestFailed = false;
-
-				requestFailed = await restoreProject(requestFailed);
+				bool requestFailed = await restoreProject(false);
 
 				// Without a valid project the transport and order cannot apply, so they are
 				// cleared and not restored.
@@ -669,7 +667,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 				}
 
 				// Reached when the server answered but returned no project.
-				await _userDialogs.AlertAsync(string.Format(rscMessages.ProjectMissing), true, rscMessages.Warning);
+				await _userDialogs.AlertAsync(rscMessages.ProjectMissing, true, rscMessages.Warning);
 			}
 			catch (DwException exception)
 			{
@@ -706,8 +704,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 				// suppliers" leaves SupplierCompanyId unset.
 				if (orderInfo?.suppliers?.Count > 1)
 				{
-					string selected = await _userDialogs.ActionSheetAsync(rscMessages.SelectPuchaseDocument, rscMessages.AllSuppliers, null, null, orderInfo.suppliers.Select(supp => supp.name).ToArray());
-					string selectedString = selected as string;
+					string selectedString = await _userDialogs.ActionSheetAsync(rscMessages.SelectPuchaseDocument, rscMessages.AllSuppliers, null, null, orderInfo.suppliers.Select(supp => supp.name).ToArray());
 					if (selectedString != rscMessages.AllSuppliers)
 					{
 						BTSSupplier supplier = orderInfo.suppliers.FirstOrDefault(supp => supp.name == selectedString);
@@ -835,10 +832,9 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 			}
 			catch (Exception exception)
 			{
-				Exception e = exception;
 				// The pending data is attached to the crash report; the log is not cleared, so the
 				// changes remain.
-				Crashes.TrackError(e, new Dictionary<string, string> { { "user", _dwWcf.whoIs }, { "force", force.ToString() } }, dw.ErrorAttachment(btsChanges));
+				Crashes.TrackError(exception, new Dictionary<string, string> { { "user", _dwWcf.whoIs }, { "force", force.ToString() } }, dw.ErrorAttachment(btsChanges));
 				await _userDialogs.AlertAsync(exception.Message, true, rscMessages.Error, rscMessages.OK);
 			}
 			return result;
@@ -857,8 +853,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 				// user may open it as a log.
 				if (uploadResult.failedFile != null)
 				{
-					Exception e = new Exception("upload result: failed");
-					Crashes.TrackError(e, new Dictionary<string, string> { { "user", _dwWcf.whoIs } }, dw.ErrorAttachment(btsChanges), dw.ErrorAttachment(uploadResult));
+					Crashes.TrackError(new Exception("upload result: failed"), new Dictionary<string, string> { { "user", _dwWcf.whoIs } }, dw.ErrorAttachment(btsChanges), dw.ErrorAttachment(uploadResult));
 					if (await _userDialogs.ConfirmAsync(rscMessages.uploadWithWarnings, true, rscMessages.Warning, rscMessages.showlog, rscMessages.OK))
 						await _documentCache.downloadAndShowPdf(new sIdOt(SelectedProject.Id, objectT.Project), uploadResult.failedFile);
 				}
@@ -893,8 +888,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 						compress = Preferences.Get("CompressImageBeforeUpload", true, "goodsInProfile").Tristate();
 						if (compress == Tristate.Yes)
 						{
-							string value = Preferences.Get("ImageSize", "", "goodsInProfile");
-							imageSize = new BTSSize(value);
+							imageSize = new BTSSize(Preferences.Get("ImageSize", "", "goodsInProfile"));
 							if ((imageSize.width == 0) || (imageSize.height == 0))
 								compress = Tristate.No;
 						}

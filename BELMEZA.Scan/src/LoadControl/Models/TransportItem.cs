@@ -58,8 +58,8 @@ namespace BELMEZA.Scan.LoadControl.Models {
         }
         public void fill(BTSTransportItem transportItem) {
             // The server sends -1 for "no collo"; storing 0 keeps IsCollo false for it.
-            ColloId = transportItem.colloId == -1 ? 0 : transportItem.colloId;
-            LeasePackageId = transportItem.leasePackageId == -1 ? 0 : transportItem.leasePackageId;
+            ColloId = transportItem.colloId == cBtCommunication.NO_ID ? 0 : transportItem.colloId;
+            LeasePackageId = transportItem.leasePackageId == cBtCommunication.NO_ID ? 0 : transportItem.leasePackageId;
             Code = transportItem.code;
             Name = transportItem.name;
             IsLoaded = transportItem.isLoaded;

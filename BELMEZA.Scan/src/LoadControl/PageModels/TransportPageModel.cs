@@ -544,11 +544,11 @@ namespace BELMEZA.Scan.LoadControl.PageModels
                     // A colloId of -1 means the item has none, so it is matched by leasePackageId
                     // instead. When both are -1, no match is tried and a new item is always
                     // created.
-                    if (btsItem.colloId != -1)
+                    if (btsItem.colloId != cBtCommunication.NO_ID)
                     {
                         loadedItem = deleteItems.FirstOrDefault(ti => ti.ColloId == btsItem.colloId);
                     }
-                    else if (btsItem.leasePackageId != -1)
+                    else if (btsItem.leasePackageId != cBtCommunication.NO_ID)
                     {
                         loadedItem = deleteItems.FirstOrDefault(ti => ti.LeasePackageId == btsItem.leasePackageId);
                     }

@@ -65,8 +65,7 @@ namespace BELMEZA.Scan.Picking.Models
 		{
 			// Decrements the subclass counter and takes the new value as the id, so the first
 			// local id is -2.
-			int autoValue = --this.autoValue;
-			Id = autoValue;
+			Id = --autoValue;
 		}
 
 		public Material(BTSMaterial btsMaterial)
@@ -81,8 +80,7 @@ namespace BELMEZA.Scan.Picking.Models
 		/// </summary>
 		public Material(Material material)
 		{
-			int autoValue = --this.autoValue;
-			Id = autoValue;
+			Id = --autoValue;
 			copyFrom(material);
 		}
 

@@ -1698,8 +1698,7 @@ namespace BELMEZA.Scan.Picking.PageModels
         // user may open the returned log as a PDF.
         if ( uploadResult.failedFile != null )
         {
-          var ex = new Exception( $"upload result: failed" );
-          Crashes.TrackError( ex , new Dictionary<string , string>() { { "user" , _dwWcf.whoIs } } , dw.ErrorAttachment( btsChanges ) , dw.ErrorAttachment( uploadResult ) );
+          Crashes.TrackError( new Exception( $"upload result: failed" ) , new Dictionary<string , string>() { { "user" , _dwWcf.whoIs } } , dw.ErrorAttachment( btsChanges ) , dw.ErrorAttachment( uploadResult ) );
           if ( await _userDialogs.ConfirmAsync( rscMessages.uploadWithWarnings , true , rscMessages.Warning , rscMessages.showlog , rscMessages.OK ) )
             await _documentCache.downloadAndShowPdf( new sIdOt( SelectedProject.Id , objectT.Project ) , uploadResult.failedFile );
         }
