@@ -68,7 +68,6 @@ namespace BELMEZA.Scan.LoadControl.PageModels
         private string _entryBarCodePlaceholder;
         private bool _pagePushed = false;
 
-        // #21.07 - General changes
         public override void Init(object initData)
         {
             base.Init(initData);
@@ -90,7 +89,6 @@ namespace BELMEZA.Scan.LoadControl.PageModels
             base.ReverseInit(returnedData);
         }
 
-        // Changed in #21.08 - no more back navigation
         private async Task LoadTransports()
         {
             try
@@ -111,10 +109,8 @@ namespace BELMEZA.Scan.LoadControl.PageModels
         // Will be called whenever the view is visited. Even through back navigation
         private bool _viewAppeared = false;
 
-        // #21.04 - XamarinEssentials instead of ExtendedPreferences
         private bool _infoVisible = true;
 
-        // Changed in #21.08
         protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             try
@@ -187,7 +183,7 @@ namespace BELMEZA.Scan.LoadControl.PageModels
             {
                 // A null value is swapped for an empty Transport, so SelectedTransport is never
                 // null and the commands can read SelectedTransport.Valid without a null check.
-                if (value == null)  // #21.07
+                if (value == null)
                 {
                     _selectedTransport = new Transport();
                 }
@@ -434,7 +430,6 @@ namespace BELMEZA.Scan.LoadControl.PageModels
             }
         }
 
-        // #21.07
         private async Task<bool> evalCode(string transportCode)
         {
             // Empty input returns false without contacting the server.
@@ -658,7 +653,6 @@ namespace BELMEZA.Scan.LoadControl.PageModels
 
         private async Task unloadTransport(Transport transport)
         {
-            // #19.27 - unload transportItems
             var saveItems = new List<TransportItem>();
 
             // Only items currently marked as loaded are changed.

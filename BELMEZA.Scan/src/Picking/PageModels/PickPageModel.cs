@@ -158,7 +158,7 @@ namespace BELMEZA.Scan.Picking.PageModels
               // recorded. When that succeeds, saveChangesAndReload reloads the content itself and
               // selects the server's collo for a new one, so the chosen collo is set directly when
               // no upload took place or when it already exists on the server.
-              if ( autoUpload ) changesSaved = ( await saveChangesAndReload( 3 , colloSelectionModelParam.SelectedCollo.Id , SelectedLeasePackage.Id ) ).success;
+              if ( autoUpload ) changesSaved = ( await saveChangesAndReload( PickingDb.cntChangesAutosavePackage , colloSelectionModelParam.SelectedCollo.Id , SelectedLeasePackage.Id ) ).success;
               // setSelectedCollo bypasses the setter's equality check. The recent item is written
               // even when it is the same instance.
               if ( !changesSaved || colloSelectionModelParam.SelectedCollo.Id > 0 ) setSelectedCollo( colloSelectionModelParam.SelectedCollo );
@@ -171,7 +171,7 @@ namespace BELMEZA.Scan.Picking.PageModels
               var changesSaved = false;
               // Same as the collo case, except the currently selected collo is kept and the newly
               // chosen package is passed to the upload.
-              if ( autoUpload ) changesSaved = ( await saveChangesAndReload( 3 , SelectedCollo.Id , leasePackageSelectionModelParam.SelectedLeasePackage.Id ) ).success;
+              if ( autoUpload ) changesSaved = ( await saveChangesAndReload( PickingDb.cntChangesAutosavePackage , SelectedCollo.Id , leasePackageSelectionModelParam.SelectedLeasePackage.Id ) ).success;
               if ( !changesSaved || leasePackageSelectionModelParam.SelectedLeasePackage.Id > 0 ) setSelectedLeasePackage( leasePackageSelectionModelParam.SelectedLeasePackage );
             }
             else if ( SelectedLeasePackage.ProjectId != SelectedProject.Id ) SelectedLeasePackage = null;
