@@ -102,7 +102,7 @@ namespace BELMEZA.Scan.Droid
 			return base.Toast(cfg);
 		}
 
-		// async versions - these cannot be overwritten in DwUserDialogs (non-Virtual)
+		// async versions - these cannot be overridden in DwUserDialogs (non-Virtual)
 
 		public Task AlertAsync(string message, bool beep, string title = null, string okText = null,
 										CancellationToken? cancelToken = null)
@@ -144,14 +144,14 @@ namespace BELMEZA.Scan.Droid
 			return base.ConfirmAsync(config, cancelToken);
 		}
 
-		public Task<string> ActionSheetAsync(string title, bool beep, string cancel, string desctructive = null,
+		public Task<string> ActionSheetAsync(string title, bool beep, string cancel, string destructive = null,
 											CancellationToken? cancelToken = null, params string[] buttons)
 		{
 			if (beep)
 			{
 				MainActivity.Audio.PlayAudioFileAsync(_audioFileName);
 			}
-			return base.ActionSheetAsync(title, cancel, desctructive, cancelToken, buttons);
+			return base.ActionSheetAsync(title, cancel, destructive, cancelToken, buttons);
 		}
 
 		// progress dialogs

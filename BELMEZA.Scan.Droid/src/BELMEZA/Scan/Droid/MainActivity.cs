@@ -61,7 +61,7 @@ namespace BELMEZA.Scan.Droid
 			FreshMvvm.FreshIOC.Container.Register<IScanner>(_scanner);
 
 			ZXing.Net.Mobile.Forms.Android.Platform.Init();
-			Popup.Init(at());
+			Popup.Init(activity());
 			LoadApplication(_app = new App());
 		}
 
@@ -92,7 +92,7 @@ namespace BELMEZA.Scan.Droid
 		}
 
 		// convenience for "this"
-		private Activity at()
+		private Activity activity()
     {
 			return this;
     }
