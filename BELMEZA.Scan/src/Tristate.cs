@@ -17,7 +17,7 @@ public enum Tristate : sbyte {
 
 
   //--------------------------
-  False = 0,
-  True = (sbyte) Yes
+  False = No,
+  True = Yes
 }
 }
