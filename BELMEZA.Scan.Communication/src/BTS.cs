@@ -15,7 +15,7 @@ namespace BELMEZA.Scan.Communication {
         /// Defaults mark no selection: an id of -1 with type None, kept whenever a sender leaves
         /// these fields unset.
         /// </summary>
-        public int id = -1;
+        public int id = cBtCommunication.NO_ID;
         public FacProductObjectT ot = FacProductObjectT.None;
     }
 

@@ -198,10 +198,10 @@ namespace BELMEZA.Scan.Communication
         [DataMember]
         public int height;
 
-        public BTSSize(int w, int h)
+        public BTSSize(int width, int height)
         {
-            this.width = w;
-            this.height = h;
+            this.width = width;
+            this.height = height;
         }
 
         /// <summary>
@@ -213,11 +213,11 @@ namespace BELMEZA.Scan.Communication
         {
             this.width = 0; this.height = 0;
 
-            string[] a = s.Split(new char[] { '|' });
-            if (a.Length == 2)
+            string[] parts = s.Split(new char[] { '|' });
+            if (parts.Length == 2)
             {
-                int.TryParse(a[0], out width);
-                int.TryParse(a[1], out height);
+                int.TryParse(parts[0], out width);
+                int.TryParse(parts[1], out height);
             }
         }
 
@@ -1912,8 +1912,8 @@ namespace BELMEZA.Scan.Communication
         /// </summary>
         Yes = -1,
         DontCare = 1,
-        False = 0,
-        True = -1
+        False = No,
+        True = Yes
     }
 
     /// <summary>
