@@ -2180,9 +2180,9 @@ namespace BELMEZA.Scan {
 		/// <summary>
 		/// Looks up a localized string similar to No internet connection..
 		/// </summary>
-		public static string QualityControlPage_noInternatConnection {
+		public static string QualityControlPage_noInternetConnection {
 			get {
-				return ResourceManager.GetString("QualityControlPage_noInternatConnection", resourceCulture);
+				return ResourceManager.GetString("QualityControlPage_noInternetConnection", resourceCulture);
 			}
 		}
 
@@ -2207,9 +2207,9 @@ namespace BELMEZA.Scan {
 		/// <summary>
 		/// Looks up a localized string similar to Quality control is not active on the PC..
 		/// </summary>
-		public static string qualtiyControlNotActive {
+		public static string qualityControlNotActive {
 			get {
-				return ResourceManager.GetString("qualtiyControlNotActive", resourceCulture);
+				return ResourceManager.GetString("qualityControlNotActive", resourceCulture);
 			}
 		}
 
@@ -2405,9 +2405,9 @@ namespace BELMEZA.Scan {
 		/// <summary>
 		/// Looks up a localized string similar to Select purchase document.
 		/// </summary>
-		public static string SelectPuchaseDocument {
+		public static string SelectPurchaseDocument {
 			get {
-				return ResourceManager.GetString("SelectPuchaseDocument", resourceCulture);
+				return ResourceManager.GetString("SelectPurchaseDocument", resourceCulture);
 			}
 		}
 

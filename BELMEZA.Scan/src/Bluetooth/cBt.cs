@@ -499,7 +499,7 @@ namespace BELMEZA.Scan.Bluetooth
 					var oResult = await doRequest<TResult>(command, o);
 					if (oResult == null)
 					{
-						await _userDialogs.AlertAsync(rscMessages.qualtiyControlNotActive);
+						await _userDialogs.AlertAsync(rscMessages.qualityControlNotActive);
 					}
 					else
 					{

@@ -446,7 +446,7 @@ namespace BELMEZA.Scan.DwWcf
                 case NetworkAccess.Local:
                     if (internet)
                     {
-                        throw new DwWcfException(DwWcfException.ErrorCodeT.NoInternet, rscMessages.QualityControlPage_noInternatConnection);
+                        throw new DwWcfException(DwWcfException.ErrorCodeT.NoInternet, rscMessages.QualityControlPage_noInternetConnection);
                     }
                     break;
 

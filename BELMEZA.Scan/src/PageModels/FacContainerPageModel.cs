@@ -266,7 +266,7 @@ namespace BELMEZA.Scan.PageModels
                         BTSFacContainer facContainer = await _bt.request<BTSFacContainer>(BTSCommand.selectFacContainer, new BTSGetObject() { scannerCode = scannedCode });
                         if (facContainer == null)
                         {
-                            await _userDialogs.AlertAsync(rscMessages.qualtiyControlNotActive);
+                            await _userDialogs.AlertAsync(rscMessages.qualityControlNotActive);
                             init(null);
                         }
                         else if (!string.IsNullOrEmpty(facContainer.msg))

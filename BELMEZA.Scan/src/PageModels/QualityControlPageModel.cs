@@ -159,7 +159,7 @@ namespace BELMEZA.Scan.PageModels
 						BTSGetStatus status = await _bt.request<BTSGetStatus>(BTSCommand.getStatus, scannedCode!=null?new BTSGetObject(){scannerCode = scannedCode} : null);
 
 						if (status == null || !status.qsActive)
-							await _userDialogs.AlertAsync(rscMessages.qualtiyControlNotActive);
+							await _userDialogs.AlertAsync(rscMessages.qualityControlNotActive);
 						else
 						{
 							// Any interface version other than exactly "3.00" blocks navigation. A

@@ -704,7 +704,7 @@ namespace BELMEZA.Scan.GoodsIn.PageModels
 				// suppliers" leaves SupplierCompanyId unset.
 				if (orderInfo?.suppliers?.Count > 1)
 				{
-					string selectedString = await _userDialogs.ActionSheetAsync(rscMessages.SelectPuchaseDocument, rscMessages.AllSuppliers, null, null, orderInfo.suppliers.Select(supp => supp.name).ToArray());
+					string selectedString = await _userDialogs.ActionSheetAsync(rscMessages.SelectPurchaseDocument, rscMessages.AllSuppliers, null, null, orderInfo.suppliers.Select(supp => supp.name).ToArray());
 					if (selectedString != rscMessages.AllSuppliers)
 					{
 						BTSSupplier supplier = orderInfo.suppliers.FirstOrDefault(supp => supp.name == selectedString);
