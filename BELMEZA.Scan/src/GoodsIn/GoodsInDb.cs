@@ -48,9 +48,9 @@ namespace BELMEZA.Scan.GoodsIn
         result.CreateTableAsync<ChangeBlackBoxPackage>().Wait();
 
         // Restores the pending change count from earlier runs.
-        var cbLog = result.ExecuteScalarAsync<int>($"SELECT COUNT(*) FROM ChangeLog");
-        cbLog.Wait();
-        cntChanges = cbLog.Result;
+        var changeCount = result.ExecuteScalarAsync<int>($"SELECT COUNT(*) FROM ChangeLog");
+        changeCount.Wait();
+        cntChanges = changeCount.Result;
       }
       catch (Exception)
       {
@@ -60,7 +60,7 @@ namespace BELMEZA.Scan.GoodsIn
 
     private async Task initCntChanges()
     {
-      int cbLog = await conn.ExecuteScalarAsync<int>($"SELECT COUNT(*) FROM ChnageLog");
+      int changeCount = await conn.ExecuteScalarAsync<int>($"SELECT COUNT(*) FROM ChnageLog");
     }
 
     /// <summary>

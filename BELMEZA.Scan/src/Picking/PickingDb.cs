@@ -60,10 +60,10 @@ namespace BELMEZA.Scan.Picking
 				conn.CreateTableAsync<ChangeCollo>().Wait();
 				conn.CreateTableAsync<ChangeLeasePackage>().Wait();
 				conn.CreateTableAsync<ChangeMaterial>().Wait();
-				var t = conn.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM ChangeLog");
+				var changeCount = conn.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM ChangeLog");
 
-				t.Wait();
-				cntChanges = t.Result;
+				changeCount.Wait();
+				cntChanges = changeCount.Result;
 			}
 			catch (Exception)
 			{
